@@ -1,0 +1,11 @@
+namespace Talbenor.Web.UI.Controls.Admin.FileUpload
+{
+    using System.Web;
+
+    public class RequestResult
+    {
+            public bool succeeded { get; set; }
+            public int iconId { get; set; }
+    
+    }
+}
