@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Web.UI.Design;
 using System.IO;
 using System.Xml;
+using Talbenor.Web.UI.OpenLayers;
 
 namespace Talbenor.Web.UI
 {

@@ -5,11 +5,9 @@ using System.Web;
 using System.Xml.Schema;
 using Talbenor.Web.UI.Common.Util;
 using Talbenor.Web.UI.Common.Interfaces;
-using Talbenor.Web.UI.Common.CustomResourceProvider;
 using Talbenor.Configuration;
 using System.Web.UI;
 using Talbenor.Web.UI.OpenLayers;
-using Talbenor.Web.UI.Dialog;
 using Talbenor.Web.UI.Util;
 using Talbenor.Web.UI.Controls;
 

@@ -3,7 +3,6 @@ using System.Web.UI;
 using System.ComponentModel;
 using System.Web;
 using System.Web.UI.WebControls;
-using Talbenor.Web.UI.Common.CustomResourceProvider;
 using Talbenor.Web.UI.Util;
 
 namespace Talbenor.Web.UI.Controls

@@ -6,8 +6,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Talbenor.Configuration;
 using Talbenor.Configuration.Templates;
-using Talbenor.Web.UI.Common.Constants;
-using Talbenor.Web.UI.Common.Data;
 using ComponentArt.Web.UI;
 
 namespace Talbenor.Web.UI.FindMyNearest

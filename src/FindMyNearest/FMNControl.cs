@@ -9,7 +9,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Text;
-using Talbenor.Web.UI.Common.Dialog;
 using Talbenor.Web.UI.OpenLayers;
 using ComponentArt.Web.UI;
 using System.Globalization;

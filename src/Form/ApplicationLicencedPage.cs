@@ -4,14 +4,11 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 
 using Talbenor.Web.UI.Common.Util;
-using Talbenor.MultiMap.Module;
 using Talbenor.Util;
 using Talbenor.Web.Security;
-using Talbenor.Web.UI.Common.Validation;
 using Talbenor.Configuration;
 using System.Resources;
 using System.Globalization;
-using Talbenor.GFB.DataAccess;
 using ComponentArt.Web.UI;
 using Talbenor.Configuration.Templates;
 using Talbenor.Web.Proxy;

@@ -1,6 +1,5 @@
 using System.Web.UI;
 using System.ComponentModel;
-using Talbenor.Util.Security;
 
 namespace Talbenor.Web.UI.GoogleAnalytics
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Web;
+using System.Web.UI;
 using System.ComponentModel;
 
 namespace Talbenor.Web.UI.OpenLayers

@@ -16,7 +16,7 @@ namespace Talbenor.Web.UI.OpenLayers
     [System.ComponentModel.ToolboxItem(true)]
     public class OLRegularPolygon : OLDrawingBase
     {
-        private Talbenor.Configuration.RegularPolygonShape m_shape;
+        private RegularPolygonShape m_shape;
         private bool m_irregular;
 
         /// <summary>

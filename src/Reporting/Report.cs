@@ -4,8 +4,6 @@ using System.Net.Mail;
 using System.Threading;
 using System.Web;
 using Talbenor.Configuration.Reporting;
-using Talbenor.GFB.DataAccess;
-using Talbenor.Util.Security;
 using Talbenor.Web.Proxy;
 
 namespace Talbenor.Web.UI.Reporting

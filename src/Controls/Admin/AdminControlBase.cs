@@ -234,8 +234,8 @@ namespace Talbenor.Web.UI.Controls.Admin
                     // two controls sharing an ID register only the first block.
                     if (!RenderJavascript(ID, validatorScript))
                     {
-                        if (!Page.ClientScript.IsClientScriptBlockRegistered(typeof(Talbenor.Web.UI.Controls.ControlBase), ID))
-                            Page.ClientScript.RegisterClientScriptBlock(typeof(Talbenor.Web.UI.Controls.ControlBase), ID, validatorScript);
+                        if (!Page.ClientScript.IsClientScriptBlockRegistered(typeof(Talbenor.Web.UI.ControlBase), ID))
+                            Page.ClientScript.RegisterClientScriptBlock(typeof(Talbenor.Web.UI.ControlBase), ID, validatorScript);
                     }
                 }
             }
@@ -398,7 +398,7 @@ namespace Talbenor.Web.UI.Controls.Admin
         /// </summary>
         /// <param name="controlsToAdd">the set of controls to add to the right</param>
         /// <returns>the containing control</returns>
-        public HtmlGenericControl AddFormButtons(Control[] controlsToAdd)
+        public HtmlGenericControl AddFormButtons(params Control[] controlsToAdd)
         {
             return AddFormButtons(null, controlsToAdd);
         }

@@ -5,10 +5,10 @@ using System.Collections.Generic;
 using System.Web.UI.HtmlControls;
 using Talbenor.Configuration;
 using Talbenor.Configuration.Connectors;
-using Talbenor.Configuration.ConfigurationDataSet;
 using Talbenor.Configuration.Configuration.Exceptions;
 using Talbenor.Configuration.Util;
 using Talbenor.Web.UI.Util;
+using AddIn = Talbenor.Configuration.AddIn;
 
 namespace Talbenor.Web.UI.Controls.Admin
 {
@@ -633,7 +633,7 @@ namespace Talbenor.Web.UI.Controls.Admin
             }, new Label()
             {
                 Text = GetTextFromResources("", "LayersAdmin_Watermark_Label", "watermark")
-            }, "waterContainer");
+            }, "waterContainer", null);
 
             IDBConfigReader reportConfigReader = Utilities.GetConfigConnector();
             var reports = new List<ReportItData>();

@@ -143,7 +143,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                 Checked = (map.InitialLocation != null) ? map.InitialLocation.ShowMarker : false
             };
 
-            AddControlWithContainer(m_showMarkerCheckBox);            
+            AddControlWithContainer(m_showMarkerCheckBox, null);            
 
             m_markerIconDropDownList = new DropDownList
             {

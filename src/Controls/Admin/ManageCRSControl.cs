@@ -4,7 +4,6 @@ using System.Web.UI.WebControls;
 
 using Talbenor.Configuration;
 using Talbenor.Configuration.Util;
-using Talbenor.Configuration.AdminTypes;
 using Talbenor.Web.UI.Common;
 using Talbenor.Web.UI.Common.Util;
 

@@ -6,7 +6,6 @@ using System.ComponentModel.Design;
 using System.Collections.Generic;
 using System.Text;
 using Talbenor.Configuration;
-using Talbenor.GFB.DataAccess;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Globalization;

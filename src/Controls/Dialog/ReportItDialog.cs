@@ -1,8 +1,6 @@
-using Talbenor.Activators;
 using Talbenor.Configuration;
 using Talbenor.Web.UI.Common.Util;
 using Talbenor.Web.UI.Controls;
-using Talbenor.Web.UI.Controls.Data;
 using Talbenor.Web.UI.OpenLayers;
 using System;
 using System.ComponentModel;

@@ -124,7 +124,7 @@ namespace Talbenor.Web.UI.Controls.Menu
 					Control ctrl = Utilities.ReallyFindControl(this.Page.Controls, MapId);
 					if (ctrl != null)
 					{
-						OpenLayers.Map mapCtrl = ctrl as OpenLayers.Map;
+						Talbenor.Web.UI.OpenLayers.Map mapCtrl = ctrl as Talbenor.Web.UI.OpenLayers.Map;
 						if(mapCtrl != null) mapName = mapCtrl.MapName;
 					}
 				}

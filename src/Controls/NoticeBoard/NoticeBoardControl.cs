@@ -2,8 +2,6 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using Talbenor.Web.UI.Controls.Templates;
-using Talbenor.Web.UI.Data.Template;
 using System.Globalization;
 
 namespace Talbenor.Web.UI.Controls.NoticeBoard

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Diagnostics;
 using System.Collections.Generic;
 
-using Talbenor.Configuration.GIS;
 
 namespace Talbenor.Web.UI.Controls.NoticeBoard
 {

@@ -9,7 +9,6 @@ using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Talbenor.Web.UI.Controls.Dialog;
-using Talbenor.GFB.Webmap.UI.Controls;
 using Talbenor.Web.UI.Common.Util;
 using Talbenor.Util;
 namespace Talbenor.Web.UI.Controls.Print

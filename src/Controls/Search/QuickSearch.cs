@@ -7,9 +7,7 @@ using System.Web.UI.HtmlControls;
 using System.Web;
 using System.Linq;
 using Talbenor.Configuration;
-using Talbenor.GFB.DataAccess;
 using Talbenor.Web.Proxy;
-using Talbenor.GFB.Webmap.UI.Controls;
 
 namespace Talbenor.Web.UI.Controls.Search
 {

@@ -1,4 +1,3 @@
-using Talbenor.Web.UI.Controls.Override;
 using System;
 using System.Collections.Generic;
 using System.Web;

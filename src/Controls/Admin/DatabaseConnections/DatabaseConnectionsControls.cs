@@ -4,19 +4,14 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Talbenor.Web.UI.OpenLayers;
 using Talbenor.Web.UI.Controls;
-using Talbenor.Web.UI.Controls.Tabs;
 using Talbenor.Web.UI.Controls.Menu;
-using Talbenor.Web.UI.Controls.Window;
 using ComponentArt.Web.UI;
 using System.IO;
 using Talbenor.Web.UI.Controls.Button;
-using Talbenor.Web.UI.Controls.Script;
-using Talbenor.Web.UI.Controls.Toolbar;
 using Newtonsoft.Json;
 
 using Talbenor.Configuration;
 using Talbenor.Configuration.ConnectionStrings;
-using Talbenor.Web.UI.Proxy;
 
 namespace Talbenor.Web.UI.Controls.Admin.DatabaseConnections
 {

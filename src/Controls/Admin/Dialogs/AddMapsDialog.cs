@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Web;
 using Talbenor.Web.UI.Common;
-using Talbenor.Web.UI.Controls.Admin.AddMap;
 using Talbenor.Web.UI.Controls.Dialog;
 using System.Web.UI;
 

@@ -1,6 +1,4 @@
 using Talbenor.Configuration;
-using Talbenor.Security;
-using Talbenor.Security.Providers;
 using Talbenor.Web.Security;
 using Talbenor.Web.UI;
 using System;

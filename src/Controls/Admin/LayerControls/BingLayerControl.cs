@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 
 using Talbenor.Configuration.Connectors;
 using Talbenor.Configuration.Util;
-using Talbenor.Web.UI.Common.Resources;
 
 
 namespace Talbenor.Web.UI.Controls.Admin.LayerControls

@@ -9,7 +9,6 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using Talbenor.Configuration.Connectors;
 using Talbenor.Configuration.Util;
-using Talbenor.Web.Security.AccessAuthority;
 using System.Resources;
 
 namespace Talbenor.Web.UI.Controls.Admin.LayerControls

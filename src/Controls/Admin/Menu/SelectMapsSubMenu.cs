@@ -3,7 +3,6 @@ using System.Text;
 using System.Web;
 using System.Web.UI.HtmlControls;
 using Talbenor.Configuration;
-using Talbenor.Configuration.ConfigurationDataSetTableAdapters;
 using Talbenor.Web.UI.Common.Util;
 using System.Collections.Generic;
 using System.Web.UI;

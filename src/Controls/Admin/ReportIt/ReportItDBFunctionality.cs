@@ -1,7 +1,5 @@
-using Talbenor.Configuration.ConfigResources;
 using Talbenor.Configuration.ConnectionStrings;
 using Talbenor.DataAccess;
-using Talbenor.GFB.DataAccess.Connections;
 using System;
 using System.Collections.Generic;
 using System.Data;

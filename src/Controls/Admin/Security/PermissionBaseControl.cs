@@ -9,6 +9,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Security
 
     using Talbenor.Configuration;
     using Talbenor.Web.UI.Util;
+    using AddIn = Talbenor.Web.UI.Util.AddIn;
 
     using Newtonsoft.Json;
 

@@ -9,7 +9,6 @@ using Talbenor.Configuration;
 using Talbenor.Configuration.Configuration;
 using Talbenor.Configuration.Configuration.Exceptions;
 using Talbenor.Configuration.Connectors;
-using Talbenor.Configuration.Connectors.GFB;
 using Talbenor.Configuration.Util;
 using Talbenor.Web.UI.Controls.Drawing;
 using System.Drawing;

@@ -7,7 +7,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.ComponentModel;
-using Talbenor.Security.Providers;
 using Talbenor.Web.Security;
 
 

@@ -9,8 +9,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 
 using Talbenor.Configuration;
-using Talbenor.Web.UI.Controls.Admin.TextBoxList;
-using Talbenor.Web.UI.Extensions;
 
 namespace Talbenor.Web.UI.Controls.Admin.Templates
 {

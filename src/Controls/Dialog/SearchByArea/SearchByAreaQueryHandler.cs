@@ -8,7 +8,6 @@ using System.Web.SessionState;
 using Talbenor.Configuration;
 using Talbenor.Util;
 using Talbenor.Web.Proxy;
-using Talbenor.Web.Proxy.Secure;
 using Talbenor.Web.UI.Common.Util;
 using Newtonsoft.Json;
 

@@ -1,4 +1,3 @@
-using Talbenor.Web.UI.Model;
 using Newtonsoft.Json;
 
 namespace Talbenor.Web.UI.Controls.Dialog.SearchByArea.Labels

@@ -1,6 +1,5 @@
 using System;
 using Talbenor.Web.UI.Controls.Dialog.SearchByArea.Labels;
-using Talbenor.Web.UI.Model;
 using Newtonsoft.Json;
 
 namespace Talbenor.Web.UI.Controls.Dialog.SearchByArea.Labels
