@@ -195,14 +195,16 @@ namespace Talbenor.Web.UI.Common.Util
 
         /// <summary>
         /// A global resource string, or the default when there is none (no such key or resource
-        /// file, an empty text, or no current HTTP request).
+        /// file, an empty text, or no hosted HTTP request).
         /// </summary>
         /// <param name="resourceBase">The global resource class key, e.g. "Talbenor.Web.Resources".</param>
         /// <param name="key">The resource key.</param>
         /// <param name="defaultValue">The text used when the resource has none.</param>
         public static string GetResourceString(string resourceBase, string key, string defaultValue)
         {
-            if (HttpContext.Current == null)
+            // Global resources are compiled by the hosting web application: outside it (no current
+            // request, or a request made by hand) there are none to read.
+            if (HttpContext.Current == null || !HostingEnvironment.IsHosted)
             {
                 return defaultValue;
             }
