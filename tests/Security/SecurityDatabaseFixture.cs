@@ -36,11 +36,11 @@ namespace Talbenor.Web.UI.Tests.Security
         /// <summary>
         /// A new request (and HttpContext.Current) with the managers registered.
         /// </summary>
-        public HttpContext NewRequest(AuthenticationType type = AuthenticationType.ClaimsAware, string query = "")
+        public HttpContext NewRequest()
         {
-            var context = new HttpContext(new HttpRequest("", "http://localhost/Admin.aspx", query), new HttpResponse(new StringWriter()));
+            var context = new HttpContext(new HttpRequest("", "http://localhost/Admin.aspx", ""), new HttpResponse(new StringWriter()));
             HttpContext.Current = context;
-            IdentityOwinModule.Register(context, ConnectionString, type);
+            IdentityOwinModule.Register(context, ConnectionString, AuthenticationType.ClaimsAware);
             return context;
         }
 
