@@ -215,19 +215,6 @@ namespace Microsoft.AspNet.Identity
         }
 
         /// <summary>
-        /// The names of the user's roles.
-        /// </summary>
-        public virtual async Task<IList<string>> GetRolesAsync(string userId)
-        {
-            TUser user = await FindByIdAsync(userId).ConfigureAwait(false);
-            if (user == null)
-            {
-                throw new InvalidOperationException(string.Format("User {0} not found.", userId));
-            }
-            return await GetRoleStore().GetRolesAsync(user).ConfigureAwait(false);
-        }
-
-        /// <summary>
         /// The user's current security stamp, read from the store.
         /// </summary>
         public virtual async Task<string> GetSecurityStampAsync(string userId)

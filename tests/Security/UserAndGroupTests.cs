@@ -72,7 +72,7 @@ namespace Talbenor.Web.UI.Tests.Security
             Assert.True(users.AddToRole(bob.Id, "Editors").Succeeded);
             Assert.True(roles.Delete(roles.FindByName("Editors")).Succeeded);
             Assert.Null(roles.FindByName("Editors"));
-            Assert.Empty(await users.GetRolesAsync(bob.Id));
+            Assert.Empty(await users.MyStore.GetRolesAsync(bob));
         }
 
         [Fact]
