@@ -12,7 +12,9 @@ namespace Talbenor.Web.UI.Tests.Common
     /// </summary>
     public class DbDatabaseTests : IDisposable
     {
-        private const string PROVIDER = "System.Data.SQLite";
+        // Mono's machine.config registers this invariant; the tests' app.config mapping of
+        // System.Data.SQLite is not read once System.Web has replaced the configuration system.
+        private const string PROVIDER = "Mono.Data.Sqlite";
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "talbenor-common-" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
