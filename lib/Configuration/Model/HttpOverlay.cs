@@ -34,7 +34,7 @@ namespace Talbenor.Configuration
         public string Projection { get; set; }
 
         /// <summary>
-        /// OpenLayers transition effect name (e.g. "resize"); empty for none.
+        /// OpenLayers transition effect name (e.g. "resize"); empty or "none" for none.
         /// </summary>
         public string TransitionEffect { get; set; }
 
@@ -124,7 +124,7 @@ namespace Talbenor.Configuration
         {
             JsObjectBuilder options = base.GetOptions(urlIndex, urlArrayName)
                 .Add("projection", ProjectionJS(Projection))
-                .Add("transitionEffect", string.IsNullOrEmpty(TransitionEffect) ? "null" : JsWriter.Str(TransitionEffect))
+                .Add("transitionEffect", string.IsNullOrEmpty(TransitionEffect) || string.Equals(TransitionEffect, "none", StringComparison.OrdinalIgnoreCase) ? "null" : JsWriter.Str(TransitionEffect))
                 .Add("attribution", JsWriter.Str(Copyright))
                 .Add("tileSize", string.Format("new OpenLayers.Size({0}, {1})", JsWriter.Num(TileSize.Width), JsWriter.Num(TileSize.Height)))
                 .Add("displayOutsideMaxExtent", JsWriter.Bool(DisplayOutsideMaxExtent))
