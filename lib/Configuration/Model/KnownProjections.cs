@@ -37,8 +37,17 @@ namespace Talbenor.Configuration
             Definition = definition;
         }
 
-        /// <summary>The EPSG code without prefix, e.g. "27700".</summary>
-        public string Code { get; set; }
+        private string m_code;
+
+        /// <summary>
+        /// The EPSG code without prefix, e.g. "27700" (an "EPSG:" prefix given is dropped, as the
+        /// map looks embedded definitions up by the bare code).
+        /// </summary>
+        public string Code
+        {
+            get { return m_code; }
+            set { m_code = value != null && value.StartsWith("EPSG:", StringComparison.OrdinalIgnoreCase) ? value.Substring(5).Trim() : value; }
+        }
 
         /// <summary>The projection's name.</summary>
         public string Name { get; set; }

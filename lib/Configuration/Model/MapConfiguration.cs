@@ -43,11 +43,37 @@ namespace Talbenor.Configuration
         /// <summary>Whether the annotation layer is enabled.</summary>
         public bool AnnotationLayerEnabled { get; set; }
 
-        /// <summary>EPSG code of the map's projection, e.g. "27700".</summary>
-        public string Projection { get; set; }
+        private string m_projection;
+        private string m_displayProjection;
 
-        /// <summary>EPSG code coordinates are shown and entered in, e.g. "4326".</summary>
-        public string DisplayProjection { get; set; }
+        /// <summary>
+        /// EPSG code of the map's projection, e.g. "27700" (the map writes it after "EPSG:" and
+        /// looks its definition up by it, so an "EPSG:" prefix given is dropped).
+        /// </summary>
+        public string Projection
+        {
+            get { return m_projection; }
+            set { m_projection = BareCode(value); }
+        }
+
+        /// <summary>
+        /// EPSG code coordinates are shown and entered in, e.g. "4326" (an "EPSG:" prefix given is
+        /// dropped).
+        /// </summary>
+        public string DisplayProjection
+        {
+            get { return m_displayProjection; }
+            set { m_displayProjection = BareCode(value); }
+        }
+
+        private static string BareCode(string code)
+        {
+            if (code != null && code.StartsWith("EPSG:", StringComparison.OrdinalIgnoreCase))
+            {
+                return code.Substring(5).Trim();
+            }
+            return code;
+        }
 
         /// <summary>OpenLayers units of the projection, e.g. "m" or "degrees".</summary>
         public string Units { get; set; }

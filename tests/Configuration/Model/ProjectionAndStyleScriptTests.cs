@@ -10,14 +10,15 @@ namespace Talbenor.Web.UI.Tests.Configuration.Model
         /// <summary>
         /// Every built-in projection names an embedded script defining its code for Proj4js, the
         /// lookup finds definitions by code with or without the EPSG prefix, and added
-        /// projections are written as definitions.
+        /// projections are written as definitions. A map's code from the store ("EPSG:27700") is the
+        /// bare code the map writes after "EPSG:" and finds the embedded definition by.
         /// </summary>
         [Fact]
         public void KnownProjectionsDefineTheirCodes()
         {
             KnownProjections known = new KnownProjections
             {
-                Projections = new[] { new Projection("32631", "+proj=utm +zone=31 +datum=WGS84 +units=m +no_defs") }
+                Projections = new[] { new Projection("EPSG:32631", "+proj=utm +zone=31 +datum=WGS84 +units=m +no_defs") }
             };
             foreach (var p in known.EmbeddedProjections)
             {
@@ -32,6 +33,9 @@ namespace Talbenor.Web.UI.Tests.Configuration.Model
             Assert.Equal(known.GetDefinition("27700"), known.GetDefinition("EPSG:27700"));
             Assert.Null(known.GetDefinition("1234567"));
             Assert.Contains("+zone=31", ScriptHost.Run(known.GetProjectionsJS, "Proj4js.defs['EPSG:32631']"));
+            MapConfiguration map = new MapConfiguration { Projection = "EPSG:27700", DisplayProjection = "4326" };
+            Assert.True(map.KnownProjections.EmbeddedProjections.ContainsKey(map.Projection));
+            Assert.Equal("4326", map.DisplayProjection);
         }
 
         /// <summary>
