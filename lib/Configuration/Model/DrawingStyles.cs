@@ -45,6 +45,9 @@ namespace Talbenor.Configuration
             RenderIntent = intents.ToArray();
         }
 
+        /// <summary>The window property a style set without a name is held in.</summary>
+        public const string DefaultMapName = "talbenorStyleMap";
+
         /// <summary>The window property the style map is held in, e.g. "drawingStyleMap".</summary>
         public string MapName { get; set; }
 
@@ -101,13 +104,14 @@ namespace Talbenor.Configuration
         }
 
         /// <summary>
-        /// Script that creates the style map in <c>window[MapName]</c> and, when a target layer
+        /// Script that creates the style map in <c>window[MapName]</c> (<see cref="DefaultMapName"/>
+        /// when it has no name) and, when a target layer
         /// expression is given, sets it as that layer's style map.
         /// </summary>
         public string ToString(string targetLayer)
         {
             StringBuilder sb = new StringBuilder();
-            string variable = "window." + JsWriter.Identifier(MapName);
+            string variable = string.Format("window[{0}]", JsWriter.Str(string.IsNullOrEmpty(MapName) ? DefaultMapName : MapName));
             List<string> intents = new List<string>();
             if (RenderIntent != null)
             {

@@ -55,9 +55,9 @@ namespace Talbenor.Configuration
                 .Add("protocol", string.Format("new OpenLayers.Protocol.WFS({0})", protocol))
                 .Add("getSchemaData", JsWriter.Bool(GetSchemaData))
                 .Add("isServer", JsWriter.Bool(IsServer));
-            if (DrawingStyles != null && DrawingStyles.RenderIntent.Length > 0 && !string.IsNullOrEmpty(DrawingStyles.MapName))
+            if (DrawingStyles != null && DrawingStyles.RenderIntent.Length > 0)
             {
-                options.Add("styleMap", string.Format("window.{0}", DrawingStyles.MapName));
+                options.Add("styleMap", string.Format("window[{0}]", JsWriter.Str(string.IsNullOrEmpty(DrawingStyles.MapName) ? DrawingStyles.DefaultMapName : DrawingStyles.MapName)));
             }
             return string.Format("new OpenLayers.Layer.Vector({0}, {1})", JsWriter.Str(Name), options);
         }

@@ -23,7 +23,8 @@ namespace Talbenor.Web.UI.Tests.Configuration.Model
                     return new WMTS { LayerId = 5, Name = "w", BaseUrl = Urls("a", "b"), Layers = new[] { "l" }, MatrixSet = "ms", ApiKey = "k", ApiKeyParam = "key",
                         MatrixIds = new[] { new Matrix { Identifier = "0", ScaleDenominator = 1500.5, TopLeftCornerX = 0.25 } } };
                 case "wfs":
-                    return new WFSOverlay { LayerId = 6, Name = "f", BaseUrl = Urls("a"), Layers = new[] { "roads" }, MaxFeatures = 50 };
+                    return new WFSOverlay { LayerId = 6, Name = "f", BaseUrl = Urls("a"), Layers = new[] { "roads" }, MaxFeatures = 50,
+                        DrawingStyles = new DrawingStyles { MapName = "wfsStyles", RenderIntent = new[] { new Intent { Name = "default" } } } };
                 case "xyz":
                     return new XYZOverlay { LayerId = 7, Name = "x", BaseUrl = Urls("a"), TileSize = new Size(512, 512), TransitionEffect = "none" };
                 case "tilecache":
@@ -48,7 +49,7 @@ namespace Talbenor.Web.UI.Tests.Configuration.Model
         [InlineData("wms", "v.CLASS_NAME + '|' + v.args[0] + '|' + v.args[1].join() + '|' + v.args[2].layers + '|' + v.args[3].buffer + '|' + v.args[3].projection.args[0]", "OpenLayers.Layer.TalbenorWMS|Roads 'A'|u1,u2|a,b|2|EPSG:27700")]
         [InlineData("tileservice", "v.args[2].f + '|' + v.args[2].ox + '|' + v.args[2].oy + '|' + v.args[2].layer", "0.5|-10.25|3.5|base")]
         [InlineData("wmts", "v.args[0].matrixIds[0].scaleDenominator + '|' + v.args[0].matrixIds[0].topLeftCorner.args[0] + '|' + v.args[0].url.join()", "1500.5|0.25|u1,u2")]
-        [InlineData("wfs", "v.args[1].protocol.args[0].featureType + '|' + v.args[1].protocol.args[0].url + '|' + v.args[1].protocol.args[0].maxFeatures", "roads|u1|50")]
+        [InlineData("wfs", "v.args[1].protocol.args[0].featureType + '|' + v.args[1].protocol.args[0].url + '|' + v.args[1].protocol.args[0].maxFeatures + '|' + (v.args[1].styleMap === window.wfsStyles)", "roads|u1|50|true")]
         [InlineData("xyz", "v.args[2].tileSize.args.join() + '|' + v.args[2].transitionEffect", "512,512|null")]
         [InlineData("tilecache", "v.args[2] + '|' + v.args[3].format", "basic|image/jpeg")]
         [InlineData("gsis8", "v.CLASS_NAME + '|' + v.args[2].swd", "Talbenor.OpenLayers.Layer.GeognoSISRest|maps/a.swd")]
