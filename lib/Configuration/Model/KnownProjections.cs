@@ -37,17 +37,8 @@ namespace Talbenor.Configuration
             Definition = definition;
         }
 
-        private string m_code;
-
-        /// <summary>
-        /// The EPSG code without prefix, e.g. "27700" (an "EPSG:" prefix given is dropped, as the
-        /// map looks embedded definitions up by the bare code).
-        /// </summary>
-        public string Code
-        {
-            get { return m_code; }
-            set { m_code = value != null && value.StartsWith("EPSG:", StringComparison.OrdinalIgnoreCase) ? value.Substring(5).Trim() : value; }
-        }
+        /// <summary>The EPSG code, e.g. "27700" (or "EPSG:27700").</summary>
+        public string Code { get; set; }
 
         /// <summary>The projection's name.</summary>
         public string Name { get; set; }
@@ -73,7 +64,7 @@ namespace Talbenor.Configuration
         /// <summary>Creates the built-in set with no added projections.</summary>
         public KnownProjections()
         {
-            EmbeddedProjections = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            EmbeddedProjections = new Dictionary<string, string>(new CodeComparer());
             foreach (string code in s_embeddedCodes)
             {
                 EmbeddedProjections[code] = ResourcePrefix + code + ".js";
@@ -82,8 +73,8 @@ namespace Talbenor.Configuration
         }
 
         /// <summary>
-        /// The built-in definitions: EPSG code (without prefix) to the name of the embedded
-        /// script resource (of this type's assembly) that defines it.
+        /// The built-in definitions: EPSG code to the name of the embedded script resource (of this
+        /// type's assembly) that defines it; a code is found with or without its "EPSG:" prefix.
         /// </summary>
         public Dictionary<string, string> EmbeddedProjections { get; set; }
 
@@ -134,6 +125,27 @@ namespace Talbenor.Configuration
             }
             string definition;
             return EmbeddedDefinitions().TryGetValue(bare, out definition) ? definition : null;
+        }
+
+        /// <summary>
+        /// Compares EPSG codes with or without their "EPSG:" prefix, ignoring case.
+        /// </summary>
+        [Serializable]
+        private sealed class CodeComparer : IEqualityComparer<string>
+        {
+            public bool Equals(string x, string y)
+            {
+                if (x == null || y == null)
+                {
+                    return x == y;
+                }
+                return string.Equals(StripPrefix(x), StripPrefix(y), StringComparison.OrdinalIgnoreCase);
+            }
+
+            public int GetHashCode(string code)
+            {
+                return code == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(StripPrefix(code));
+            }
         }
 
         private static string StripPrefix(string code)

@@ -43,37 +43,14 @@ namespace Talbenor.Configuration
         /// <summary>Whether the annotation layer is enabled.</summary>
         public bool AnnotationLayerEnabled { get; set; }
 
-        private string m_projection;
-        private string m_displayProjection;
-
         /// <summary>
-        /// EPSG code of the map's projection, e.g. "27700" (the map writes it after "EPSG:" and
-        /// looks its definition up by it, so an "EPSG:" prefix given is dropped).
+        /// EPSG code of the map's projection. The map writes it after "EPSG:" and looks its
+        /// embedded definition up by it, so it should be the bare code, e.g. "27700".
         /// </summary>
-        public string Projection
-        {
-            get { return m_projection; }
-            set { m_projection = BareCode(value); }
-        }
+        public string Projection { get; set; }
 
-        /// <summary>
-        /// EPSG code coordinates are shown and entered in, e.g. "4326" (an "EPSG:" prefix given is
-        /// dropped).
-        /// </summary>
-        public string DisplayProjection
-        {
-            get { return m_displayProjection; }
-            set { m_displayProjection = BareCode(value); }
-        }
-
-        private static string BareCode(string code)
-        {
-            if (code != null && code.StartsWith("EPSG:", StringComparison.OrdinalIgnoreCase))
-            {
-                return code.Substring(5).Trim();
-            }
-            return code;
-        }
+        /// <summary>EPSG code coordinates are shown and entered in, the bare code, e.g. "4326".</summary>
+        public string DisplayProjection { get; set; }
 
         /// <summary>OpenLayers units of the projection, e.g. "m" or "degrees".</summary>
         public string Units { get; set; }

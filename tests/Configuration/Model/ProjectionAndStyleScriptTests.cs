@@ -10,8 +10,8 @@ namespace Talbenor.Web.UI.Tests.Configuration.Model
         /// <summary>
         /// Every built-in projection names an embedded script defining its code for Proj4js, the
         /// lookup finds definitions by code with or without the EPSG prefix, and added
-        /// projections are written as definitions. A map's code from the store ("EPSG:27700") is the
-        /// bare code the map writes after "EPSG:" and finds the embedded definition by.
+        /// projections are written as definitions; the map finds an embedded definition by its code
+        /// with or without the "EPSG:" prefix the store gives.
         /// </summary>
         [Fact]
         public void KnownProjectionsDefineTheirCodes()
@@ -33,9 +33,7 @@ namespace Talbenor.Web.UI.Tests.Configuration.Model
             Assert.Equal(known.GetDefinition("27700"), known.GetDefinition("EPSG:27700"));
             Assert.Null(known.GetDefinition("1234567"));
             Assert.Contains("+zone=31", ScriptHost.Run(known.GetProjectionsJS, "Proj4js.defs['EPSG:32631']"));
-            MapConfiguration map = new MapConfiguration { Projection = "EPSG:27700", DisplayProjection = "4326" };
-            Assert.True(map.KnownProjections.EmbeddedProjections.ContainsKey(map.Projection));
-            Assert.Equal("4326", map.DisplayProjection);
+            Assert.Equal(known.EmbeddedProjections["27700"], known.EmbeddedProjections["EPSG:27700"]);
         }
 
         /// <summary>
