@@ -61,12 +61,12 @@ start_postgres() {
     local data=$state/pg/data run=$state/pg/run
     running "$data/postmaster.pid" && return 0
     mkdir -p "$state/pg/data" "$state/pg/run"
-    [ "$(id -u)" = 0 ] && chown -R postgres:postgres "$state/pg"
+    if [ "$(id -u)" = 0 ]; then chown -R postgres:postgres "$state/pg"; fi
     chmod 700 "$data"
     if [ ! -f "$data/PG_VERSION" ]; then
         local pwfile=$state/pg/pw
         echo "$pg_password" > "$pwfile"
-        [ "$(id -u)" = 0 ] && chown postgres "$pwfile"
+        if [ "$(id -u)" = 0 ]; then chown postgres "$pwfile"; fi
         as_pg "$pg_bin/initdb" -D "$data" -U "$pg_user" --pwfile="$pwfile" -E UTF8 --locale=C \
             --auth-local=trust --auth-host=scram-sha-256 > "$state/pg/initdb.log"
         rm -f "$pwfile"
