@@ -5,7 +5,7 @@
 set -euo pipefail
 site=$(cd "$(dirname "$0")" && pwd)
 run=${TALBENOR_RUN:-/tmp/talbenor-site}
-export MONO_IOMAP=all
+export MONO_IOMAP=all DISPLAY=:${TALBENOR_DISPLAY:-77}
 stop() {
   [ -f "$run/nginx.pid" ] && nginx -c "$run/nginx.conf" -p "$run" -s quit 2>/dev/null || true
   [ -f "$run/fastcgi.pid" ] && kill "$(cat "$run/fastcgi.pid")" 2>/dev/null || true
