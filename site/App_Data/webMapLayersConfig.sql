@@ -279,13 +279,15 @@ CREATE TABLE MapAddIns (
     UNIQUE (MapID, AddInID)
 );
 
+-- Print layouts offered on a map (MapID NULL: on every map). Page size in millimetres.
 CREATE TABLE PrintTemplates (
     PrintTemplateID INTEGER PRIMARY KEY,
     MapID INTEGER REFERENCES Map(MapID) ON DELETE CASCADE,
     Name TEXT NOT NULL,
-    TemplateFile TEXT,
-    PaperSize TEXT,
-    Orientation TEXT
+    FileName TEXT,
+    PageWidth REAL NOT NULL DEFAULT 210,
+    PageHeight REAL NOT NULL DEFAULT 297,
+    Landscape INTEGER NOT NULL DEFAULT 0
 );
 
 ------------------------------------------------------------------------------------------------------
@@ -781,3 +783,24 @@ INSERT INTO OSOpenNameFilterTypes (FilterTypeID, Name) VALUES
 
 INSERT INTO Controls (ControlID, Name) VALUES
     ('printMenuItem', 'Print');
+
+------------------------------------------------------------------------------------------------------
+-- write side: columns the admin model carries that the tables above lack (CRSValues' extent and axis
+-- order, SingleSearchData's case sensitivity, projection, zoom scale and column kinds, a notice
+-- layer's search radius and result count).
+------------------------------------------------------------------------------------------------------
+
+ALTER TABLE Projections ADD COLUMN MinX REAL;
+ALTER TABLE Projections ADD COLUMN MinY REAL;
+ALTER TABLE Projections ADD COLUMN MaxX REAL;
+ALTER TABLE Projections ADD COLUMN MaxY REAL;
+ALTER TABLE Projections ADD COLUMN ReverseAxis INTEGER NOT NULL DEFAULT 0;
+
+ALTER TABLE SingleSearches ADD COLUMN CaseSensitive INTEGER NOT NULL DEFAULT 0;
+ALTER TABLE SingleSearches ADD COLUMN ProjectionID INTEGER REFERENCES Projections(ProjectionID);
+ALTER TABLE SingleSearches ADD COLUMN ZoomScaleID INTEGER;
+-- ColumnType: 'search' (matched), 'results' (shown with results) or 'orderby'.
+ALTER TABLE SingleSearchColumns ADD COLUMN ColumnType TEXT NOT NULL DEFAULT 'search';
+
+ALTER TABLE NoticeBoardLayers ADD COLUMN Radius REAL NOT NULL DEFAULT 0;
+ALTER TABLE NoticeBoardLayers ADD COLUMN MaxResults INTEGER NOT NULL DEFAULT 0;
