@@ -190,5 +190,27 @@ namespace Talbenor.Web.UI.Tests.Configuration
             Assert.Contains("/tmp/log.db", problems.DBDetails.ConnectionString);
             Assert.Empty(ConfigurationManager.GetReportConfiguration("none"));
         }
+        [Fact]
+        public void GeneralSettingsListsOfAMap()
+        {
+            long mapId = m_db.AddMap("settings");
+            long resolution = m_db.Insert("INSERT INTO Resolutions (MapID, Resolution) VALUES (@p0, 2.5)", mapId);
+            m_db.Insert("INSERT INTO MapControls (MapID, ControlID, Visible) VALUES (@p0, 'printMenuItem', 0)", mapId);
+            long addIn = m_db.Insert("INSERT INTO AddIns (AddInName) VALUES ('Talbenor.Extra')");
+            m_db.Insert("INSERT INTO MapAddIns (MapID, AddInID, Allowed) VALUES (@p0, @p1, 0)", mapId, addIn);
+            m_db.Insert("UPDATE Map SET FrontPageContent = '<h1>Hi</h1>', FrontPageWidth = 400 WHERE MapID = @p0", mapId);
+
+            Assert.Equal((int)resolution, ConfigurationManager.GetResolutions("settings")["2.5"]);
+            MapControl print = ConfigurationManager.GetControls("settings").Single();
+            Assert.Equal("printMenuItem", print.ControlID);
+            Assert.False(print.Visible);
+            AddIn extra = ConfigurationManager.GetAddIns("settings").Single();
+            Assert.Equal("Talbenor.Extra", extra.Name);
+            Assert.False(extra.Allowed);
+            FrontPage front = ConfigurationManager.GetMapFrontPage("settings");
+            Assert.True(front.Show);
+            Assert.Equal("<h1>Hi</h1>", front.Template.TemplateString);
+            Assert.Equal(400, front.Width);
+        }
     }
 }

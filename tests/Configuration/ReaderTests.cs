@@ -55,5 +55,14 @@ namespace Talbenor.Web.UI.Tests.Configuration
             Assert.Equal(new[] { 8, 12 }, reader.GetMapFontSizes("alpha"));
             Assert.Throws<NoMapsException>(() => reader.GetMapFontSizes("beta"));
         }
+        [Fact]
+        public void LayerCredentialIsFoundByItsKindAndId()
+        {
+            m_db.Insert("INSERT INTO LayerCredentials (LayerType, LayerID, UserName, Password) VALUES ('xyz', 4, 'tiles', 'secret'), ('wms', 4, 'maps', 'secret')");
+            IDBConfigReader reader = Utilities.GetConfigConnector();
+            Assert.Equal("tiles", reader.GetCredentialByLayerId(4, "xyz").UserName);
+            Assert.Equal("maps", reader.GetCredentialByLayerId(4, "wms").UserName);
+            Assert.Null(reader.GetCredentialByLayerId(4, "tilecache"));
+        }
     }
 }
