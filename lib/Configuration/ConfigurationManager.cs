@@ -97,7 +97,7 @@ namespace Talbenor.Configuration
         /// <exception cref="MapNotFoundException">No map has that name.</exception>
         public static MapConfiguration GetMapConfiguration(string mapName)
         {
-            string name = ResolveMapName(mapName);
+            string name = string.IsNullOrEmpty(mapName) ? ResolveMapName(mapName) : mapName;
             lock (m_lock)
             {
                 MapConfiguration map;
