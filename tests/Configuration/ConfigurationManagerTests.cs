@@ -212,5 +212,29 @@ namespace Talbenor.Web.UI.Tests.Configuration
             Assert.Equal("<h1>Hi</h1>", front.Template.TemplateString);
             Assert.Equal(400, front.Width);
         }
+        [Fact]
+        public void EveryKindOfOverlayIsRead()
+        {
+            long mapId = m_db.AddMap("kinds");
+            string[] tables = { "WMSOverlays", "WMSFromCapabilitiesOverlays", "WFSOverlays", "TileCacheOverlays", "XYZOverlays", "OSMOverlays",
+                                "GeognoSIS8Overlays", "TileServiceOverlays", "WMTSOverlays", "BingOverlay", "GoogleOverlays" };
+            for (int i = 0; i < tables.Length; i++)
+            {
+                m_db.Insert("INSERT INTO " + tables[i] + " (MapID, OverlayIndex, Name) VALUES (@p0, @p1, @p2)", mapId, i, tables[i]);
+            }
+            m_db.Insert("UPDATE WMSFromCapabilitiesOverlays SET BaseLayerImageFormatID = 2");
+            m_db.Insert("UPDATE WFSOverlays SET IsServer = 1, LayerName = 'roads'");
+            m_db.Insert("INSERT INTO MapAdditionalWMSLayers (MapID, Name) VALUES (@p0, 'extra')", mapId);
+
+            MapConfiguration map = ConfigurationManager.ResetMapConfiguration("kinds");
+
+            Assert.Equal(new[] { typeof(WMSOverlay), typeof(WMSFromCapabilities), typeof(WFSServerOverlay), typeof(TileCacheOverlay), typeof(XYZOverlay), typeof(OSM),
+                                 typeof(GeognoSIS8Overlay), typeof(TileService), typeof(WMTS), typeof(Bing), typeof(Google) },
+                         map.Overlays.Select(o => o.GetType()));
+            Assert.Equal("image/jpeg", ((WMSFromCapabilities)map.Overlays[1]).BaseLayerImageFormat);
+            Assert.Equal("roads", ((WFSOverlay)map.Overlays[2]).Layers.Single());
+            Assert.True(Assert.IsType<WMSOverlay>(map.AdditionalOverlays.Single()).IsAdditional);
+            Assert.All(map.Overlays, o => Assert.StartsWith("var " + o.GetJavaScriptVariableName() + " = new ", o.RenderOverlayJS(0, "urls")));
+        }
     }
 }

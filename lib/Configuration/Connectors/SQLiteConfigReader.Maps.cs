@@ -413,8 +413,8 @@ namespace Talbenor.Configuration.Connectors
             WMSFromCapabilities wms = Http(new WMSFromCapabilities(), row, urls);
             wms.IndividualDataLayers = GetBool(row, "IndividualDataLayers");
             wms.IndividualBaseLayers = GetBool(row, "IndividualBaseLayers");
-            wms.BaseLayerImageFormat = GetString(row, "BaseLayerImageFormat");
-            wms.DataLayerImageFormat = GetString(row, "DataLayerImageFormat");
+            wms.BaseLayerImageFormat = (string)Scalar("SELECT Name FROM ImageFormats WHERE ImageFormatID = @p0", GetNullableInt(row, "BaseLayerImageFormatID"));
+            wms.DataLayerImageFormat = (string)Scalar("SELECT Name FROM ImageFormats WHERE ImageFormatID = @p0", GetNullableInt(row, "DataLayerImageFormatID"));
             wms.OnlyAddLeafLayers = GetBool(row, "OnlyAddLeafLayers");
             wms.DataLayersIntialyVisible = GetBool(row, "DataLayersInitiallyVisible");
             wms.ExpandBaseLayerGroup = GetBool(row, "ExpandBaseLayerGroup");
