@@ -781,6 +781,26 @@ INSERT INTO OSOpenNameFilterTypes (FilterTypeID, Name) VALUES
     (7, 'Named_Road'),
     (8, 'Postcode');
 
+-- The settings the code reads with ConfigurationManager.GetAppSetting. The admin's settings editor only edits
+-- the values of stored keys, so every key is here; an empty value makes the code use its own default.
+INSERT INTO AppSettings (Key, Value) VALUES
+    ('UploadHandler.StorageRoot', '~/Uploads/'),
+    ('Talbenor.Web.UI.Admin.InitialMapLocation.MapUrl', ''),
+    ('Talbenor.Web.UI.Admin.InitialMapLocation.MapName', ''),
+    ('Talbenor.Web.UI.FeatureInfo.SearchTolerance', ''),
+    ('Talbenor.Web.UI.FeatureInfo.MobileSearchTolerance', ''),
+    ('Talbenor.Web.UI.FeatureInfo.DialogHeightFactor', ''),
+    ('Talbenor.Web.UI.FeatureInfo.MobileDialogHeightFactor', ''),
+    ('Talbenor.Web.UI.FeatureInfo.ShowPopOut', ''),
+    ('Talbenor.Web.UI.FeatureInfo.MobileShowPopOut', ''),
+    ('Talbenor.Web.UI.Layers.Dialog.AutoLegend', ''),
+    ('Talbenor.Web.UI.Share.HideSocialMediaButtons', ''),
+    ('Talbenor.Web.UI.AdditionalPdfOptions', ''),
+    ('Talbenor.Web.UI.LocalKnowledge.GeognoSISAPIURL', ''),
+    ('Talbenor.Security.ADDomain', ''),
+    ('Talbenor.Security.ADUserContainer', ''),
+    ('Talbenor.Security.ADGroupContainer', '');
+
 INSERT INTO Controls (ControlID, Name) VALUES
     ('printMenuItem', 'Print');
 

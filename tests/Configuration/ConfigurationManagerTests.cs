@@ -236,5 +236,16 @@ namespace Talbenor.Web.UI.Tests.Configuration
             Assert.True(Assert.IsType<WMSOverlay>(map.AdditionalOverlays.Single()).IsAdditional);
             Assert.All(map.Overlays, o => Assert.StartsWith("var " + o.GetJavaScriptVariableName() + " = new ", o.RenderOverlayJS(0, "urls")));
         }
+        [Fact]
+        public void AppSettingsAreCachedUntilRefreshed()
+        {
+            ConfigurationManager.RefreshAppSettings();
+            Assert.Equal("~/Uploads/", ConfigurationManager.GetAppSetting("UploadHandler.StorageRoot"));
+            m_db.Insert("UPDATE AppSettings SET Value = '~/Files/' WHERE Key = 'UploadHandler.StorageRoot'");
+            Assert.Equal("~/Uploads/", ConfigurationManager.GetAppSetting("UploadHandler.StorageRoot"));
+            ConfigurationManager.RefreshAppSettings();
+            Assert.Equal("~/Files/", ConfigurationManager.GetAllAppSettings()["UploadHandler.StorageRoot"]);
+            Assert.Null(ConfigurationManager.GetAppSetting("No.Such.Setting"));
+        }
     }
 }
