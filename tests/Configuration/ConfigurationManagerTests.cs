@@ -42,9 +42,9 @@ namespace Talbenor.Web.UI.Tests.Configuration
             Assert.Equal("image/png", roads.ImageFormat);
             Assert.Equal("Aerial", ((Bing)map.Overlays[2]).Type);
             Assert.IsType<AdditionalGeognoSIS8FileLayer>(map.AdditionalOverlays.Single());
-            Assert.Equal(new double[] { 10, 5 }, map.Resolutions);
-            Assert.Equal("EPSG:27700", map.Projection);
-            Assert.Equal("EPSG:4326", map.DisplayProjection);
+            Assert.Equal(new double[] { 5, 10 }, map.Resolutions);
+            Assert.Equal("27700", map.Projection);
+            Assert.Equal("4326", map.DisplayProjection);
             Assert.Equal((int)mapId, map.MapID);
         }
 

@@ -48,8 +48,8 @@ namespace Talbenor.Configuration.Connectors
                 DefaultMap = GetBool(row, "DefaultMap"),
                 AllowAnonymousAccess = GetBool(row, "AllowAnonymousAccess"),
                 AnnotationLayerEnabled = GetBool(row, "AnnotationLayerEnabled"),
-                Projection = GetString(row, "ProjectionName"),
-                DisplayProjection = GetString(row, "DisplayProjectionName"),
+                Projection = BareCode(GetString(row, "ProjectionName")),
+                DisplayProjection = BareCode(GetString(row, "DisplayProjectionName")),
                 DPI = GetInt(row, "DPI"),
                 ProxyHost = GetString(row, "ProxyHost"),
                 EnableKineticPan = GetBool(row, "EnableKineticPan"),
@@ -66,7 +66,8 @@ namespace Talbenor.Configuration.Connectors
                 map.Units = GetString(row, "ProjectionUnits");
             }
 
-            map.Resolutions = GetResolutions(mapName).Select(r => r.Resolution).ToArray();
+            // Smallest first: the map writes them in reverse, largest first, as OpenLayers takes them.
+            map.Resolutions = GetResolutions(mapName).Select(r => r.Resolution).OrderBy(r => r).ToArray();
             double inches;
             if (!s_inchesPerUnit.TryGetValue(map.Units ?? "m", out inches))
             {
@@ -541,6 +542,14 @@ namespace Talbenor.Configuration.Connectors
         private Overlay ReadAdditionalGeognoSIS(DataRow row, long layerId, Url[] urls, string layerType)
         {
             return new AdditionalGeognoSIS8FileLayer { Path = GetString(row, "Path") };
+        }
+
+        /// <summary>
+        /// A projection name's bare EPSG code ("EPSG:27700" gives "27700"), as the map writes it after "EPSG:".
+        /// </summary>
+        private static string BareCode(string projectionName)
+        {
+            return projectionName == null ? null : projectionName.Substring(projectionName.IndexOf(':') + 1);
         }
 
         /// <summary>The icon of an ID, or null when the ID is null or unknown.</summary>
