@@ -23,18 +23,12 @@ namespace Talbenor.Configuration.Util
         }
 
         /// <summary>
-        /// The connection string of the configuration database, from the "webMapLayersConfig" connection string
-        /// (web.config in the site; the application's .config file elsewhere).
+        /// The connection string of the configuration database, from the "webMapLayersConfig" connection string.
         /// </summary>
         /// <returns>The connection string.</returns>
         internal static string GetConfigConnectionString()
         {
             ConnectionStringSettings settings = System.Configuration.ConfigurationManager.ConnectionStrings[ConfigConnectionStringName];
-            if (settings == null)
-            {
-                // Outside a web application (no web.config in force): the running application's own .config file.
-                settings = System.Configuration.ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).ConnectionStrings.ConnectionStrings[ConfigConnectionStringName];
-            }
             if (settings == null)
             {
                 throw new ConfigurationErrorsException(string.Format("The connection string '{0}' of the configuration database is missing", ConfigConnectionStringName));
