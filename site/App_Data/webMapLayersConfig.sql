@@ -781,3 +781,24 @@ INSERT INTO OSOpenNameFilterTypes (FilterTypeID, Name) VALUES
 
 INSERT INTO Controls (ControlID, Name) VALUES
     ('printMenuItem', 'Print');
+
+------------------------------------------------------------------------------------------------------
+-- write side: columns the admin model carries that the tables above lack (CRSValues' extent and axis
+-- order, SingleSearchData's case sensitivity, projection, zoom scale and column kinds, a notice
+-- layer's search radius and result count).
+------------------------------------------------------------------------------------------------------
+
+ALTER TABLE Projections ADD COLUMN MinX REAL;
+ALTER TABLE Projections ADD COLUMN MinY REAL;
+ALTER TABLE Projections ADD COLUMN MaxX REAL;
+ALTER TABLE Projections ADD COLUMN MaxY REAL;
+ALTER TABLE Projections ADD COLUMN ReverseAxis INTEGER NOT NULL DEFAULT 0;
+
+ALTER TABLE SingleSearches ADD COLUMN CaseSensitive INTEGER NOT NULL DEFAULT 0;
+ALTER TABLE SingleSearches ADD COLUMN ProjectionID INTEGER REFERENCES Projections(ProjectionID);
+ALTER TABLE SingleSearches ADD COLUMN ZoomScaleID INTEGER;
+-- ColumnType: 'search' (matched), 'results' (shown with results) or 'orderby'.
+ALTER TABLE SingleSearchColumns ADD COLUMN ColumnType TEXT NOT NULL DEFAULT 'search';
+
+ALTER TABLE NoticeBoardLayers ADD COLUMN Radius REAL NOT NULL DEFAULT 0;
+ALTER TABLE NoticeBoardLayers ADD COLUMN MaxResults INTEGER NOT NULL DEFAULT 0;

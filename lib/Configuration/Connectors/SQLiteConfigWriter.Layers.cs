@@ -191,6 +191,27 @@ namespace Talbenor.Configuration.Connectors
         }
 
         /// <summary>
+        /// Replaces a WMTS layer's matrices with those of its matrix set in the capabilities read.
+        /// </summary>
+        private static void SaveWMTSMatrices(SqliteDb db, int layerId, WMTSSettings settings, string matrixSet)
+        {
+            var set = settings?.MatrixSets?.FirstOrDefault(m => m.Identifier == matrixSet);
+            if (set == null)
+            {
+                return;
+            }
+            db.Execute("DELETE FROM WMTSMatrices WHERE WMTSOverlaysID = @LayerID", "@LayerID", layerId);
+            for (int i = 0; i < set.Matrices.Count; i++)
+            {
+                var m = set.Matrices[i];
+                db.Execute("INSERT INTO WMTSMatrices (WMTSOverlaysID, Identifier, ScaleDenominator, TopLeftCornerX, TopLeftCornerY, TileWidth, TileHeight, MatrixWidth, MatrixHeight, MatrixIndex) " +
+                           "VALUES (@LayerID, @Identifier, @Scale, @X, @Y, @TileWidth, @TileHeight, @MatrixWidth, @MatrixHeight, @Index)",
+                           "@LayerID", layerId, "@Identifier", m.Identifier, "@Scale", m.ScaleDenominator, "@X", m.TopLeftCornerX, "@Y", m.TopLeftCornerY,
+                           "@TileWidth", m.TileWidth, "@TileHeight", m.TileHeight, "@MatrixWidth", m.MatrixWidth, "@MatrixHeight", m.MatrixHeight, "@Index", i);
+            }
+        }
+
+        /// <summary>
         /// Adds or updates a WMS layer.
         /// </summary>
         public int AddUpdateWMSLayer(string mapName, int layerId, string name, string[] url, string copyright, int buffer, string version, bool isBaseLayer, bool includeInLayerTree, bool visible, int projectionId, int transitionEffectId, int imageFormatId, bool showLegendButton, bool imageCheckbox, string legendUrl, int legendImageHeight, int legendImageWidth, string exceptions, string abstractText, int tileHeight, int tileWidth, bool displayOutsideMaxExtent, int numOfZoomLevels, string[] layers, bool singleTile, bool useProxy, string proxyUrl, string proxyUserName, string proxyPassword)

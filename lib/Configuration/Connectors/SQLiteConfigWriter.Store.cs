@@ -283,5 +283,60 @@ namespace Talbenor.Configuration.Connectors
                 return removed > 0;
             }
         }
+
+        // ---- Connection strings and coordinate reference systems ----------------------------------
+
+        /// <summary>
+        /// Adds (ID &lt;= 0) or updates a database or web-service connection.
+        /// </summary>
+        /// <returns>The connection's id.</returns>
+        public long AddUpdateConnectionString(ConnectionStrings.DBConnectionBase connection)
+        {
+            int type = connection is ConnectionStrings.AccessConnection ? 1
+                     : connection is ConnectionStrings.SQLServerConnection ? 2
+                     : connection is ConnectionStrings.OracleConnection ? 3
+                     : connection is ConnectionStrings.PostGisConnection ? 4
+                     : connection is ConnectionStrings.SQLiteConnection ? 5
+                     : 6;
+            return Save("ConnectionStrings", "ConnectionStringID", (int)connection.ID,
+                        "Name", connection.Name, "ConnectionType", type, "ProviderName", connection.ProviderName,
+                        "ConnectionString", connection.ConnectionString ?? string.Empty);
+        }
+
+        /// <summary>
+        /// Removes a connection; report-its and searches using it are left without one.
+        /// </summary>
+        public bool RemoveConnectionString(int connectionStringId)
+        {
+            using (var db = Open())
+            {
+                db.Execute("UPDATE ReportIt SET ConnectionStringID = NULL, WriteToDB = 0 WHERE ConnectionStringID = @ID", "@ID", connectionStringId);
+                db.Execute("UPDATE SingleSearches SET ConnectionStringID = NULL WHERE ConnectionStringID = @ID", "@ID", connectionStringId);
+                int removed = db.Execute("DELETE FROM ConnectionStrings WHERE ConnectionStringID = @ID", "@ID", connectionStringId);
+                db.Commit();
+                return removed > 0;
+            }
+        }
+
+        /// <summary>
+        /// Adds (ID &lt;= 0) or updates a coordinate reference system (a projection named "EPSG:code").
+        /// </summary>
+        /// <returns>The values with their id set.</returns>
+        public CRSValues AddUpdateCRSValues(CRSValues crs)
+        {
+            crs.ID = Save("Projections", "ProjectionID", crs.ID,
+                          "Name", "EPSG:" + crs.EPSGCode.ToString(CultureInfo.InvariantCulture), "Units", crs.Units ?? "m",
+                          "MinX", crs.MinX, "MinY", crs.MinY, "MaxX", crs.MaxX, "MaxY", crs.MaxY, "ReverseAxis", crs.ReverseAxis);
+            return crs;
+        }
+
+        /// <summary>
+        /// Removes a coordinate reference system.
+        /// </summary>
+        /// <returns>Whether it was stored.</returns>
+        public bool RemoveCRS(int crsId)
+        {
+            return Remove("Projections", "ProjectionID", crsId);
+        }
     }
 }
