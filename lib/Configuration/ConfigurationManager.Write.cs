@@ -268,5 +268,35 @@ namespace Talbenor.Configuration
             ClearSearchCaches();
             return result;
         }
+
+        // ---- Caches the writes make stale ------------------------------------------------------------
+
+        private static void ClearIconCaches()
+        {
+        }
+
+        private static void ClearWatermarkCaches()
+        {
+        }
+
+        private static void ClearMapCaches(string mapName)
+        {
+        }
+
+        private static void ClearProxyCaches()
+        {
+        }
+
+        private static void ClearConnectionCaches()
+        {
+        }
+
+        private static void ClearCrsCaches()
+        {
+        }
+
+        private static void ClearSearchCaches()
+        {
+        }
     }
 }
