@@ -59,14 +59,24 @@ namespace Talbenor.Configuration.Connectors
         /// <summary>
         /// Creates a map, blank or as a copy of an existing map's settings, layers and searches.
         /// </summary>
+        /// <exception cref="DefaultMapException">The map to copy does not exist, or the name is taken.</exception>
         public int AddNewMap(bool useExistingMap, string existingMapName, string mapName)
         {
             using (var db = Open())
             {
+                if (db.Scalar("SELECT 1 FROM Map WHERE MapName = @MapName", "@MapName", mapName) != null)
+                {
+                    throw new DefaultMapException($"A map named {mapName} exists already.");
+                }
                 int mapId;
                 if (useExistingMap)
                 {
-                    mapId = CopyMap(db, GetMapId(db, existingMapName), mapName);
+                    var sourceId = db.Scalar("SELECT MapID FROM Map WHERE MapName = @MapName", "@MapName", existingMapName);
+                    if (sourceId == null)
+                    {
+                        throw new DefaultMapException($"There is no map named {existingMapName} to copy.");
+                    }
+                    mapId = CopyMap(db, Convert.ToInt32(sourceId, CultureInfo.InvariantCulture), mapName);
                 }
                 else
                 {
