@@ -279,13 +279,15 @@ CREATE TABLE MapAddIns (
     UNIQUE (MapID, AddInID)
 );
 
+-- Print layouts offered on a map (MapID NULL: on every map). Page size in millimetres.
 CREATE TABLE PrintTemplates (
     PrintTemplateID INTEGER PRIMARY KEY,
     MapID INTEGER REFERENCES Map(MapID) ON DELETE CASCADE,
     Name TEXT NOT NULL,
-    TemplateFile TEXT,
-    PaperSize TEXT,
-    Orientation TEXT
+    FileName TEXT,
+    PageWidth REAL NOT NULL DEFAULT 210,
+    PageHeight REAL NOT NULL DEFAULT 297,
+    Landscape INTEGER NOT NULL DEFAULT 0
 );
 
 ------------------------------------------------------------------------------------------------------
