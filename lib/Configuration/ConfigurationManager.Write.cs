@@ -154,9 +154,7 @@ namespace Talbenor.Configuration
         /// <returns>The stored host with its id.</returns>
         public static AllowedHost AddProxy(string allowedHost)
         {
-            var host = new AllowedHost { ID = Writer.AddProxy(allowedHost), Host = allowedHost };
-            ClearProxyCaches();
-            return host;
+            return new AllowedHost { ID = Writer.AddProxy(allowedHost), Host = allowedHost };
         }
 
         /// <summary>
@@ -165,9 +163,7 @@ namespace Talbenor.Configuration
         /// <returns>Whether it was stored.</returns>
         public static bool RemoveProxy(int id)
         {
-            bool result = Writer.RemoveProxy(id);
-            ClearProxyCaches();
-            return result;
+            return Writer.RemoveProxy(id);
         }
 
         /// <summary>
@@ -271,32 +267,52 @@ namespace Talbenor.Configuration
 
         // ---- Caches the writes make stale ------------------------------------------------------------
 
+        /// <summary>Icons show in map configurations (markers, search icons) and in the searches.</summary>
         private static void ClearIconCaches()
         {
+            lock (m_lock)
+            {
+                m_maps.Clear();
+            }
+            ResetSearches();
         }
 
+        /// <summary>A map configuration carries its watermark.</summary>
         private static void ClearWatermarkCaches()
         {
+            lock (m_lock)
+            {
+                m_maps.Clear();
+            }
         }
 
         private static void ClearMapCaches(string mapName)
         {
+            lock (m_lock)
+            {
+                m_maps.Remove(mapName);
+            }
         }
 
-        private static void ClearProxyCaches()
-        {
-        }
-
+        /// <summary>Searches and report-its carry their connection.</summary>
         private static void ClearConnectionCaches()
         {
+            ResetSearches();
+            ResetReports();
         }
 
+        /// <summary>A map configuration carries its known projections.</summary>
         private static void ClearCrsCaches()
         {
+            lock (m_lock)
+            {
+                m_maps.Clear();
+            }
         }
 
         private static void ClearSearchCaches()
         {
+            ResetSearches();
         }
     }
 }
