@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Talbenor.Configuration;
 using Talbenor.Configuration.Connectors;
 using Talbenor.Configuration.Util;
@@ -62,7 +63,8 @@ namespace Talbenor.Web.UI.Tests.Configuration.Write
             Assert.Equal(urls, WriteDb.Count("SELECT COUNT(*) FROM LayerUrls WHERE LayerID = @p0", id));
 
             Assert.Equal(id, save(writer, id, "second"));
-            Assert.Equal("second", WriteDb.Scalar($"SELECT Name FROM {table} WHERE {idColumn} = @p0", id));
+            MapConfiguration map = ConfigurationManager.ResetMapConfiguration("main");
+            Assert.Equal(id, map.Overlays.Concat(map.AdditionalOverlays).Single(o => o.Name == "second").LayerId);
             Assert.Equal(1, WriteDb.Count($"SELECT COUNT(*) FROM {table}"));
             Assert.Equal(urls, WriteDb.Count("SELECT COUNT(*) FROM LayerUrls WHERE LayerID = @p0", id));
 
@@ -80,7 +82,7 @@ namespace Talbenor.Web.UI.Tests.Configuration.Write
 
             string stored = (string)WriteDb.Scalar("SELECT Password FROM LayerCredentials WHERE LayerType = 'xyz' AND LayerID = @p0", id);
             Assert.NotEqual("s3cret", stored);
-            Assert.Equal("s3cret", new Talbenor.Configuration.Security.Credential { UserName = "mapuser", Password = stored }.GetDecryptedPassword());
+            Assert.Equal("s3cret", Utilities.GetConfigConnector().GetCredentialByLayerId(id, "xyz").GetDecryptedPassword());
             Assert.Equal(3, WriteDb.Count("SELECT COUNT(*) FROM LayerResolutions WHERE LayerType = 'xyz' AND LayerID = @p0", id));
 
             writer.AddUpdateXYZLayer("main", id, "tiles", Urls, true, false, 1, "c", 256, 256, 1, false, null, null, null, null);
