@@ -105,5 +105,24 @@ namespace Talbenor.Web.UI.Tests.Configuration.Write
 
             Assert.Throws<ArgumentException>(() => ConfigurationManager.SetOverlayIndex("Map", "1", "MapID", "1"));
         }
+
+        [Fact]
+        public void AWMTSLayerKeepsTheMatricesOfItsMatrixSet()
+        {
+            var settings = new WMTSSettings();
+            foreach (var set in new[] { "grid", "other" })
+            {
+                var info = new WMTSMatrixSetInfo { Identifier = set };
+                info.Matrices.Add(new Matrix { Identifier = set + ":0", ScaleDenominator = 1000000 });
+                info.Matrices.Add(new Matrix { Identifier = set + ":1", ScaleDenominator = 500000 });
+                settings.MatrixSets.Add(info);
+            }
+
+            Assert.True(Utilities.GetWriterConfigConnector().AddUpdateWMTSLayer("main", -1, "wmts", "c", Urls, "roads", "grid", 0, "KVP", true, 1, "png", 1, false, true, 1, true, "default", settings, false, null, null, null, "key", "apikey"));
+
+            WMTS layer = ConfigurationManager.ResetMapConfiguration("main").Overlays.OfType<WMTS>().Single();
+            Assert.Equal(new[] { "grid:0", "grid:1" }, layer.MatrixIds.Select(m => m.Identifier));
+            Assert.Equal(500000, layer.MatrixIds[1].ScaleDenominator);
+        }
     }
 }
