@@ -43,10 +43,13 @@ namespace Talbenor.Configuration
         /// <summary>Whether the annotation layer is enabled.</summary>
         public bool AnnotationLayerEnabled { get; set; }
 
-        /// <summary>EPSG code of the map's projection, e.g. "27700".</summary>
+        /// <summary>
+        /// EPSG code of the map's projection. The map writes it after "EPSG:" and looks its
+        /// embedded definition up by it, so it should be the bare code, e.g. "27700".
+        /// </summary>
         public string Projection { get; set; }
 
-        /// <summary>EPSG code coordinates are shown and entered in, e.g. "4326".</summary>
+        /// <summary>EPSG code coordinates are shown and entered in, the bare code, e.g. "4326".</summary>
         public string DisplayProjection { get; set; }
 
         /// <summary>OpenLayers units of the projection, e.g. "m" or "degrees".</summary>
