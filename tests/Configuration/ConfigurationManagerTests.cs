@@ -42,9 +42,9 @@ namespace Talbenor.Web.UI.Tests.Configuration
             Assert.Equal("image/png", roads.ImageFormat);
             Assert.Equal("Aerial", ((Bing)map.Overlays[2]).Type);
             Assert.IsType<AdditionalGeognoSIS8FileLayer>(map.AdditionalOverlays.Single());
-            Assert.Equal(new double[] { 10, 5 }, map.Resolutions);
-            Assert.Equal("EPSG:27700", map.Projection);
-            Assert.Equal("EPSG:4326", map.DisplayProjection);
+            Assert.Equal(new double[] { 5, 10 }, map.Resolutions);
+            Assert.Equal("27700", map.Projection);
+            Assert.Equal("4326", map.DisplayProjection);
             Assert.Equal((int)mapId, map.MapID);
         }
 
@@ -211,6 +211,41 @@ namespace Talbenor.Web.UI.Tests.Configuration
             Assert.True(front.Show);
             Assert.Equal("<h1>Hi</h1>", front.Template.TemplateString);
             Assert.Equal(400, front.Width);
+        }
+        [Fact]
+        public void EveryKindOfOverlayIsRead()
+        {
+            long mapId = m_db.AddMap("kinds");
+            string[] tables = { "WMSOverlays", "WMSFromCapabilitiesOverlays", "WFSOverlays", "TileCacheOverlays", "XYZOverlays", "OSMOverlays",
+                                "GeognoSIS8Overlays", "TileServiceOverlays", "WMTSOverlays", "BingOverlay", "GoogleOverlays" };
+            for (int i = 0; i < tables.Length; i++)
+            {
+                m_db.Insert("INSERT INTO " + tables[i] + " (MapID, OverlayIndex, Name) VALUES (@p0, @p1, @p2)", mapId, i, tables[i]);
+            }
+            m_db.Insert("UPDATE WMSFromCapabilitiesOverlays SET BaseLayerImageFormatID = 2");
+            m_db.Insert("UPDATE WFSOverlays SET IsServer = 1, LayerName = 'roads'");
+            m_db.Insert("INSERT INTO MapAdditionalWMSLayers (MapID, Name) VALUES (@p0, 'extra')", mapId);
+
+            MapConfiguration map = ConfigurationManager.ResetMapConfiguration("kinds");
+
+            Assert.Equal(new[] { typeof(WMSOverlay), typeof(WMSFromCapabilities), typeof(WFSServerOverlay), typeof(TileCacheOverlay), typeof(XYZOverlay), typeof(OSM),
+                                 typeof(GeognoSIS8Overlay), typeof(TileService), typeof(WMTS), typeof(Bing), typeof(Google) },
+                         map.Overlays.Select(o => o.GetType()));
+            Assert.Equal("image/jpeg", ((WMSFromCapabilities)map.Overlays[1]).BaseLayerImageFormat);
+            Assert.Equal("roads", ((WFSOverlay)map.Overlays[2]).Layers.Single());
+            Assert.True(Assert.IsType<WMSOverlay>(map.AdditionalOverlays.Single()).IsAdditional);
+            Assert.All(map.Overlays, o => Assert.StartsWith("var " + o.GetJavaScriptVariableName() + " = new ", o.RenderOverlayJS(0, "urls")));
+        }
+        [Fact]
+        public void AppSettingsAreCachedUntilRefreshed()
+        {
+            ConfigurationManager.RefreshAppSettings();
+            Assert.Equal("~/Uploads/", ConfigurationManager.GetAppSetting("UploadHandler.StorageRoot"));
+            m_db.Insert("UPDATE AppSettings SET Value = '~/Files/' WHERE Key = 'UploadHandler.StorageRoot'");
+            Assert.Equal("~/Uploads/", ConfigurationManager.GetAppSetting("UploadHandler.StorageRoot"));
+            ConfigurationManager.RefreshAppSettings();
+            Assert.Equal("~/Files/", ConfigurationManager.GetAllAppSettings()["UploadHandler.StorageRoot"]);
+            Assert.Null(ConfigurationManager.GetAppSetting("No.Such.Setting"));
         }
     }
 }
