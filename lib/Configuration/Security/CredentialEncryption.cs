@@ -146,12 +146,6 @@ namespace Talbenor.Configuration.Security
             string passPhrase = System.Configuration.ConfigurationManager.AppSettings[KeySetting];
             if (string.IsNullOrEmpty(passPhrase))
             {
-                // Outside a web application (no web.config in force): the running application's own .config file.
-                var setting = System.Configuration.ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings[KeySetting];
-                passPhrase = setting == null ? null : setting.Value;
-            }
-            if (string.IsNullOrEmpty(passPhrase))
-            {
                 throw new ConfigurationErrorsException($"The appSetting {KeySetting} (the key layer proxy passwords are encrypted with) is not set.");
             }
             return passPhrase;
