@@ -1,4 +1,5 @@
 using System.Web;
+using System.Web.UI;
 using System.ComponentModel;
 
 namespace Talbenor.Web.UI.OpenLayers
