@@ -15,6 +15,7 @@ using Talbenor.Util;
 
 namespace Talbenor.Web.UI.GazetteerControl
 {
+    using ComboBox = ComponentArt.Web.UI.ComboBox;
     /// <summary>
     /// The toolbox tag names this class, which QuickSearchCallback also reuses.
     /// </summary>
