@@ -209,6 +209,12 @@ namespace Talbenor.Web.UI.FindMyNearest
 
                 FMNoverlaysContainer.Controls.Add(overlaysContainer);
 
+                var fmnOverlaysCallback = new CallBack() { ID = "fmnOverlaysCallback" };
+                if (!string.IsNullOrEmpty(CallbackPrefix))
+                    fmnOverlaysCallback.CallbackPrefix = CallbackPrefix;
+                fmnOverlaysCallback.Callback += new CallBack.CallbackEventHandler(fmnOverlaysCallback_Callback);
+                FMNoverlaysContainer.Controls.Add(fmnOverlaysCallback);
+
                 #endregion
 
                 #region Radio buttons
@@ -385,6 +391,12 @@ namespace Talbenor.Web.UI.FindMyNearest
                 loadingDiv.Text = string.Format("<div id=\"FMNSearchingDiv\" class=\"hidden\">{1}&nbsp;<img class=\"spinner\" height=\"{2}\" alt=\"{1}\" src=\"{3}\" width=\"{4}\" /></div>", LoadingPanelCssClass, LoadingText, LoadingImageHeight.Value, LoadingImage, LoadingImageWidth.Value);
                 var resultsLoadingDiv = loadingDiv;
                 results.Controls.Add(resultsLoadingDiv);
+
+                fmnCallback = new CallBack() { ID = "FMNCallback" };
+                if (!string.IsNullOrEmpty(CallbackPrefix))
+                    fmnCallback.CallbackPrefix = CallbackPrefix;
+                fmnCallback.Callback += new CallBack.CallbackEventHandler(FMNCallback_Callback);
+                results.Controls.Add(fmnCallback);
 
                 ControlsContainer.Controls.Add(results);
                 #endregion
