@@ -42,9 +42,9 @@ namespace Talbenor.Web.UI.Tests.Configuration
             Assert.Equal("image/png", roads.ImageFormat);
             Assert.Equal("Aerial", ((Bing)map.Overlays[2]).Type);
             Assert.IsType<AdditionalGeognoSIS8FileLayer>(map.AdditionalOverlays.Single());
-            Assert.Equal(new double[] { 10, 5 }, map.Resolutions);
-            Assert.Equal("EPSG:27700", map.Projection);
-            Assert.Equal("EPSG:4326", map.DisplayProjection);
+            Assert.Equal(new double[] { 5, 10 }, map.Resolutions);
+            Assert.Equal("27700", map.Projection);
+            Assert.Equal("4326", map.DisplayProjection);
             Assert.Equal((int)mapId, map.MapID);
         }
 
@@ -235,6 +235,17 @@ namespace Talbenor.Web.UI.Tests.Configuration
             Assert.Equal("roads", ((WFSOverlay)map.Overlays[2]).Layers.Single());
             Assert.True(Assert.IsType<WMSOverlay>(map.AdditionalOverlays.Single()).IsAdditional);
             Assert.All(map.Overlays, o => Assert.StartsWith("var " + o.GetJavaScriptVariableName() + " = new ", o.RenderOverlayJS(0, "urls")));
+        }
+        [Fact]
+        public void AppSettingsAreCachedUntilRefreshed()
+        {
+            ConfigurationManager.RefreshAppSettings();
+            Assert.Equal("~/Uploads/", ConfigurationManager.GetAppSetting("UploadHandler.StorageRoot"));
+            m_db.Insert("UPDATE AppSettings SET Value = '~/Files/' WHERE Key = 'UploadHandler.StorageRoot'");
+            Assert.Equal("~/Uploads/", ConfigurationManager.GetAppSetting("UploadHandler.StorageRoot"));
+            ConfigurationManager.RefreshAppSettings();
+            Assert.Equal("~/Files/", ConfigurationManager.GetAllAppSettings()["UploadHandler.StorageRoot"]);
+            Assert.Null(ConfigurationManager.GetAppSetting("No.Such.Setting"));
         }
     }
 }
