@@ -28,23 +28,6 @@ namespace Talbenor.Configuration
     }
 
     /// <summary>
-    /// Shapes of a regular polygon, valued by their number of sides.
-    /// </summary>
-    public enum RegularPolygonShape
-    {
-        /// <summary>Three sides.</summary>
-        triangle = 3,
-        /// <summary>Four sides.</summary>
-        rectangle = 4,
-        /// <summary>Five sides.</summary>
-        penatgon = 5,
-        /// <summary>Six sides.</summary>
-        hexagon = 6,
-        /// <summary>A circle, approximated by 40 sides.</summary>
-        circle = 40
-    }
-
-    /// <summary>
     /// A line dash pattern users can choose, with the image that shows it.
     /// </summary>
     [Serializable]
