@@ -24,4 +24,5 @@ sed -e "s|@RUN@|$run|g" -e "s|@SITE@|$site|g" "$site/nginx.conf.in" > "$run/ngin
 fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:9000 > "$run/fastcgi.log" 2>&1 &
 echo $! > "$run/fastcgi.pid"
 nginx -c "$run/nginx.conf" -p "$run"
+for _ in $(seq 1 120); do (exec 3<>/dev/tcp/127.0.0.1/9000) 2>/dev/null && break; sleep 0.5; done
 echo "site on http://127.0.0.1:8080/ (logs in $run; stop with $0 stop)"

@@ -213,7 +213,7 @@ namespace Talbenor.Configuration
         /// <exception cref="NoMapsException">No such style is stored for the map.</exception>
         public static DefaultStyleSettings GetAllStylesByMapNameAndIntent(string mapName, IntentTypeEnum intent, StyleTypeEnum styleType)
         {
-            return Utilities.GetConfigConnector().GetAllStylesByMapNameAndIntent(mapName, intent, styleType);
+            return Utilities.GetConfigConnector().GetAllStylesByMapNameAndIntent(ResolveMapName(mapName), intent, styleType);
         }
 
         /// <summary>The print layouts offered on a map.</summary>

@@ -15,3 +15,5 @@ INSERT INTO places (name, category, geom) VALUES
     ('Central Library', 'library', ST_SetSRID(ST_MakePoint(430650, 290040), 27700)),
     ('Northfield Library', 'library', ST_SetSRID(ST_MakePoint(430210, 291380), 27700)),
     ('Victoria Park', 'park', ST_SetSRID(ST_MakePoint(430900, 290700), 27700));
+-- The gazetteer's single search (web.config's singlesearch section) reads an address with its easting and northing.
+CREATE VIEW addresses AS SELECT id, name AS address, ST_X(geom) AS x, ST_Y(geom) AS y FROM places;
