@@ -81,6 +81,11 @@ namespace Talbenor.Configuration.Connectors
                 else
                 {
                     mapId = db.Insert("INSERT INTO Map (MapName, DefaultMap) VALUES (@MapName, 0)", "@MapName", mapName);
+                    // A blank map gets the default styles of every intent and style type, as the admin page reads them.
+                    int styleMapId = db.Insert("INSERT INTO StyleMaps (Name) VALUES (@Name)", "@Name", UniqueStyleMapName(db, mapName));
+                    db.Execute("INSERT INTO Styles (StyleMapID, Intent, StyleType) SELECT @StyleMapID, i.v, t.v FROM (SELECT 0 AS v UNION SELECT 1 UNION SELECT 2) i, (SELECT 0 AS v UNION SELECT 1) t",
+                               "@StyleMapID", styleMapId);
+                    db.Execute("UPDATE Map SET StyleMapID = @StyleMapID WHERE MapID = @MapID", "@StyleMapID", styleMapId, "@MapID", mapId);
                 }
                 db.Commit();
                 return mapId;

@@ -883,10 +883,10 @@ namespace Talbenor.Web.UI.Controls.Admin
                         //next try getting the json file
                         var jsonUrl = url + "CacheMetadata.json";
 
-                        var r = GetWebResponse(textUrl);
+                        var r = ResolutionsControl.GetWebResponse(textUrl);
                         if(r == "404" || r == "ERROR")
                         {
-                            r = GetWebResponse(jsonUrl);
+                            r = ResolutionsControl.GetWebResponse(jsonUrl);
                         }
 
                         if(r != "404" && r != "ERROR")
@@ -949,7 +949,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                         //LayerTileCache<layer> resolutions will differ from 
                         //cache resolutions so need to load one of the other. 
                     }
-                    returnValue = GetResolutionsFromURL(url);
+                    returnValue = GetResolutionsFromURL(url) ?? returnValue;
                 }
             }
             catch(Exception ex)

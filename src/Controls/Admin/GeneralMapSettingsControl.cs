@@ -482,11 +482,10 @@ namespace Talbenor.Web.UI.Controls.Admin
                 Text = GetTextFromResources(AnnotationLayerEnabledText, "LayersAdmin_AnnotationLayerEnabled_Label", "Enable Annotation Layer")
             });
 
-            // The embeddable map icon list is built only when HideEmbeddedMapIcon is true. The
-            // property is false unless the page sets it.
-            if (HideEmbeddedMapIcon)
+            // The embeddable map icon list is built unless the page sets HideEmbeddedMapIcon.
+            if (!HideEmbeddedMapIcon)
             {
-                ImageInfo selectedEmbeddedMapIcon = ConfigurationManager.GetEmbeddableMapConfiguration(m_currentMapId);
+                ImageInfo selectedEmbeddedMapIcon = ConfigurationManager.GetEmbeddableMapConfiguration(MapName);
 
                 ImageInfo[] embeddedMapIcons = ConfigurationManager.GetIcons();
                 m_embeddedMapIconDropDownList = new DropDownList();
@@ -716,11 +715,10 @@ namespace Talbenor.Web.UI.Controls.Admin
 
             fieldValues.Add(string.Format("displayProjection: {0}", m_displayProjection));
 
-            // proxyHost is written unquoted and is left out entirely when empty, so the script
-            // then sees it as undefined.
+            // proxyHost is left out entirely when empty, so the script then sees it as undefined.
             if (!string.IsNullOrEmpty(m_proxyHost))
             {
-                fieldValues.Add(string.Format("proxyHost: {0}", m_proxyHost));
+                fieldValues.Add(string.Format("proxyHost: {0}", GetJsonString(EscapeInvalidJavascriptChars(m_proxyHost))));
             }
 
             // ToLower turns the "True"/"False" from bool.ToString into script literals

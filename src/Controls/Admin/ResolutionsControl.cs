@@ -83,10 +83,8 @@ namespace Talbenor.Web.UI.Controls.Admin
             {
                 List<double> defaultResolutions = new List<double>(config.Resolutions);
                 List<double> newResolutions = new List<double>(tileResolutions);
-                // Only stored values missing from the tile list count as a difference. For
-                // example, stored {1,2} and tile {1,2,3} gives an empty difference, and nothing is
-                // written unless the stored list is empty.
-                List<double> dResExcept = defaultResolutions.Except(newResolutions).ToList();
+                // A value in either list but not the other is a difference.
+                List<double> dResExcept = defaultResolutions.Except(newResolutions).Concat(newResolutions.Except(defaultResolutions)).ToList();
                 if (dResExcept.Count > 0 || config.Resolutions.Length == 0)
                 {//Updates the tilecache resolutions in the database
                     IDBConfigWriter dbWriter = Talbenor.Configuration.Util.Utilities.GetWriterConfigConnector();

@@ -1,0 +1,215 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Web;
+using Talbenor.Configuration;
+using Talbenor.Configuration.Configuration.Exceptions;
+using Talbenor.Web.UI.Controls.Admin;
+using Talbenor.Web.UI.Tests.Configuration;
+using Talbenor.Web.UI.Tests.Configuration.Write;
+using Xunit;
+
+namespace Talbenor.Web.UI.Tests.Admin.Root
+{
+    /// <summary>
+    /// Jobs 1-11 of the admin page: maps and their settings, through AdminPage's page methods and
+    /// the admin controls' licensed branch. Map names are unique per test (the manager's caches
+    /// are process-wide).
+    /// </summary>
+    [Collection("Configuration database")]
+    public class MapJobsTests : IDisposable
+    {
+        private const string Tiles = "http://127.0.0.1:8095/tiles/";
+        private readonly ConfigDatabase m_db = new ConfigDatabase();
+
+        public MapJobsTests()
+        {
+            ConfigurationManager.RefreshAppSettings();
+        }
+
+        public void Dispose()
+        {
+            HttpContext.Current = null;
+            m_db.Dispose();
+        }
+
+        private long TileCache(long mapId, string layer)
+        {
+            long id = m_db.Insert("INSERT INTO TileCacheOverlays (MapID, OverlayIndex, Name, Layer) VALUES (@p0, 1, 'Base', @p1)", mapId, layer);
+            m_db.Insert("INSERT INTO LayerUrls (LayerType, LayerID, Url, UrlIndex) VALUES ('tilecache', @p0, @p1, 0)", id, Tiles);
+            return id;
+        }
+
+        [Fact]
+        public void Job1_CreatesABlankMapOrACopyFromTheFormsMapList()
+        {
+            long source = m_db.AddMap("j1 source", true);
+            m_db.Insert("INSERT INTO Resolutions (MapID, Resolution, ResolutionIndex) VALUES (@p0, 10, 0)", source);
+            string form = AdminKit.Children(AdminKit.Build(new AddMapsControl(), "addMaps"));
+            Assert.Contains("<option value=\"j1 source\">j1 source</option>", form);
+            Assert.Contains("MapTitleTextBox", form);
+
+            Assert.True(AdminPage.AddNewMap(false, null, "j1 blank"));
+            Assert.True(AdminPage.AddNewMap(true, "j1 source", "j1 copy"));
+
+            Assert.Empty(AdminPage.GetMapConfig("j1 blank").Resolutions);
+            Assert.Equal(new double[] { 10 }, AdminPage.GetMapConfig("j1 copy").Resolutions);
+            Assert.Throws<DefaultMapException>(() => AdminPage.AddNewMap(false, null, "j1 copy"));
+            Assert.Throws<DefaultMapException>(() => AdminPage.AddNewMap(true, "j1 none", "j1 other"));
+        }
+
+        [Fact]
+        public void Job2_DeletesAMapButNotTheDefaultOne()
+        {
+            m_db.AddMap("j2 default", true);
+            m_db.AddMap("j2 other");
+            var control = AdminKit.Build(new RemoveMapControl(), "removeMap");
+            string form = AdminKit.Children(control);
+            Assert.Contains("<option value=\"j2 other\">", form);
+            Assert.DoesNotContain("j2 default", form);
+            Assert.Contains("deleteDialogText:", control.GetConfig());
+
+            Assert.True(AdminPage.RemoveMap("j2 other"));
+            Assert.Equal(0, WriteDb.Count("SELECT COUNT(*) FROM Map WHERE MapName = 'j2 other'"));
+            Assert.Throws<DefaultMapException>(() => AdminPage.RemoveMap("j2 default"));
+        }
+
+        [Fact]
+        public void Job3_ShowsTheMapNameWithALinkToTheMap()
+        {
+            m_db.AddMap("j3 map", true);
+            var control = new MapNameControl { MapName = "j3 map", TargetPage = "View.aspx" };
+            string html = AdminKit.Children(AdminKit.Build(control, "mapName"));
+            Assert.Contains(">j3 map</span>", html);
+            Assert.Contains("href=\"View.aspx?MapName=j3%20map\"", html);
+            Assert.Contains("targetPage: 'View.aspx'", control.GetConfig());
+        }
+
+        [Fact]
+        public void Job4_LoadsAMapsSettingsAndTakesTheTileCacheResolutions()
+        {
+            long mapId = AdminKit.NewMap("j4 map");
+            m_db.Insert("INSERT INTO Resolutions (MapID, Resolution, ResolutionIndex) VALUES (@p0, 896, 0), (@p0, 448, 1)", mapId);
+            TileCache(mapId, "basemap");
+
+            object settings = AdminPage.GetUpdatedMapSettings("j4 map");
+
+            Assert.Equal((int)mapId, AdminKit.Get<int>(settings, "mapId"));
+            Assert.True(AdminKit.Get<bool>(settings, "findMaxExtent"));
+            Assert.Equal(11, AdminKit.Get<object[]>(settings, "res").Length);
+            Assert.Equal(11, WriteDb.Count("SELECT COUNT(*) FROM Resolutions WHERE MapID = @p0", mapId));
+            Assert.Equal((int)mapId, AdminKit.Get<int>(AdminPage.GetMapId("j4 map"), "id"));
+            Assert.ThrowsAny<Exception>(() => AdminPage.GetMapId("j4 none"));
+        }
+
+        [Fact]
+        public void Job5_EditsTheGeneralMapSettings()
+        {
+            m_db.AddMap("j5 map", true);
+            var control = new GeneralMapSettingsControl { MapName = "j5 map", ProxyHost = "http://127.0.0.1/proxy.ashx?" };
+            string form = AdminKit.Children(AdminKit.Build(control, "general"));
+            Assert.Contains("j5 map description", form);
+            Assert.Contains("embeddedMapIconDropDownList", form);
+            Assert.Contains("proxyHost: \"http://127.0.0.1/proxy.ashx?\"", control.GetConfig());
+
+            Assert.True(AdminPage.UpdateMapSettings("j5 map", true, 96, 1, 2, "http://127.0.0.1/proxy.ashx?", true, false, -1,
+                new MapControl[0], "changed", -1, -1, -1, new Talbenor.Configuration.AddIn[0], false, -1, -1, true, 2.5));
+
+            MapConfiguration map = ConfigurationManager.GetMapConfiguration("j5 map");
+            Assert.Equal("changed", map.Description);
+            Assert.Equal(96, map.DPI);
+            Assert.False(map.AllowAnonymousAccess);
+            Assert.True(map.AnnotationLayerEnabled);
+            Assert.Equal(2.5, map.GeolocationResolution);
+        }
+
+        [Fact]
+        public void Job6_SetsTheInitialLocation()
+        {
+            m_db.AddMap("j6 map", true);
+            Assert.True(AdminPage.UpdateInitialLocation("j6 map", 430000.5, 290000, 2500, 1.75, true, -1));
+
+            InitialLocation location = ConfigurationManager.GetMapConfiguration("j6 map").InitialLocation;
+            Assert.Equal(430000.5, location.X);
+            Assert.Equal(2500, location.Scale);
+            Assert.True(location.ShowMarker);
+            var control = new InitialLocationControl { MapName = "j6 map" };
+            AdminKit.Children(AdminKit.Build(control, "initial"));
+            Assert.Contains("430000.5", control.GetConfig());
+        }
+
+        [Fact]
+        public void Job7_SetsTheMaximumExtentByHandOrFromTheTileCache()
+        {
+            long mapId = m_db.AddMap("j7 map", true);
+            var extent = AdminPage.UpdateMaxExtent("j7 map", -1, "Town", 1, 2, 3, 4);
+            Assert.True(extent.extentId > 0);
+            Assert.Equal(extent.extentId, Convert.ToInt32(WriteDb.Scalar("SELECT MaxExtentID FROM Map WHERE MapID = @p0", mapId)));
+            var control = new ExtentsControl { MapName = "j7 map" };
+            Assert.Contains("Town", AdminKit.Children(AdminKit.Build(control, "extents")));
+
+            TileCache(mapId, "townplan");
+            Assert.Equal(new double[] { 428000, 288000, 433000, 293000 }, AdminPage.GetExtentsFromTileCache("j7 map"));
+        }
+
+        [Fact]
+        public void Job8_AddsUpdatesAndRemovesBookmarks()
+        {
+            m_db.AddMap("j8 map", true);
+            var added = AdminPage.UpdateBookmark("j8 map", "Centre", -1, 1, 2, 3, 4);
+            Assert.True(added.extentId > 0);
+            AdminPage.UpdateBookmark("j8 map", "Middle", added.extentId, 1, 2, 3, 5);
+
+            Bookmark stored = ConfigurationManager.GetMapConfiguration("j8 map").Bookmarks.Single();
+            Assert.Equal("Middle", stored.Name);
+            Assert.Equal(5, stored.Extent.MaxY);
+            var control = new BookmarksControl { MapName = "j8 map" };
+            Assert.Contains("Middle", AdminKit.Children(AdminKit.Build(control, "bookmarks")));
+
+            AdminPage.RemoveBookmark("j8 map", added.extentId);
+            Assert.Empty(ConfigurationManager.GetMapConfiguration("j8 map").Bookmarks);
+        }
+
+        [Fact]
+        public void Job9_AddsAndDeletesResolutionsAndReadsThemFromTheTileCache()
+        {
+            long mapId = m_db.AddMap("j9 map", true);
+            Assert.True(AdminKit.Get<bool>(AdminPage.AddResolution("j9 map", 5), "result"));
+            AdminPage.AddResolution("j9 map", 10);
+            Assert.Equal(new double[] { 5 }, AdminKit.Get<double[]>(AdminPage.DeleteResolution("j9 map", 10), "updatedResolutions"));
+            var control = new ResolutionsControl { MapName = "j9 map" };
+            AdminKit.Children(AdminKit.Build(control, "resolutions"));
+            Assert.Contains("5", control.GetConfig());
+
+            TileCache(mapId, "townplan");
+            m_db.Insert("INSERT INTO OSMOverlays (MapID, OverlayIndex, Name) VALUES (@p0, 2, 'Streets')", mapId);
+            Assert.Equal(new[] { 14, 7, 3.5, 1.75, 0.875, 0.4375 }, AdminPage.GetResolutionsFromTileCache("j9 map"));
+        }
+
+        [Fact]
+        public void Job10_EditsTheFrontPageContent()
+        {
+            m_db.AddMap("j10 map", true);
+
+            Assert.True(AdminPage.UpdateFrontPageContent("j10 map", "<p>Welcome</p>", 400, 300));
+
+            FrontPage page = ConfigurationManager.GetMapFrontPage("j10 map");
+            Assert.Equal("<p>Welcome</p>", page.Template.TemplateString);
+            var control = new EditFrontPageInfoControl { MapName = "j10 map" };
+            Assert.Contains("&lt;p&gt;Welcome&lt;/p&gt;", AdminKit.Children(AdminKit.Build(control, "front")));
+        }
+
+        [Fact]
+        public void Job11_UpdatesAndReadsTheDefaultStyles()
+        {
+            AdminKit.NewMap("j11 map");
+            Assert.True(AdminPage.UpdateStyle("j11 map", IntentTypeEnum.marker, StyleTypeEnum.layer, -1, "#112233", "#445566", 1, -1, 0.5, 0.25, 3, "#000000", 12, 7));
+
+            DefaultStyleSettings marker = AdminPage.GetStyleConfig("j11 map")[1];
+            Assert.Equal("#112233", marker.LineColour);
+            Assert.Equal(3, marker.LineWidth);
+            Assert.Equal("#445566", AdminPage.GetDefaultStyleSettings("j11 map", "marker", StyleTypeEnum.layer).FillColour);
+            Assert.True(AdminPage.GetDrawingStyleConfig("j11 map").StyleMapId > 0);
+        }
+    }
+}
