@@ -206,7 +206,7 @@ namespace Talbenor.Configuration.Connectors
             DataTable table = Query("SELECT UserName, Password FROM LayerCredentials WHERE LayerType = @p0 AND LayerID = @p1", layerType, layerId);
             if (table.Rows.Count == 0)
             {
-                return null;
+                return new Credential();
             }
             return new Credential { UserName = GetString(table.Rows[0], "UserName"), Password = GetString(table.Rows[0], "Password") };
         }
