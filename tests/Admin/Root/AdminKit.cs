@@ -50,6 +50,12 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
             return Convert.ToInt64(WriteDb.Scalar("SELECT MapID FROM Map WHERE MapName = @p0", name));
         }
 
+        /// <summary>Starts a request (HttpContext.Current), as a page always has one.</summary>
+        public static void Request()
+        {
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/Admin.aspx", ""), new System.Web.HttpResponse(new StringWriter()));
+        }
+
         public static object Call(object target, string method, params object[] args)
         {
             try
