@@ -129,10 +129,10 @@ namespace Talbenor.Web.UI.Controls.Admin
         /// <summary>
         /// Gets or sets the text that is placed in the loading dialog when making changes to a bookmark
         /// </summary>
-        public string LoadingText
+        public new string LoadingText
         {
-            get { return m_loadingText; }
-            set { m_loadingText = value; }
+            get { return base.LoadingText; }
+            set { base.LoadingText = value; }
         }
 
         /// <summary>

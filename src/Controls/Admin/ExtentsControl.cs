@@ -221,11 +221,11 @@ namespace Talbenor.Web.UI.Controls.Admin
         /// <summary>
         /// Gets and sets the update success message.
         /// </summary>
-        public string UpdateSuccessMessage { get { return m_updateSuccessMessage; } set { m_updateSuccessMessage = value; } }
+        public string UpdateSuccessMessage { get { return UpdateSuccessText; } set { UpdateSuccessText = value; } }
 
         /// <summary>
         /// Gets and sets the updating text.
         /// </summary>
-        public string UpdatingText { get { return m_updatingText; } set { m_updatingText = value; } }
+        public new string UpdatingText { get { return base.UpdatingText; } set { base.UpdatingText = value; } }
     }
 }

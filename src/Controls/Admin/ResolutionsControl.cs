@@ -249,7 +249,7 @@ namespace Talbenor.Web.UI.Controls.Admin
         {
             // Appends localized labels and the field values to the base config. GetFieldValues
             // makes a network call and may write to the database each time the config is built.
-            return string.Format("{0}, tileCacheInUseLabel:{1}, removeText: {2},numberText: {3}, resolutionText:{4} {5}", base.GetConfig(), GetJsonString(GetTextFromResources("", "LayersAdmin_Resolutions_TileCacheInUse", "As a tile cache is in use, resolutions cannot be modified.")), GetJsonString(GetTextFromResources("", "LayersAdmin_Resolutions_RemoveButtonText", "Remove")), GetJsonString(GetTextFromResources("", "LayersAdmin_Resolutions_NumberHeaderText", "Number")), GetJsonString(GetTextFromResources("", "LayersAdmin_Resolutions_ResolutionHeaderText", "Resolution")), GetFieldValues());
+            return string.Format("{0}, tileCacheInUseLabel:{1}, removeText: {2},numberText: {3}, resolutionText:{4} {5}", base.GetConfig(), GetJsonString(GetTextFromResources("", "LayersAdmin_Resolutions_TileCacheInUse", "As a tile cache is in use, resolutions cannot be modified.")), GetJsonString(GetTextFromResources(m_removeText, "LayersAdmin_Resolutions_RemoveButtonText", "Remove")), GetJsonString(GetTextFromResources(m_numberText, "LayersAdmin_Resolutions_NumberHeaderText", "Number")), GetJsonString(GetTextFromResources(m_resolutionText, "LayersAdmin_Resolutions_ResolutionHeaderText", "Resolution")), GetFieldValues());
         }
 
         /// <summary>

@@ -186,6 +186,23 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
             Assert.Equal(new[] { 14, 7, 3.5, 1.75, 0.875, 0.4375 }, AdminPage.GetResolutionsFromTileCache("j9 map"));
         }
 
+        [Theory]
+        [InlineData(0, "loadingText: \"Saving\"")]
+        [InlineData(1, "updatingText:\"Saving extent\"")]
+        [InlineData(1, "updateSuccessMessage: \"Extent saved\"")]
+        [InlineData(2, "removeText: \"Delete\"")]
+        public void Jobs7To9_TextsSetOnTheControlReachItsScript(int control, string expected)
+        {
+            AdminKit.NewMap("texts map");
+            AdminControlBase[] controls =
+            {
+                new BookmarksControl { MapName = "texts map" },
+                new ExtentsControl { MapName = "texts map", UpdatingText = "Saving extent", UpdateSuccessMessage = "Extent saved" },
+                new ResolutionsControl { MapName = "texts map", RemoveText = "Delete" }
+            };
+            Assert.Contains(expected, controls[control].GetConfig());
+        }
+
         [Fact]
         public void Job10_EditsTheFrontPageContent()
         {
