@@ -71,6 +71,22 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
+        public void Jobs4And14_AnswersAndArgumentsPassAsJson()
+        {
+            AdminKit.NewMap("json map");
+            AddEveryLayer("json map");
+            var json = new System.Web.Script.Serialization.JavaScriptSerializer { MaxJsonLength = int.MaxValue };
+
+            Assert.Contains("\"mapId\"", json.Serialize(AdminPage.GetUpdatedMapSettings("json map")));
+            Assert.Contains("\"Overlays\"", json.Serialize(AdminPage.GetMapConfig("json map")));
+            string wmts = json.Serialize(AdminPage.GetWMTSCapabilities(Server + "wmts", null, null, false, null, null));
+            Assert.NotEmpty(json.Deserialize<WMTSSettings>(wmts).MatrixSets);
+            string controls = json.Serialize(ConfigurationManager.GetControls("json map"));
+            json.Deserialize<MapControl[]>(controls);
+            json.Deserialize<Talbenor.Configuration.AddIn[]>(json.Serialize(new[] { new Talbenor.Configuration.AddIn() }));
+        }
+
+        [Fact]
         public void Job12_ListsEveryLayerAsAnEditablePanel()
         {
             AdminKit.NewMap("j12 map");

@@ -49,7 +49,7 @@ namespace Talbenor.Web.UI.Tests.Configuration.Write
             Assert.Equal(2, WriteDb.Count("SELECT COUNT(*) FROM XYZOverlays"));
             Assert.Equal(2, WriteDb.Count("SELECT COUNT(*) FROM LayerUrls"));
             Assert.Equal(2, WriteDb.Count("SELECT COUNT(*) FROM LayerResolutions"));
-            Assert.Equal(2, WriteDb.Count("SELECT COUNT(DISTINCT StyleMapID) FROM Styles"));
+            Assert.Equal(3, WriteDb.Count("SELECT COUNT(DISTINCT StyleMapID) FROM Styles")); // main, copy and blank
             Assert.Equal(2, WriteDb.Count("SELECT COUNT(*) FROM SingleSearchColumns"));
             Assert.Equal(0, reader.GetResolutions("blank").Count);
 
