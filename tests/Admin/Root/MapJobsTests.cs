@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Web;
@@ -38,6 +39,44 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
             long id = m_db.Insert("INSERT INTO TileCacheOverlays (MapID, OverlayIndex, Name, Layer) VALUES (@p0, 1, 'Base', @p1)", mapId, layer);
             m_db.Insert("INSERT INTO LayerUrls (LayerType, LayerID, Url, UrlIndex) VALUES ('tilecache', @p0, @p1, 0)", id, Tiles);
             return id;
+        }
+
+        private static readonly Dictionary<string, Func<object>> s_onUnknownMap = new Dictionary<string, Func<object>>
+        {
+            { "GetMapConfig", () => AdminPage.GetMapConfig("no map") },
+            { "GetUpdatedMapSettings", () => AdminPage.GetUpdatedMapSettings("no map") },
+            { "UpdateMapSettings", () => AdminPage.UpdateMapSettings("no map", true, 96, 1, 2, "", false, true, -1, new MapControl[0], "d", -1, -1, -1, new Talbenor.Configuration.AddIn[0], false, -1, -1, false, 0) },
+            { "UpdateBookmark", () => AdminPage.UpdateBookmark("no map", "b", -1, 1, 2, 3, 4) },
+            { "UpdateMaxExtent", () => AdminPage.UpdateMaxExtent("no map", -1, "e", 1, 2, 3, 4) },
+            { "AddResolution", () => AdminPage.AddResolution("no map", 5) },
+            { "UpdateStyle", () => AdminPage.UpdateStyle("no map", IntentTypeEnum.drawing, StyleTypeEnum.layer, -1, "#000", "#000", -1, -1, 1, 1, 1, "#000", 1, 1) },
+            { "AddUpdateBingLayer", () => AdminPage.AddUpdateBingLayer("no map", -1, "b", 1, "k", true) },
+            { "RemoveMap", () => AdminPage.RemoveMap("no map") },
+            { "RefreshLayersControl", () => AdminPage.RefreshLayersControl("layers", "ph", "no map") },
+            { "UpdateInitialLocation", () => AdminPage.UpdateInitialLocation("no map", 1, 2, 3, 4, false, -1) },
+            { "UpdateFrontPageContent", () => AdminPage.UpdateFrontPageContent("no map", "x", 1, 1) },
+        };
+
+        [Theory]
+        [InlineData("GetMapConfig")]
+        [InlineData("GetUpdatedMapSettings")]
+        [InlineData("UpdateMapSettings")]
+        [InlineData("UpdateBookmark")]
+        [InlineData("UpdateMaxExtent")]
+        [InlineData("AddResolution")]
+        [InlineData("UpdateStyle")]
+        [InlineData("AddUpdateBingLayer")]
+        [InlineData("RemoveMap")]
+        [InlineData("RefreshLayersControl")]
+        [InlineData("UpdateInitialLocation")]
+        [InlineData("UpdateFrontPageContent")]
+        public void PageMethodsChangeNothingForAnUnknownMap(string method)
+        {
+            AdminKit.NewMap("known map");
+            object answer = null;
+            Exception error = Record.Exception(() => answer = s_onUnknownMap[method]());
+            Assert.True(error != null || Equals(answer, false), method + " answered " + answer);
+            Assert.Equal(1, WriteDb.Count("SELECT COUNT(*) FROM Map"));
         }
 
         [Fact]
