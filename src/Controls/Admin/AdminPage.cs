@@ -1005,7 +1005,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                     {
                         var res = match.Value.Replace("\r\n", "").Replace("Resolutions:", "");
                         var s = res.Split(',');
-                        returnValue = Array.ConvertAll(s, new Converter<string, double>(double.Parse));
+                        returnValue = Array.ConvertAll(s, item => double.Parse(item, System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
             }

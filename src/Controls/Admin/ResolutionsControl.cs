@@ -186,8 +186,8 @@ namespace Talbenor.Web.UI.Controls.Admin
                         {
                             double d = -1;
                             // Text that fails to parse leaves d at 0, which is greater than -1, so
-                            // a bad or empty item is added as 0. Parsing uses the current culture.
-                            double.TryParse(s.Trim(), out d);
+                            // a bad or empty item is added as 0. The metadata writes a decimal point.
+                            double.TryParse(s.Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d);
                             if (d > -1) { tileResolutions.Add(d); }
                         }
                     }

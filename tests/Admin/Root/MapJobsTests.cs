@@ -243,6 +243,25 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
+        public void Job9_TileCacheResolutionsAreReadTheSameUnderACommaDecimalCulture()
+        {
+            long mapId = AdminKit.NewMap("j9 culture");
+            TileCache(mapId, "townplan");
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var expected = new[] { 14, 7, 3.5, 1.75, 0.875, 0.4375 };
+                Assert.Equal(expected, AdminPage.GetResolutionsFromTileCache("j9 culture"));
+                Assert.Equal(expected, new ResolutionsControl().CheckTileCacheResolutions("j9 culture"));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void Job10_EditsTheFrontPageContent()
         {
             m_db.AddMap("j10 map", true);
