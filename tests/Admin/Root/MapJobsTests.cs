@@ -144,15 +144,20 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         [Fact]
         public void Job5_EditsTheGeneralMapSettings()
         {
-            m_db.AddMap("j5 map", true);
+            AdminKit.NewMap("j5 map");
+            m_db.Insert("UPDATE Map SET Description = 'j5 map description'");
+            ConfigurationManager.ResetMapConfiguration("j5 map");
             var control = new GeneralMapSettingsControl { MapName = "j5 map", ProxyHost = "http://127.0.0.1/proxy.ashx?" };
             string form = AdminKit.Children(AdminKit.Build(control, "general"));
             Assert.Contains("j5 map description", form);
             Assert.Contains("embeddedMapIconDropDownList", form);
             Assert.Contains("proxyHost: \"http://127.0.0.1/proxy.ashx?\"", control.GetConfig());
 
+            ConfigurationManager.CheckAddIn("Print");
+            int addInId = Convert.ToInt32(WriteDb.Scalar("SELECT AddInID FROM AddIns WHERE AddInName = 'Print'"));
             Assert.True(AdminPage.UpdateMapSettings("j5 map", true, 96, 1, 2, "http://127.0.0.1/proxy.ashx?", true, false, -1,
-                new MapControl[0], "changed", -1, -1, -1, new Talbenor.Configuration.AddIn[0], false, -1, -1, true, 2.5));
+                new[] { new MapControl { ControlID = "printMenuItem", Visible = false } }, "changed", -1, -1, -1,
+                new[] { new Talbenor.Configuration.AddIn { AddInID = addInId, Name = "Print", Allowed = true } }, false, -1, -1, true, 2.5));
 
             MapConfiguration map = ConfigurationManager.GetMapConfiguration("j5 map");
             Assert.Equal("changed", map.Description);
@@ -160,6 +165,10 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
             Assert.False(map.AllowAnonymousAccess);
             Assert.True(map.AnnotationLayerEnabled);
             Assert.Equal(2.5, map.GeolocationResolution);
+            Assert.False(ConfigurationManager.GetControls("j5 map").Single().Visible);
+            Assert.Equal("Print", ConfigurationManager.GetAddIns("j5 map").Single().Name);
+            Assert.Equal("Print", AdminKit.Get<Talbenor.Configuration.AddIn[]>(AdminPage.GetUpdatedMapSettings("j5 map"), "addedAddins").Single().Name);
+            Assert.Contains("printMenuItem", new GeneralMapSettingsControl { MapName = "j5 map" }.GetConfig());
         }
 
         [Fact]
