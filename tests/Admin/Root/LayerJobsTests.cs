@@ -115,16 +115,17 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job15_ReordersLayers()
+        public void Job15_ReordersLayersOfEveryTable()
         {
             AdminKit.NewMap("j15 map");
-            Assert.True(AdminPage.AddUpdateBingLayer("j15 map", -1, "first", 1, "key", true));
-            Assert.True(AdminPage.AddUpdateOSMLayer("j15 map", -1, "second", new[] { Server + "tiles/basemap/${z}/${x}/${y}.png" }, true, false, true, "c", 18));
+            AddEveryLayer("j15 map");
+            string[] tables = { "WMTSOverlays", "WMSOverlays", "WMSFromCapabilitiesOverlays", "WFSOverlays", "TileCacheOverlays", "XYZOverlays",
+                                "OSMOverlays", "GeognoSIS8Overlays", "BingOverlay", "GoogleOverlays", "TileServiceOverlays" };
             var layers = ConfigurationManager.GetMapConfiguration("j15 map").Overlays;
 
-            Assert.True(AdminPage.SaveLayersOrder(new[] { "OSMOverlays#" + layers[1].LayerId, "BingOverlay#" + layers[0].LayerId }, "j15 map"));
+            Assert.True(AdminPage.SaveLayersOrder(tables.Select((t, i) => t + "#" + layers[i].LayerId).Reverse().ToArray(), "j15 map"));
 
-            Assert.Equal(new[] { "second", "first" }, ConfigurationManager.GetMapConfiguration("j15 map").Overlays.Select(o => o.Name));
+            Assert.Equal(layers.Select(o => o.Name).Reverse(), ConfigurationManager.GetMapConfiguration("j15 map").Overlays.Select(o => o.Name));
             Assert.False(AdminPage.SaveLayersOrder(new[] { "OSMOverlays" }, "j15 map"));
         }
 
