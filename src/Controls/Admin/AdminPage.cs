@@ -883,10 +883,10 @@ namespace Talbenor.Web.UI.Controls.Admin
                         //next try getting the json file
                         var jsonUrl = url + "CacheMetadata.json";
 
-                        var r = GetWebResponse(textUrl);
+                        var r = ResolutionsControl.GetWebResponse(textUrl);
                         if(r == "404" || r == "ERROR")
                         {
-                            r = GetWebResponse(jsonUrl);
+                            r = ResolutionsControl.GetWebResponse(jsonUrl);
                         }
 
                         if(r != "404" && r != "ERROR")
@@ -949,7 +949,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                         //LayerTileCache<layer> resolutions will differ from 
                         //cache resolutions so need to load one of the other. 
                     }
-                    returnValue = GetResolutionsFromURL(url);
+                    returnValue = GetResolutionsFromURL(url) ?? returnValue;
                 }
             }
             catch(Exception ex)
@@ -1005,7 +1005,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                     {
                         var res = match.Value.Replace("\r\n", "").Replace("Resolutions:", "");
                         var s = res.Split(',');
-                        returnValue = Array.ConvertAll(s, new Converter<string, double>(double.Parse));
+                        returnValue = Array.ConvertAll(s, item => double.Parse(item, System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
             }
@@ -1414,7 +1414,7 @@ namespace Talbenor.Web.UI.Controls.Admin
 
                 if(!string.IsNullOrEmpty(version))
                 {
-                    var type = Type.GetType("Talbenor.Configuration.Parser.WFSVersion" + version.Replace(".", "_") + ",Talbenor.Configuration");
+                    var type = typeof(WFSParserBase).Assembly.GetType("Talbenor.Configuration.Parser.WFSVersion" + version.Replace(".", "_"));
                     var types = new Type[0]; ;
                     if(type != null)
                     {

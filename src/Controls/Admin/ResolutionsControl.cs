@@ -83,10 +83,8 @@ namespace Talbenor.Web.UI.Controls.Admin
             {
                 List<double> defaultResolutions = new List<double>(config.Resolutions);
                 List<double> newResolutions = new List<double>(tileResolutions);
-                // Only stored values missing from the tile list count as a difference. For
-                // example, stored {1,2} and tile {1,2,3} gives an empty difference, and nothing is
-                // written unless the stored list is empty.
-                List<double> dResExcept = defaultResolutions.Except(newResolutions).ToList();
+                // A value in either list but not the other is a difference.
+                List<double> dResExcept = defaultResolutions.Except(newResolutions).Concat(newResolutions.Except(defaultResolutions)).ToList();
                 if (dResExcept.Count > 0 || config.Resolutions.Length == 0)
                 {//Updates the tilecache resolutions in the database
                     IDBConfigWriter dbWriter = Talbenor.Configuration.Util.Utilities.GetWriterConfigConnector();
@@ -188,8 +186,8 @@ namespace Talbenor.Web.UI.Controls.Admin
                         {
                             double d = -1;
                             // Text that fails to parse leaves d at 0, which is greater than -1, so
-                            // a bad or empty item is added as 0. Parsing uses the current culture.
-                            double.TryParse(s.Trim(), out d);
+                            // a bad or empty item is added as 0. The metadata writes a decimal point.
+                            double.TryParse(s.Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d);
                             if (d > -1) { tileResolutions.Add(d); }
                         }
                     }
@@ -251,7 +249,7 @@ namespace Talbenor.Web.UI.Controls.Admin
         {
             // Appends localized labels and the field values to the base config. GetFieldValues
             // makes a network call and may write to the database each time the config is built.
-            return string.Format("{0}, tileCacheInUseLabel:{1}, removeText: {2},numberText: {3}, resolutionText:{4} {5}", base.GetConfig(), GetJsonString(GetTextFromResources("", "LayersAdmin_Resolutions_TileCacheInUse", "As a tile cache is in use, resolutions cannot be modified.")), GetJsonString(GetTextFromResources("", "LayersAdmin_Resolutions_RemoveButtonText", "Remove")), GetJsonString(GetTextFromResources("", "LayersAdmin_Resolutions_NumberHeaderText", "Number")), GetJsonString(GetTextFromResources("", "LayersAdmin_Resolutions_ResolutionHeaderText", "Resolution")), GetFieldValues());
+            return string.Format("{0}, tileCacheInUseLabel:{1}, removeText: {2},numberText: {3}, resolutionText:{4} {5}", base.GetConfig(), GetJsonString(GetTextFromResources("", "LayersAdmin_Resolutions_TileCacheInUse", "As a tile cache is in use, resolutions cannot be modified.")), GetJsonString(GetTextFromResources(m_removeText, "LayersAdmin_Resolutions_RemoveButtonText", "Remove")), GetJsonString(GetTextFromResources(m_numberText, "LayersAdmin_Resolutions_NumberHeaderText", "Number")), GetJsonString(GetTextFromResources(m_resolutionText, "LayersAdmin_Resolutions_ResolutionHeaderText", "Resolution")), GetFieldValues());
         }
 
         /// <summary>
