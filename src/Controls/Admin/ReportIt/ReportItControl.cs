@@ -532,7 +532,7 @@ namespace Talbenor.Web.UI.Controls.Admin.ReportIt
                 report != null ? GetInitialValues(report) : "reportId:-1",
                 GetJsonString(EscapeInvalidJavascriptChars(Mode.ToString())),
                 GetText(ProblemImagePathFieldDropDownListLabel, "LayersAdmin_ReportIt_ImagePathField_Label", "Image Path Field"),
-                GetText(ProblemImagePathFieldDropDownListLabel, "LayersAdmin_ReportIt_LogDateField_Label", "Log Date Field"),
+                GetText(null, "LayersAdmin_ReportIt_LogDateField_Label", "Log Date Field"),
                 GetText("", "LayersAdmin_ReportIt_Reports_In_Use_Text", "cannot remove report as it is in use by")
                 );
         }
@@ -547,7 +547,7 @@ namespace Talbenor.Web.UI.Controls.Admin.ReportIt
                 "addProblemTypeLabel: {1}, " +
                 "problemTypesConfig: {{ {2} }}",
                 GetProblemTypesJS(problemTypes),
-                GetText(m_addProblemTypeLabel, "LayersAdmin_ReportIt_AddProblemTypeButton_Text", "cannot remove report as it is in use by"),
+                GetText(m_addProblemTypeLabel, "LayersAdmin_ReportIt_AddProblemTypeButton_Text", "Add Problem Type"),
                 GetProblemTypesUIConfigJS()
                 );
         }
@@ -644,9 +644,8 @@ namespace Talbenor.Web.UI.Controls.Admin.ReportIt
             jsonObjAttributes.Add(string.Format("problemSenderEmailField: {0}", GetJsonString(EscapeInvalidJavascriptChars(report.problemSenderEmailField))));
             jsonObjAttributes.Add(string.Format("problemLocationGeometryField: {0}", GetJsonString(EscapeInvalidJavascriptChars(report.problemLocationGeometryField))));
             jsonObjAttributes.Add(string.Format("problemImagePathField: {0}", GetJsonString(EscapeInvalidJavascriptChars(report.problemImagePathField))));
-            // GetProblemTypesJS already returns array text, and that text is wrapped in brackets
-            // here again.
-            jsonObjAttributes.Add(string.Format("problemTypes: [ {0} ]", GetProblemTypesJS(report.problemTypes)));
+            // GetProblemTypesJS already returns array text.
+            jsonObjAttributes.Add(string.Format("problemTypes: {0}", GetProblemTypesJS(report.problemTypes)));
             return string.Join(",", jsonObjAttributes.ToArray());
         }
 

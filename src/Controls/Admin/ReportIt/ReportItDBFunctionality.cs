@@ -107,7 +107,8 @@ namespace Talbenor.Web.UI.Controls.Admin.ReportIt
 
             for (int i = 0; i<restrictions.Length; i++ )
             {
-                if(restrictions[i]["RestrictionName"].ToString().ToLower() == "table" || restrictions[i]["RestrictionName"].ToString().ToLower()== "table_name")
+                // Npgsql names the table restriction of its Columns collection "TableName".
+                if(restrictions[i]["RestrictionName"].ToString().ToLower() == "table" || restrictions[i]["RestrictionName"].ToString().ToLower()== "table_name" || restrictions[i]["RestrictionName"].ToString().ToLower() == "tablename")
                 {
                     columnRestrictions[i] = tableName;
                 }
