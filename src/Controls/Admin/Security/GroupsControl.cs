@@ -140,9 +140,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Security
             List<string> roles = new List<string>();
             foreach (string groupName in groupNames)
             {
-                // Backslashes are doubled before the other escaping is applied. For example, a
-                // group named a\b becomes a\\b.
-                roles.Add(this.GetJsonString(this.EscapeInvalidJavascriptChars(groupName.Replace("\\", "\\\\"))));
+                roles.Add(this.GetJsonString(this.EscapeInvalidJavascriptChars(groupName)));
             }
 
             ApplicationUserManager userManager = this.Context.GetOwinContext().GetUserManager<ApplicationUserManager>();
@@ -159,7 +157,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Security
                     // comma, which is trimmed after the loop.
                     returnedUsers.AppendFormat(
                         "{{ userName:{0}, label:{0}, userId:{1} }},",
-                        this.GetJsonString(this.EscapeInvalidJavascriptChars(user.UserName.Replace("\\", "\\\\"))), // Escape all "\" first.
+                        this.GetJsonString(this.EscapeInvalidJavascriptChars(user.UserName)),
                         this.GetJsonString(user.Id));
                 }
 
