@@ -245,7 +245,9 @@ namespace Talbenor.Web.UI.Controls.Admin.FileUpload
 
         private string GetRelativeUrl(HttpContext context, string fullPath)
         {
-            return fullPath.Replace(context.Request.ServerVariables["APPL_PHYSICAL_PATH"], "").Replace(@"\", @"/");
+            // PhysicalApplicationPath is APPL_PHYSICAL_PATH; Mono's server variables lose that entry
+            // once the request indexer has looked there for a field the form lacks.
+            return fullPath.Replace(context.Request.PhysicalApplicationPath, "").Replace(@"\", @"/");
         }
 
 
@@ -398,9 +400,9 @@ namespace Talbenor.Web.UI.Controls.Admin.FileUpload
         private void DeliverFile(HttpContext context)
         {
             var filename = context.Request["f"];
-            var filePath = Path.Combine(StorageRoot, filename);
+            var filePath = Path.Combine(context.Server.MapPath(StorageRoot), filename);
 
-            if (IsInsideFolder(filePath, StorageRoot) && File.Exists(filePath))
+            if (IsInsideFolder(filePath, context.Server.MapPath(StorageRoot)) && File.Exists(filePath))
             {
                 context.Response.AddHeader("Content-Disposition", "attachment; filename=\"" + filename + "\"");
                 context.Response.ContentType = "application/octet-stream";
