@@ -7,7 +7,9 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using Jint;
+using Talbenor.Web.Security.ClaimsAware;
 using Talbenor.Web.UI.Tests.Security;
+using System.Text;
 
 namespace Talbenor.Web.UI.Tests.Admin.More
 {
@@ -21,12 +23,12 @@ namespace Talbenor.Web.UI.Tests.Admin.More
         /// <summary>A new request as HttpContext.Current; with a security fixture, its OWIN managers too.</summary>
         public static HttpContext NewRequest(SecurityDatabaseFixture security = null)
         {
+            HttpContext context = new HttpContext(new HandlerRequest("GET", "/Admin.aspx", ""));
+            HttpContext.Current = context;
             if (security != null)
             {
-                return security.NewRequest();
+                IdentityOwinModule.Register(context, security.ConnectionString, AuthenticationType.ClaimsAware);
             }
-            HttpContext context = new HttpContext(new HttpRequest("", "http://localhost/Admin.aspx", ""), new HttpResponse(new StringWriter()));
-            HttpContext.Current = context;
             return context;
         }
 
@@ -114,5 +116,108 @@ namespace Talbenor.Web.UI.Tests.Admin.More
         {
             return Eval("var cfg = ({" + config + "});", expression);
         }
+    }
+
+    /// <summary>A request to a handler: verb, query, optional multipart form; keeps the response body.</summary>
+    internal sealed class HandlerRequest : HttpWorkerRequest
+    {
+        private const string Boundary = "----uploadboundary";
+        private readonly string m_verb;
+        private readonly string m_path;
+        private readonly string m_query;
+        private readonly MemoryStream m_form = new MemoryStream();
+        private readonly MemoryStream m_response = new MemoryStream();
+        private byte[] m_body = new byte[0];
+
+        public HandlerRequest(string verb, string path, string query)
+        {
+            m_verb = verb;
+            m_path = path;
+            m_query = query;
+        }
+
+        public int Status { get; set; }
+
+        public string ContentType { get; set; }
+
+        public byte[] Body
+        {
+            get { return m_response.ToArray(); }
+        }
+
+        public T Json<T>()
+        {
+            return new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<T>(Encoding.UTF8.GetString(Body));
+        }
+
+        public HandlerRequest Field(string name, string value)
+        {
+            Write("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + name + "\"\r\n\r\n" + value + "\r\n");
+            return this;
+        }
+
+        public HandlerRequest File(string name, byte[] content)
+        {
+            Write("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"files[]\"; filename=\"" + name + "\"\r\nContent-Type: image/png\r\n\r\n");
+            m_form.Write(content, 0, content.Length);
+            Write("\r\n");
+            return this;
+        }
+
+        private void Write(string text)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(text);
+            m_form.Write(bytes, 0, bytes.Length);
+        }
+
+        private byte[] Entity
+        {
+            get
+            {
+                if (m_form.Length > 0 && m_body.Length == 0)
+                {
+                    Write("--" + Boundary + "--\r\n");
+                    m_body = m_form.ToArray();
+                }
+                return m_body;
+            }
+        }
+
+        public override string GetKnownRequestHeader(int index)
+        {
+            if (index == HeaderContentType && Entity.Length > 0) return "multipart/form-data; boundary=" + Boundary;
+            if (index == HeaderContentLength) return Entity.Length.ToString();
+            return null;
+        }
+
+        public override string GetAppPath() { return "/"; }
+        public override string GetFilePath() { return m_path; }
+        public override string MapPath(string path) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path.TrimStart('/')); }
+        public override string GetAppPathTranslated() { return AppDomain.CurrentDomain.BaseDirectory; }
+        public override byte[] GetPreloadedEntityBody() { return Entity; }
+        public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+        public override int GetTotalEntityBodyLength() { return Entity.Length; }
+        public override int ReadEntityBody(byte[] buffer, int size) { return 0; }
+        public override string GetHttpVerbName() { return m_verb; }
+        public override string GetHttpVersion() { return "HTTP/1.0"; }
+        public override string GetUriPath() { return m_path; }
+        public override string GetRawUrl() { return m_path + "?" + m_query; }
+        public override string GetQueryString() { return m_query; }
+        public override string GetLocalAddress() { return "127.0.0.1"; }
+        public override int GetLocalPort() { return 80; }
+        public override string GetRemoteAddress() { return "127.0.0.1"; }
+        public override int GetRemotePort() { return 50000; }
+        public override void SendStatus(int statusCode, string statusDescription) { }
+        public override void SendKnownResponseHeader(int index, string value) { }
+        public override void SendUnknownResponseHeader(string name, string value) { }
+        public override void SendResponseFromMemory(byte[] data, int length) { m_response.Write(data, 0, length); }
+        public override void SendResponseFromFile(string filename, long offset, long length)
+        {
+            byte[] bytes = System.IO.File.ReadAllBytes(filename);
+            m_response.Write(bytes, (int)offset, length < 0 ? bytes.Length - (int)offset : (int)length);
+        }
+        public override void SendResponseFromFile(IntPtr handle, long offset, long length) { }
+        public override void FlushResponse(bool finalFlush) { }
+        public override void EndOfRequest() { }
     }
 }

@@ -55,7 +55,7 @@ namespace Talbenor.Web.UI.Tests.Admin.More
             }
         }
 
-        private static Request Send(IHttpHandler handler, Request request)
+        private static HandlerRequest Send(IHttpHandler handler, HandlerRequest request)
         {
             var context = new HttpContext(request);
             HttpContext.Current = context;
@@ -72,7 +72,7 @@ namespace Talbenor.Web.UI.Tests.Admin.More
             FileUploadDialog dialog = AdminHost.Load(new FileUploadDialog());
             Assert.Contains("id=\"template-upload\"", AdminHost.RenderChildren(AdminHost.Child<FileUploadControl>(dialog)));
 
-            var upload = Send(new FileUploadHandler(), new Request("POST", "/imageuploadhandler.axd", "")
+            var upload = Send(new FileUploadHandler(), new HandlerRequest("POST", "/imageuploadhandler.axd", "")
                 .Field("iconName", "Pin").Field("iconIsIcon", "true").Field("iconoffsetx", "-8").Field("iconoffsety", "-16").File("pin.png", Png(16, 24)));
             var status = (Dictionary<string, object>)upload.Json<ArrayList>()[0];
             Assert.Equal(new object[] { "Pin", 16, 24, -8, -16 }, new[] { status["name"], status["width"], status["height"], status["offsetx"], status["offsety"] });
@@ -80,28 +80,28 @@ namespace Talbenor.Web.UI.Tests.Admin.More
             int id = (int)status["id"];
             Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, m_folder, "pin.png")));
 
-            var renamed = Send(new FileUploadHandler(), new Request("PUT", "/imageuploadhandler.axd", "iconId=" + id + "&iconName=Marker&offsetX=-4&offsetY=-12"));
+            var renamed = Send(new FileUploadHandler(), new HandlerRequest("PUT", "/imageuploadhandler.axd", "iconId=" + id + "&iconName=Marker&offsetX=-4&offsetY=-12"));
             Assert.True((bool)renamed.Json<Dictionary<string, object>>()["succeeded"]);
-            var listed = (Dictionary<string, object>)((ArrayList)Send(new FileUploadHandler(), new Request("GET", "/imageuploadhandler.axd", "")).Json<Dictionary<string, object>>()["files"]).Cast<object>().Single();
+            var listed = (Dictionary<string, object>)((ArrayList)Send(new FileUploadHandler(), new HandlerRequest("GET", "/imageuploadhandler.axd", "")).Json<Dictionary<string, object>>()["files"]).Cast<object>().Single();
             Assert.Equal(new object[] { id, "Marker", -4, -12 }, new[] { listed["id"], listed["name"], listed["offsetx"], listed["offsety"] });
 
-            var thumbnail = Send(new FileUploadThumbnailHandler(), new Request("GET", "/thumbnailhandler.axd", "f=" + status["url"]));
+            var thumbnail = Send(new FileUploadThumbnailHandler(), new HandlerRequest("GET", "/thumbnailhandler.axd", "f=" + status["url"]));
             using (var image = Image.FromStream(new MemoryStream(thumbnail.Body)))
             {
                 Assert.Equal("image/png|16x24", thumbnail.ContentType + "|" + image.Width + "x" + image.Height);
             }
-            var missing = Send(new FileUploadThumbnailHandler(), new Request("GET", "/thumbnailhandler.axd", "f=" + m_folder + "/gone.png"));
+            var missing = Send(new FileUploadThumbnailHandler(), new HandlerRequest("GET", "/thumbnailhandler.axd", "f=" + m_folder + "/gone.png"));
             using (var image = Image.FromStream(new MemoryStream(missing.Body)))
             {
                 Assert.Equal(32, image.Width);
             }
 
-            var download = Send(new FileUploadHandler(), new Request("GET", "/imageuploadhandler.axd", "f=pin.png"));
+            var download = Send(new FileUploadHandler(), new HandlerRequest("GET", "/imageuploadhandler.axd", "f=pin.png"));
             Assert.Equal(200, download.Status);
             Assert.Equal(Png(16, 24), download.Body);
-            Assert.Equal(404, Send(new FileUploadHandler(), new Request("GET", "/imageuploadhandler.axd", "f=../web.config")).Status);
+            Assert.Equal(404, Send(new FileUploadHandler(), new HandlerRequest("GET", "/imageuploadhandler.axd", "f=../web.config")).Status);
 
-            var deleted = Send(new FileUploadHandler(), new Request("DELETE", "/imageuploadhandler.axd", "f=" + status["url"] + "&iconId=" + id));
+            var deleted = Send(new FileUploadHandler(), new HandlerRequest("DELETE", "/imageuploadhandler.axd", "f=" + status["url"] + "&iconId=" + id));
             Assert.True((bool)deleted.Json<Dictionary<string, object>>()["succeeded"]);
             Assert.Empty(ConfigurationManager.GetIcons());
             Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, m_folder, "pin.png")));
@@ -110,8 +110,8 @@ namespace Talbenor.Web.UI.Tests.Admin.More
         [Fact]
         public void ImageThatIsNotAnIconAddsNoRowAndASecondUploadKeepsTheFirst()
         {
-            var first = Send(new FileUploadHandler(), new Request("POST", "/imageuploadhandler.axd", "").File("logo.png", Png(40, 20)));
-            var second = Send(new FileUploadHandler(), new Request("POST", "/imageuploadhandler.axd", "").File("logo.png", Png(20, 40)));
+            var first = Send(new FileUploadHandler(), new HandlerRequest("POST", "/imageuploadhandler.axd", "").File("logo.png", Png(40, 20)));
+            var second = Send(new FileUploadHandler(), new HandlerRequest("POST", "/imageuploadhandler.axd", "").File("logo.png", Png(20, 40)));
             var a = (Dictionary<string, object>)first.Json<ArrayList>()[0];
             var b = (Dictionary<string, object>)second.Json<ArrayList>()[0];
             Assert.Equal(new object[] { -1, -1 }, new[] { a["id"], b["id"] });
@@ -125,118 +125,15 @@ namespace Talbenor.Web.UI.Tests.Admin.More
         [InlineData("DELETE", "f=a.png&iconId=x")]
         public void RequestWithoutAnIconIdFails(string verb, string query)
         {
-            var answer = Send(new FileUploadHandler(), new Request(verb, "/imageuploadhandler.axd", query));
+            var answer = Send(new FileUploadHandler(), new HandlerRequest(verb, "/imageuploadhandler.axd", query));
             Assert.Equal(500, answer.Status);
         }
 
         [Fact]
         public void FileThatIsNotAnImageIsRefused()
         {
-            Assert.ThrowsAny<Exception>(() => Send(new FileUploadHandler(), new Request("POST", "/imageuploadhandler.axd", "").Field("iconIsIcon", "true").File("notes.png", Encoding.UTF8.GetBytes("not an image"))));
+            Assert.ThrowsAny<Exception>(() => Send(new FileUploadHandler(), new HandlerRequest("POST", "/imageuploadhandler.axd", "").Field("iconIsIcon", "true").File("notes.png", Encoding.UTF8.GetBytes("not an image"))));
             Assert.Empty(ConfigurationManager.GetIcons());
-        }
-
-        /// <summary>A request to a handler: verb, query, optional multipart form; keeps the response body.</summary>
-        private sealed class Request : HttpWorkerRequest
-        {
-            private const string Boundary = "----uploadboundary";
-            private readonly string m_verb;
-            private readonly string m_path;
-            private readonly string m_query;
-            private readonly MemoryStream m_form = new MemoryStream();
-            private readonly MemoryStream m_response = new MemoryStream();
-            private byte[] m_body = new byte[0];
-
-            public Request(string verb, string path, string query)
-            {
-                m_verb = verb;
-                m_path = path;
-                m_query = query;
-            }
-
-            public int Status { get; set; }
-
-            public string ContentType { get; set; }
-
-            public byte[] Body
-            {
-                get { return m_response.ToArray(); }
-            }
-
-            public T Json<T>()
-            {
-                return new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<T>(Encoding.UTF8.GetString(Body));
-            }
-
-            public Request Field(string name, string value)
-            {
-                Write("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + name + "\"\r\n\r\n" + value + "\r\n");
-                return this;
-            }
-
-            public Request File(string name, byte[] content)
-            {
-                Write("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"files[]\"; filename=\"" + name + "\"\r\nContent-Type: image/png\r\n\r\n");
-                m_form.Write(content, 0, content.Length);
-                Write("\r\n");
-                return this;
-            }
-
-            private void Write(string text)
-            {
-                byte[] bytes = Encoding.UTF8.GetBytes(text);
-                m_form.Write(bytes, 0, bytes.Length);
-            }
-
-            private byte[] Entity
-            {
-                get
-                {
-                    if (m_form.Length > 0 && m_body.Length == 0)
-                    {
-                        Write("--" + Boundary + "--\r\n");
-                        m_body = m_form.ToArray();
-                    }
-                    return m_body;
-                }
-            }
-
-            public override string GetKnownRequestHeader(int index)
-            {
-                if (index == HeaderContentType && Entity.Length > 0) return "multipart/form-data; boundary=" + Boundary;
-                if (index == HeaderContentLength) return Entity.Length.ToString();
-                return null;
-            }
-
-            public override string GetAppPath() { return "/"; }
-            public override string GetFilePath() { return m_path; }
-            public override string MapPath(string path) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path.TrimStart('/')); }
-            public override string GetAppPathTranslated() { return AppDomain.CurrentDomain.BaseDirectory; }
-            public override byte[] GetPreloadedEntityBody() { return Entity; }
-            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
-            public override int GetTotalEntityBodyLength() { return Entity.Length; }
-            public override int ReadEntityBody(byte[] buffer, int size) { return 0; }
-            public override string GetHttpVerbName() { return m_verb; }
-            public override string GetHttpVersion() { return "HTTP/1.0"; }
-            public override string GetUriPath() { return m_path; }
-            public override string GetRawUrl() { return m_path + "?" + m_query; }
-            public override string GetQueryString() { return m_query; }
-            public override string GetLocalAddress() { return "127.0.0.1"; }
-            public override int GetLocalPort() { return 80; }
-            public override string GetRemoteAddress() { return "127.0.0.1"; }
-            public override int GetRemotePort() { return 50000; }
-            public override void SendStatus(int statusCode, string statusDescription) { }
-            public override void SendKnownResponseHeader(int index, string value) { }
-            public override void SendUnknownResponseHeader(string name, string value) { }
-            public override void SendResponseFromMemory(byte[] data, int length) { m_response.Write(data, 0, length); }
-            public override void SendResponseFromFile(string filename, long offset, long length)
-            {
-                byte[] bytes = System.IO.File.ReadAllBytes(filename);
-                m_response.Write(bytes, (int)offset, length < 0 ? bytes.Length - (int)offset : (int)length);
-            }
-            public override void SendResponseFromFile(IntPtr handle, long offset, long length) { }
-            public override void FlushResponse(bool finalFlush) { }
-            public override void EndOfRequest() { }
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Talbenor.Web.UI.Tests.Admin.More
 
         private void Request(AuthenticationType type)
         {
-            IdentityOwinModule.Register(AdminHost.NewRequest(m_security), m_security.ConnectionString, type);
+            IdentityOwinModule.Register(AdminHost.NewRequest(), m_security.ConnectionString, type);
         }
 
         /// <summary>Each name a control's config hands the browser as a page method is one on AdminPage.</summary>

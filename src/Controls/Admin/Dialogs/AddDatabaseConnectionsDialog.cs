@@ -710,12 +710,13 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
             watermarks.DeleteButtonText = m_deleteButtonText;
             watermarks.UpdateButtonText = m_updateButtonText;
             watermarks.PreviewHeaderText = PreviewHeaderText;
-            watermarks.UpdatingText = UpdatingText;
-            watermarks.RemovingText = RemovingText;
-            watermarks.UpdateSuccessText = UpdateSuccessText;
-            watermarks.UpdateFailedText = UpdateFailedText;
-            watermarks.RemoveFailedText = RemoveFailedText;
-            watermarks.RemoveSuccessText = RemoveSuccessText;
+            // Only texts the page sets replace the control's own defaults.
+            watermarks.UpdatingText = UpdatingText ?? watermarks.UpdatingText;
+            watermarks.RemovingText = RemovingText ?? watermarks.RemovingText;
+            watermarks.UpdateSuccessText = UpdateSuccessText ?? watermarks.UpdateSuccessText;
+            watermarks.UpdateFailedText = UpdateFailedText ?? watermarks.UpdateFailedText;
+            watermarks.RemoveFailedText = RemoveFailedText ?? watermarks.RemoveFailedText;
+            watermarks.RemoveSuccessText = RemoveSuccessText ?? watermarks.RemoveSuccessText;
             watermarks.ConfirmCancelButtonText = ConfirmCancelButtonText;
             watermarks.ConfirmMessage = ConfirmMessage;
             watermarks.ConfirmOkButtonText = ConfirmOkButtonText;
@@ -895,8 +896,9 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
             // creation, so later changes to these properties do not reach it.
             uploadControl.AcceptFileRegEx = AcceptFileRegEx;
             uploadControl.InvalidFileTypeText = InvalidFileTypeText;
-            uploadControl.AddSuccessText = AddSuccessText;
-            uploadControl.AddFailedText = AddFailedText;
+            // Only texts the page sets replace the control's own defaults.
+            uploadControl.AddSuccessText = AddSuccessText ?? uploadControl.AddSuccessText;
+            uploadControl.AddFailedText = AddFailedText ?? uploadControl.AddFailedText;
             uploadControl.InstructionText = InstructionText;
             this.Controls.Add(uploadControl);
         }

@@ -126,11 +126,12 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
                 CancelUploadButtonText = CancelUploadButtonText,
                 AcceptFileRegEx = AcceptFileRegEx,
                 InvalidFileTypeText = InvalidFileTypeText,
-                AddSuccessText = AddSuccessText,
-                AddFailedText = AddFailedText,
                 InstructionText = InstructionText
             };
 
+            // Only texts the page sets replace the control's own defaults.
+            fileUploadControl.AddSuccessText = AddSuccessText ?? fileUploadControl.AddSuccessText;
+            fileUploadControl.AddFailedText = AddFailedText ?? fileUploadControl.AddFailedText;
             Controls.Add(fileUploadControl);
         }
 

@@ -289,12 +289,6 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
                 DeleteButtonText = m_deleteButtonText,
                 UpdateButtonText = m_updateButtonText,
                 PreviewHeaderText = this.PreviewHeaderText,
-                UpdatingText = this.UpdatingText,
-                RemovingText = this.RemovingText,
-                UpdateSuccessText = this.UpdateSuccessText,
-                UpdateFailedText = this.UpdateFailedText,
-                RemoveFailedText = this.RemoveFailedText,
-                RemoveSuccessText = this.RemoveSuccessText,
                 ConfirmCancelButtonText = this.ConfirmCancelButtonText,
                 ConfirmMessage = this.ConfirmMessage,
                 ConfirmOkButtonText = this.ConfirmOkButtonText,
@@ -302,6 +296,14 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
                 InstructionText = this.InstructionText
             };
 
+            var manageUploadsControl = (ManageUploadsControl)this.AdminControl;
+            // Only texts the page sets replace the control's own defaults.
+            manageUploadsControl.UpdatingText = UpdatingText ?? manageUploadsControl.UpdatingText;
+            manageUploadsControl.RemovingText = RemovingText ?? manageUploadsControl.RemovingText;
+            manageUploadsControl.UpdateSuccessText = UpdateSuccessText ?? manageUploadsControl.UpdateSuccessText;
+            manageUploadsControl.UpdateFailedText = UpdateFailedText ?? manageUploadsControl.UpdateFailedText;
+            manageUploadsControl.RemoveFailedText = RemoveFailedText ?? manageUploadsControl.RemoveFailedText;
+            manageUploadsControl.RemoveSuccessText = RemoveSuccessText ?? manageUploadsControl.RemoveSuccessText;
             // The child is added to Controls only after every property is set, so it enters the
             // page lifecycle fully configured.
             this.Controls.Add(this.AdminControl);

@@ -116,7 +116,7 @@ namespace Talbenor.Web.UI.Controls.Admin.FileUpload
         protected override void CreateChildControls()
         {
            
-            InstructionText = GetTextFromResources("", "LayersAdmin_FileUpload_InstructionText", "");
+            InstructionText = GetTextFromResources(InstructionText, "LayersAdmin_FileUpload_InstructionText", "");
             HtmlGenericControl buttonBar = new HtmlGenericControl("div")
                                                {
                                                    ID = "buttonBar"

@@ -200,8 +200,8 @@ namespace Talbenor.Web.UI.Controls.Admin.FileUpload
             return string.Format("{0}, updateButtonText:{1}, deleteButtonText:{2}," +
                 "confirmTitleText:{3},confirmOkButtonText:{4},confirmCancelButtonText:{5},confirmMessage:{6}",
                                 base.GetConfig(),
-                                GetJsonString(EscapeInvalidJavascriptChars(m_updateButtonText)),
-                                GetJsonString(EscapeInvalidJavascriptChars(m_deleteButtonText)),
+                                GetText(m_updateButtonText, "LayersAdmin_GenericButtons_UpdateButton_Text", "Update"),
+                                GetText(m_deleteButtonText, "LayersAdmin_GenericButtons_RemoveButton_Text", "Remove"),
                                 GetJsonString(EscapeInvalidJavascriptChars(m_confirmTitleText)),
                                 GetJsonString(EscapeInvalidJavascriptChars(m_confirmOkButtonText)),
                                 GetJsonString(EscapeInvalidJavascriptChars(m_confirmCancelButtonText)),
@@ -218,7 +218,7 @@ namespace Talbenor.Web.UI.Controls.Admin.FileUpload
 
         protected override void CreateChildControls()
         {
-            InstructionText = GetTextFromResources("", "LayersAdmin_ManageImageUploads_InstructionText", "");
+            InstructionText = GetTextFromResources(InstructionText, "LayersAdmin_ManageImageUploads_InstructionText", "");
             Table table = new Table();
             table.ID = "iconsTable";
             this.Controls.Add(table);

@@ -89,7 +89,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Proxy
         /// </summary>
         protected override void CreateChildControls()
         {
-            InstructionText = GetTextFromResources("", "LayersAdmin_Proxy_InstructionText", "");
+            InstructionText = GetTextFromResources(InstructionText, "LayersAdmin_Proxy_InstructionText", "");
             // AddButtonText is used as the button's inner text and is not sent in the client
             // configuration.
             HtmlButton addItemButton = new HtmlButton { ID = "addButton", InnerText = AddButtonText };

@@ -87,7 +87,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Security
             base.CreateChildControls();
 
             // Empty default means no instruction text is shown when the resource is missing.
-            InstructionText = GetTextFromResources("", "LayersAdmin_CreateUser_InstructionText", "");
+            InstructionText = GetTextFromResources(InstructionText, "LayersAdmin_CreateUser_InstructionText", "");
 
             if (m_formMode == Mode.Create)
             {

@@ -62,7 +62,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Security
         protected override void CreateChildControls()
         {
             base.CreateChildControls();
-            this.InstructionText = this.GetTextFromResources(string.Empty, "LayersAdmin_Groups_InstructionText", string.Empty);
+            this.InstructionText = this.GetTextFromResources(this.InstructionText, "LayersAdmin_Groups_InstructionText", string.Empty);
 
             // Groups List...
             this.m_groupsPanel = new HtmlGenericControl("div") { ID = "GroupsPanel" };
