@@ -250,7 +250,8 @@ namespace Talbenor.Web.UI.Controls.Admin.Searches
 					break;
 				case ControlState.ManageSingle:
 					//In this mode only the SearchUI user controls is shown.
-					modeConfig = GetSearchUIConfig(searches[0]);
+					// With no stored search, the empty one of Add mode is shown, as ReportItControl does.
+					modeConfig = GetSearchUIConfig(searches.Length > 0 ? searches[0] : new SingleSearchData { SearchID = -1, MapID = (int)mapId });
 					break;
 			}
 			
