@@ -62,7 +62,7 @@ namespace Talbenor.Web.UI.Tests.Configuration
             IDBConfigReader reader = Utilities.GetConfigConnector();
             Assert.Equal("tiles", reader.GetCredentialByLayerId(4, "xyz").UserName);
             Assert.Equal("maps", reader.GetCredentialByLayerId(4, "wms").UserName);
-            Assert.Null(reader.GetCredentialByLayerId(4, "tilecache"));
+            Assert.Null(reader.GetCredentialByLayerId(4, "tilecache").UserName);
         }
     }
 }

@@ -443,10 +443,8 @@ namespace Talbenor.Configuration.Connectors
             string layerName = GetString(row, "LayerName");
             wfs.Layers = string.IsNullOrEmpty(layerName) ? new string[0] : new[] { layerName };
             int? styleMapId = GetNullableInt(row, "StyleMapID");
-            if (styleMapId.HasValue)
-            {
-                wfs.DrawingStyles = GetDrawingStyles(styleMapId.Value, "wfsStyleMap" + layerId.ToString(CultureInfo.InvariantCulture));
-            }
+            // With no style map, an empty set: the WFS layer editor reads its map name unchecked.
+            wfs.DrawingStyles = styleMapId.HasValue ? GetDrawingStyles(styleMapId.Value, "wfsStyleMap" + layerId.ToString(CultureInfo.InvariantCulture)) : new DrawingStyles();
             return wfs;
         }
 

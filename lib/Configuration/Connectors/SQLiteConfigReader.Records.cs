@@ -197,16 +197,16 @@ namespace Talbenor.Configuration.Connectors
             return problems;
         }
 
-        /// <summary>The proxy credential stored for a layer, or null.</summary>
+        /// <summary>The proxy credential stored for a layer, or an empty one (the layer editors read it unchecked).</summary>
         /// <param name="layerId">Layer ID.</param>
         /// <param name="layerType">Layer kind: "wms", "wmsfromcapabilities", "tilecache", "xyz", "wmts"...</param>
-        /// <returns>The credential or null.</returns>
+        /// <returns>The credential; with no user name or password when none is stored.</returns>
         public Credential GetCredentialByLayerId(int layerId, string layerType)
         {
             DataTable table = Query("SELECT UserName, Password FROM LayerCredentials WHERE LayerType = @p0 AND LayerID = @p1", layerType, layerId);
             if (table.Rows.Count == 0)
             {
-                return null;
+                return new Credential();
             }
             return new Credential { UserName = GetString(table.Rows[0], "UserName"), Password = GetString(table.Rows[0], "Password") };
         }
