@@ -368,6 +368,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                     NameValue = wfs.Name,
                     UrlValue = url,
                     VersionValue = wfs.Version,
+                    CopyrightValue = wfs.Copyright,
                     IsBaseLayerValue = wfs.IsBaseLayer,
                     IncludeInLayerTreeValue = wfs.IncludeInLayerTree,
                     VisibleValue = wfs.Visible,

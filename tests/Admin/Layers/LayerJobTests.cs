@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
+using Jint;
 using Talbenor.Configuration;
 using Talbenor.Web.UI.Controls.Admin;
 using Talbenor.Web.UI.Tests.Configuration;
@@ -65,6 +67,21 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
             return additional ? AdminPage.RefreshAdditionalLayersControl("layers", "ph", Map) : AdminPage.RefreshLayersControl("layers", "ph", Map);
         }
 
+        /// <summary>
+        /// Runs the editor scripts of a refreshed list with the editor class recording its settings (o), and
+        /// evaluates an expression over the first editor's settings.
+        /// </summary>
+        private static string RunEditorScript(string html, string scriptClass, string expression)
+        {
+            var engine = new Engine();
+            engine.Execute("var Talbenor = { UI: { Admin: { ManageLayers: { " + scriptClass + ": function (o) { Talbenor.o = o; } } } } };");
+            foreach (Match script in Regex.Matches(html, @"<script type=""text/javascript"">(.*?)</script>", RegexOptions.Singleline))
+            {
+                engine.Execute(script.Groups[1].Value);
+            }
+            return engine.Evaluate("(function (o) { return String(" + expression + "); })(Talbenor.o)").ToString();
+        }
+
         [Theory]
         [MemberData(nameof(LayerKinds))]
         public void EachLayerKindIsSavedEditedAndRemovedFromTheAdminPage(string scriptClass, bool additional, Func<int, string, bool> save, Func<int, bool> remove)
@@ -74,8 +91,8 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
             Assert.NotNull(added);
 
             string html = Refresh(additional);
-            Assert.Contains("new Talbenor.UI.Admin.ManageLayers." + scriptClass + "(", html);
             Assert.Contains("First layer", html);
+            Assert.Equal("(c)", RunEditorScript(html, scriptClass, "[o.copyright, o.copyrightValue].filter(function (c) { return c !== undefined; }).concat(['(c)'])[0]"));
 
             Assert.True(save(added.LayerId, "Renamed layer"));
             Assert.Null(Stored(additional, "First layer"));

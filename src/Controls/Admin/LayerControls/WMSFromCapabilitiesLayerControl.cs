@@ -1119,7 +1119,7 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
 
             if (!string.IsNullOrEmpty(this.m_projectionValue))
             {
-                fieldValues.Add(string.Format("projection:{0}", this.m_projectionValue));
+                fieldValues.Add(string.Format("projection:'{0}'", this.m_projectionValue));
             }
             fieldValues.Add(string.Format("exceptions:{0}", GetJsonString(EscapeInvalidJavascriptChars(this.m_exceptionsValue))));
 
