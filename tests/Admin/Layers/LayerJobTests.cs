@@ -6,6 +6,7 @@ using Jint;
 using Talbenor.Configuration;
 using Talbenor.Web.UI.Controls.Admin;
 using Talbenor.Web.UI.Tests.Configuration;
+using Talbenor.Web.UI.Tests.Configuration.Write;
 using Xunit;
 
 namespace Talbenor.Web.UI.Tests.Admin.Layers
@@ -101,6 +102,19 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
             Assert.True(remove(added.LayerId));
             Assert.Null(Stored(additional, "Renamed layer"));
             Assert.DoesNotContain("new Talbenor.UI.Admin.ManageLayers." + scriptClass + "(", Refresh(additional));
+        }
+
+        [Fact]
+        public void TileCacheLayersKeepTheResolutionsOfTheCacheMetadata()
+        {
+            Assert.True(AdminPage.AddUpdateTileCacheLayer(Map, -1, "text metadata", new[] { Server + "tiles" }, "basemap", 1, true, 1, true, 1, true, 256, 256, "(c)", false, null, null, null));
+            Assert.True(AdminPage.AddUpdateXYZLayer(Map, -1, "json metadata", new[] { Server + "tiles/townplan/" }, true, false, 1, "(c)", 256, 256, 1, false, null, null, null));
+            Assert.True(AdminPage.AddUpdateXYZLayer(Map, -1, "no metadata", new[] { "http://127.0.0.1:9/tiles" }, true, false, 1, "(c)", 256, 256, 1, false, null, null, null));
+
+            Assert.Equal(896.0, Convert.ToDouble(WriteDb.Scalar("SELECT Resolution FROM LayerResolutions WHERE LayerType = 'tilecache' AND ResolutionIndex = 0")));
+            Assert.Equal(11, WriteDb.Count("SELECT COUNT(*) FROM LayerResolutions WHERE LayerType = 'tilecache'"));
+            Assert.Equal(6, WriteDb.Count("SELECT COUNT(*) FROM LayerResolutions WHERE LayerType = 'xyz' AND LayerID = @p0", Stored(false, "json metadata").LayerId));
+            Assert.Equal(0, WriteDb.Count("SELECT COUNT(*) FROM LayerResolutions WHERE LayerID = @p0", Stored(false, "no metadata").LayerId));
         }
     }
 }
