@@ -89,10 +89,10 @@ namespace Talbenor.Configuration.Connectors
         /// <returns>The problems or null.</returns>
         Problems GetReportConfiguration(string reportName);
 
-        /// <summary>The proxy credential stored for a layer, or an empty one.</summary>
+        /// <summary>The proxy credential stored for a layer, or an empty one (the layer editors read it unchecked).</summary>
         /// <param name="layerId">Layer ID.</param>
         /// <param name="layerType">Layer kind: "wms", "wmsfromcapabilities", "tilecache", "xyz", "wmts"...</param>
-        /// <returns>The credential; with no user name or password when none is stored.</returns>
+        /// <returns>The credential.</returns>
         Credential GetCredentialByLayerId(int layerId, string layerType);
 
         /// <summary>Every notice board, with its columns, notices and layers (admin).</summary>

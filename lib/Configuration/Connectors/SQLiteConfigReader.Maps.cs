@@ -443,7 +443,7 @@ namespace Talbenor.Configuration.Connectors
             string layerName = GetString(row, "LayerName");
             wfs.Layers = string.IsNullOrEmpty(layerName) ? new string[0] : new[] { layerName };
             int? styleMapId = GetNullableInt(row, "StyleMapID");
-            // With no style map, an empty set: the WFS layer editor reads its map name unchecked.
+            // A layer without a style map has an empty style set (the admin editor reads its name).
             wfs.DrawingStyles = styleMapId.HasValue ? GetDrawingStyles(styleMapId.Value, "wfsStyleMap" + layerId.ToString(CultureInfo.InvariantCulture)) : new DrawingStyles();
             return wfs;
         }

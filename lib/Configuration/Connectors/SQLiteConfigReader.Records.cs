@@ -197,10 +197,10 @@ namespace Talbenor.Configuration.Connectors
             return problems;
         }
 
-        /// <summary>The proxy credential stored for a layer, or an empty one (the layer editors read it unchecked).</summary>
+        /// <summary>The proxy credential stored for a layer, or null.</summary>
         /// <param name="layerId">Layer ID.</param>
         /// <param name="layerType">Layer kind: "wms", "wmsfromcapabilities", "tilecache", "xyz", "wmts"...</param>
-        /// <returns>The credential; with no user name or password when none is stored.</returns>
+        /// <returns>The credential or null.</returns>
         public Credential GetCredentialByLayerId(int layerId, string layerType)
         {
             DataTable table = Query("SELECT UserName, Password FROM LayerCredentials WHERE LayerType = @p0 AND LayerID = @p1", layerType, layerId);

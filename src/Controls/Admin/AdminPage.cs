@@ -1414,7 +1414,7 @@ namespace Talbenor.Web.UI.Controls.Admin
 
                 if(!string.IsNullOrEmpty(version))
                 {
-                    var type = Type.GetType("Talbenor.Configuration.Parser.WFSVersion" + version.Replace(".", "_") + ",Talbenor.Lib");
+                    var type = typeof(WFSParserBase).Assembly.GetType("Talbenor.Configuration.Parser.WFSVersion" + version.Replace(".", "_"));
                     var types = new Type[0]; ;
                     if(type != null)
                     {
