@@ -195,6 +195,7 @@ namespace Talbenor.Web.UI.Controls.Admin.DatabaseConnections
                     {
                         NameValue = wsConn.Name,
                         DataSourceValue = wsConn.DataSource,
+                        UserIDValue = wsConn.UserID,
                         PasswordValue = wsConn.Password
                     };
                     break;
@@ -597,8 +598,6 @@ namespace Talbenor.Web.UI.Controls.Admin.DatabaseConnections
 
             this.AddControlToEditView(dsText, new Label() { Text = GetTextFromResources(this.DataSourceLabel, "LayersAdmin_WebServiceConnectionControl_URL", "URL") });
 
-            // GetControl never sets UserIDValue for web service connections, so this field starts
-            // empty.
             TextBox userIDText = new TextBox()
             {
                 ID = "userIDTextBox",
