@@ -49,6 +49,13 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
             return this;
         }
 
+        /// <summary>Makes this request the current one (as during a page method) and returns its context.</summary>
+        public HttpContext MakeCurrent()
+        {
+            HttpContext.Current = new HttpContext(this);
+            return HttpContext.Current;
+        }
+
         /// <summary>Runs the handler on this request and returns its context (response flushed).</summary>
         public HttpContext Run(IHttpHandler handler)
         {

@@ -35,7 +35,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
         /// </summary>
         internal static string RenderLicensedBranch(Control control)
         {
-            var page = new Page { EnableEventValidation = false };
+            var page = new FormPage { EnableEventValidation = false };
             page.Controls.Add(control);
             EnsureAll(control);
             var writer = new StringWriter();
@@ -66,6 +66,14 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
                 Assert.Contains(">AerialWithLabels</option>", html);
                 Assert.Contains(">Satellite</option>", html);
                 Assert.Contains(">Palette</option>", html);
+            }
+        }
+
+        /// <summary>A page whose controls render as inside its server form.</summary>
+        private sealed class FormPage : Page
+        {
+            public override void VerifyRenderingInServerForm(Control control)
+            {
             }
         }
 
