@@ -104,5 +104,15 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
                 System.IO.File.Delete(outside);
             }
         }
+
+        [Fact]
+        public void TheManagePanelHoldsTheWatermarkTable()
+        {
+            var control = new ManageWatermarksControl { ID = "watermarks" };
+            string html = LayerEditorTests.RenderLicensedBranch(control);
+
+            Assert.Contains("id=\"watermarks_watermarksTable\"", html);
+            Assert.Contains("new Talbenor.UI.Admin.ManageWatermarksControl(", control.GetJSObject());
+        }
     }
 }
