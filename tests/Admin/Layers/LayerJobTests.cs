@@ -41,7 +41,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
             yield return Kind("GoogleLayerControl", false, (id, n) => AdminPage.AddUpdateGoogleLayer(Map, id, n, true, true, true, 1), id => AdminPage.RemoveGoogleLayer(Map, id));
             yield return Kind("GeognoSIS8LayerControl", false, (id, n) => AdminPage.AddUpdateGeognoSIS8Layer(Map, id, n, Server + "geognosis", 1, true, "(c)", 256, 256, "maps/town.swd", 1, true, false), id => AdminPage.RemoveGeognoSIS8Layer(Map, id));
             yield return Kind("OpenStreetMapControl", false, (id, n) => AdminPage.AddUpdateOSMLayer(Map, id, n, new[] { Server + "tiles/basemap/${z}/${x}/${y}.png" }, true, false, true, "(c)", 19), id => AdminPage.RemoveOSMLayer(Map, id));
-            yield return Kind("XYZLayerControl", false, (id, n) => AdminPage.AddUpdateXYZLayer(Map, id, n, new[] { Server + "tiles/townplan" }, true, false, 1, "(c)", 256, 256, 1, true, Server + "proxy", "mapuser", "mappass"), id => AdminPage.RemoveXYZLayer(Map, id));
+            yield return Kind("XYZLayerControl", false, (id, n) => AdminPage.AddUpdateXYZLayer(Map, id, n, new[] { Server + "tiles/townplan" }, true, false, 1, "(c)", 256, 256, 1, true, Server + "proxy", "mapuser", "mappass"), id => AdminPage.RemoveXYZLayer(Map, id), "mapuser:mappass");
             yield return Kind("TileCacheLayerControl", false, (id, n) => AdminPage.AddUpdateTileCacheLayer(Map, id, n, new[] { Server + "tiles" }, "basemap", 1, true, 1, true, 1, true, 256, 256, "(c)", false, null, null, null), id => AdminPage.RemoveTileCacheLayer(Map, id));
             yield return Kind("WFSLayerControl", false, (id, n) => AdminPage.AddUpdateWFSLayer(Map, id, n, new[] { Server + "wfs" }, "(c)", "1.1.0", false, true, true, 1, 1, true, "geometry", "tb", "http://stand-in.invalid/ns/tb", "500", false, -1, "parks", false), id => AdminPage.RemoveWFSLayer(Map, id));
             yield return Kind("WMSFromCapabilitiesLayerControl", false, (id, n) => AdminPage.AddUpdateWMSFromCapabilitiesLayer(Map, id, n, Urls, true, false, 1, 2, true, true, 1, false, false, false, "(c)", 0, null, null, false, true, false, 1, null, 256, 256, true, false, null, null, null), id => AdminPage.RemoveWMSFromCapabilitiesLayer(Map, id));
@@ -51,9 +51,9 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
             yield return Kind("AdditionalGeognoSIS8LayerControl", true, (id, n) => AdminPage.AddUpdateAdditionalGeognoSIS8Layer(Map, id, n, "maps/extra.swd"), id => AdminPage.RemoveAdditionalGeognoSIS8Layer(Map, id));
         }
 
-        private static object[] Kind(string scriptClass, bool additional, Func<int, string, bool> save, Func<int, bool> remove)
+        private static object[] Kind(string scriptClass, bool additional, Func<int, string, bool> save, Func<int, bool> remove, string proxy = "no proxy")
         {
-            return new object[] { scriptClass, additional, save, remove };
+            return new object[] { scriptClass, additional, save, remove, proxy };
         }
 
         private static Overlay Stored(bool additional, string name)
@@ -85,7 +85,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
 
         [Theory]
         [MemberData(nameof(LayerKinds))]
-        public void EachLayerKindIsSavedEditedAndRemovedFromTheAdminPage(string scriptClass, bool additional, Func<int, string, bool> save, Func<int, bool> remove)
+        public void EachLayerKindIsSavedEditedAndRemovedFromTheAdminPage(string scriptClass, bool additional, Func<int, string, bool> save, Func<int, bool> remove, string proxy)
         {
             Assert.True(save(-1, "First layer"));
             Overlay added = Stored(additional, "First layer");
@@ -94,6 +94,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
             string html = Refresh(additional);
             Assert.Contains("First layer", html);
             Assert.Equal("(c)", RunEditorScript(html, scriptClass, "[o.copyright, o.copyrightValue].filter(function (c) { return c !== undefined; }).concat(['(c)'])[0]"));
+            Assert.Equal(proxy, RunEditorScript(html, scriptClass, "o.useProxy ? o.proxyUserName + ':' + o.proxyPassword : 'no proxy'"));
 
             Assert.True(save(added.LayerId, "Renamed layer"));
             Assert.Null(Stored(additional, "First layer"));
@@ -115,6 +116,17 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
             Assert.Equal(11, WriteDb.Count("SELECT COUNT(*) FROM LayerResolutions WHERE LayerType = 'tilecache'"));
             Assert.Equal(6, WriteDb.Count("SELECT COUNT(*) FROM LayerResolutions WHERE LayerType = 'xyz' AND LayerID = @p0", Stored(false, "json metadata").LayerId));
             Assert.Equal(0, WriteDb.Count("SELECT COUNT(*) FROM LayerResolutions WHERE LayerID = @p0", Stored(false, "no metadata").LayerId));
+        }
+
+        [Fact]
+        public void AWMTSLayerSavedFromTheCapabilitiesOffersThemAgainInItsEditor()
+        {
+            WMTSSettings capabilities = AdminPage.GetWMTSCapabilities(Server + "keyed/wmts", "stand-in-key", "key", false, null, null);
+            Assert.True(AdminPage.AddUpdateWMTSLayer(Map, -1, "Town plan", "(c)", new[] { Server + "keyed/wmts" }, "townplan", capabilities.MatrixSets[0].Identifier, 0, "KVP", true, 1, "png", 1, false, true, 1, false, "default", capabilities, false, null, null, null, "stand-in-key", "key"));
+
+            string html = Refresh(false);
+            Assert.Equal("townplan", RunEditorScript(html, "WMTSLayerControl", "o.returnedCapabilitiesData.Layers.map(function (l) { return l.Identifier; }).filter(function (i) { return i === o.layerName; })[0]"));
+            Assert.Equal("stand-in-key", RunEditorScript(html, "WMTSLayerControl", "o.apiKey"));
         }
     }
 }
