@@ -29,6 +29,21 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
             m_db.Dispose();
         }
 
+        [Fact]
+        public void TheManagePanelsListTheStoredLayersInTheirEditors()
+        {
+            Assert.True(AdminPage.AddUpdateBingLayer("main", -1, "Aerial view", 2, "bing-key", true));
+            Assert.True(AdminPage.AddUpdateAdditionalGeognoSIS8Layer("main", -1, "Extra file", "maps/extra.swd"));
+
+            string layers = RenderLicensedBranch(new ManageLayersControl { ID = "manage", MapName = "main" });
+            string additional = RenderLicensedBranch(new ManageAdditionalLayersControl { ID = "manageAdditional", MapName = "main" });
+
+            Assert.Contains(">Aerial view</span>", layers);
+            Assert.Contains("id=\"manage_BingLayer1_ApiKeyTextBox\"", layers);
+            Assert.Contains(">Extra file</span>", additional);
+            Assert.DoesNotContain("Extra file", layers);
+        }
+
         /// <summary>
         /// Builds the control and its children on a page, as the page's pre-render does, and renders what its
         /// licensed branch renders.
