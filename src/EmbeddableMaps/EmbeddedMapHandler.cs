@@ -19,7 +19,7 @@ namespace Talbenor.Web.UI.EmbeddableMaps
 	{
 		public bool IsReusable
 		{
-			get { return true; }
+			get { return false; }
 		}
         
 		private bool m_mapSymbol = false;
@@ -34,6 +34,7 @@ namespace Talbenor.Web.UI.EmbeddableMaps
 		{
 
 			m_mapSymbol = false;
+			m_controlsString = "";
 			                                                                
 			Map map = new Map();
 			bool boolTemp = false;

@@ -1410,9 +1410,9 @@ namespace Talbenor.Web.UI.OpenLayers
 				for (int i = 0; i < m_mapConfig.KnownProjections.Projections.Length; i++)
 				{
 					Projection p = m_mapConfig.KnownProjections.Projections[i];
-					// The Contains check compares a resource name against a list of URLs.
 					if (m_mapConfig.KnownProjections.EmbeddedProjections.ContainsKey(p.Code) &&
-						!urls.Contains(m_mapConfig.KnownProjections.EmbeddedProjections[p.Code]))
+						!urls.Contains(csm.GetWebResourceUrl(m_mapConfig.KnownProjections.GetType(),
+							m_mapConfig.KnownProjections.EmbeddedProjections[p.Code])))
 						urls.Add(csm.GetWebResourceUrl(m_mapConfig.KnownProjections.GetType(),
 							m_mapConfig.KnownProjections.EmbeddedProjections[p.Code]));
 				}
