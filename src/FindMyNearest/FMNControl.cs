@@ -632,7 +632,7 @@ namespace Talbenor.Web.UI.FindMyNearest
 
                     sbRowData.Append("</table>");
 
-                    string iconName = string.Format("{0}icon", ReplaceInvalidChars(item.OverlayName));
+                    string iconName = string.Format("Talbenor.FMN.Icons.{0}", ReplaceInvalidChars(item.OverlayName));
 
                     sb.AppendFormat(CultureInfo.InvariantCulture.NumberFormat, "Talbenor.addMarker({0},{1},{2},'{3}', '{4}', 'FMN');", item.X, item.Y, iconName, sbRowData.ToString(), item.ItemName.Replace("'", "\\'"));
                 }
