@@ -646,7 +646,7 @@ namespace Talbenor.Web.UI.Reporting
         {
             get
             {
-                if (Page.Session["currentProblems"] == null)
+                if (m_currentProblems == null)
                 {
                     m_currentProblems = (Problems)Page.Session["currentProblems"];
                 }
@@ -781,7 +781,7 @@ namespace Talbenor.Web.UI.Reporting
                             // e-mail link, so a URL like page.aspx?theme=a becomes page.aspx.
                             string link = Page.Request.Url.AbsoluteUri.Split('?')[0];// allows linking of multiple themes.
 
-                            report.SendEmail(m_emailProblemTypeText, m_emailProblemDescriptionText, m_emailReportedByText, m_emailLocationText, m_emailLinkText, link, zoomLevel, mapScale);
+                            report.SendEmail(m_emailProblemTypeText, m_emailProblemDescriptionText, m_emailReportedByText, m_emailLocationText, m_emailLinkText, link, (int)mapScale, -1);
                         }
                     }
                     catch (Exception ex)

@@ -28,9 +28,10 @@ namespace Talbenor.Web.UI.Tests.Map
         /// A request through the host's worker (so that Server.MapPath finds files under the application folder,
         /// the test's bin folder).
         /// </summary>
-        public Requests(string page, string query, bool mapsPaths)
+        public Requests(string page, string query, bool mapsPaths, HttpSessionStateContainer session = null)
         {
             Context = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest(page, query, Body));
+            SessionStateUtility.AddHttpSessionStateToContext(Context, session ?? NewSession());
             HttpContext.Current = Context;
         }
 
