@@ -2848,9 +2848,8 @@ namespace Talbenor.Web.UI.FindMyNearest
 		private string GetOperatorsJSON()
 		{
 			QueryConfiguration config = (QueryConfiguration)ConfigurationManager.GetSection("spatialquery");
-			string o = null;
-			// With no operators configured the method returns null, and String.Format writes null
-			// as empty text in the operatorConfigs slot.
+			// With no operators configured the client gets an empty list.
+			string o = "[]";
 			if (config.Operators != null && config.Operators.Length > 0)
 			{							
 				StringBuilder operators = new StringBuilder("[");
