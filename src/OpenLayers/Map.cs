@@ -1359,13 +1359,12 @@ namespace Talbenor.Web.UI.OpenLayers
 			}
 
 			// The map script is built during PreRender, after add-in controls have been created,
-			// so they are included. The script block key is shared, so only one map's script is
-			// registered per page through this fallback.
+			// so they are included. Each map registers its script under its own key.
 			string jsToRender = RenderJS();
-			if (!RenderJavascript("mapscript", jsToRender))
+			if (!RenderJavascript("mapscript" + ID, jsToRender))
 			{
-				if (!Page.ClientScript.IsClientScriptBlockRegistered(typeof(ControlBase), "mapscript"))
-					Page.ClientScript.RegisterClientScriptBlock(typeof(ControlBase), "mapscript", jsToRender);
+				if (!Page.ClientScript.IsClientScriptBlockRegistered(typeof(ControlBase), "mapscript" + ID))
+					Page.ClientScript.RegisterClientScriptBlock(typeof(ControlBase), "mapscript" + ID, jsToRender);
 			}
 
 			if (Context.Trace.IsEnabled)
