@@ -296,7 +296,8 @@ namespace Talbenor.Web.UI.Util
         {
             Talbenor.Configuration.AddIn[] dbAddIns = ConfigurationManager.GetAddIns(mapName);
             // Lazy query; it is re-enumerated for every authenticated add-in checked below.
-            IEnumerable<Claim> addInClaims = principal.Claims.Where(c => c.Type == "Talbenor.Web.Security.User.AddIn");
+            // With no principal (an embedded map has no page user) no authenticated add-in is given.
+            IEnumerable<Claim> addInClaims = principal == null ? Enumerable.Empty<Claim>() : principal.Claims.Where(c => c.Type == "Talbenor.Web.Security.User.AddIn");
             List<AddIn> addIns = new List<AddIn>();
 
             foreach (AddIn addIn in m_addIns)

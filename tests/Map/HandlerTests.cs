@@ -56,6 +56,16 @@ namespace Talbenor.Web.UI.Tests.Map
             Assert.Equal(urls.Distinct(), urls);
         }
 
+        [Fact]
+        public void EmbeddedMapAllowingAddInsIsServedToAnAnonymousPage()
+        {
+            m_db.AddMap("embed");
+
+            string script = new Requests("embed.axd", "mapid=emb&mapname=embed&allowAddIns=true").Run(new EmbeddedMapHandler());
+
+            Assert.Contains("Talbenor.initemb = function (){", script);
+        }
+
         [Theory]
         [InlineData("mapname=embed", "mapid")]
         [InlineData("mapid=emb", "mapname")]
