@@ -281,12 +281,10 @@ namespace Talbenor.Web.UI
 
         protected string GetLoadingJson()
         {
-            // This uses the raw fields, not the property getters. A null image, CSS class or text
-            // becomes an empty string here, so the "Loading...." default is not applied. The
-            // values are also not escaped, so a quote in them ends the literal. Width and height
-            // use the getters and so default to 16.
+            // The values are not escaped, so a quote in them ends the literal. Every value comes
+            // from its getter, with its default.
             return string.Format("{{ image:'{0}',imageHeight:{1},imageWidth:{2}, cssClass:'{3}', text:'{4}'}}",
-                m_loadingImage, LoadingImageHeight, LoadingImageWidth,m_loadingPanelCssClass,m_loadingText);
+                LoadingImage, LoadingImageHeight, LoadingImageWidth, LoadingPanelCssClass, LoadingText);
         }
 	}
 }
