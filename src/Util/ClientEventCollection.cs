@@ -136,8 +136,7 @@ namespace Talbenor.Web.UI.Util
         }
 
         /// <summary>
-        /// Unlike the framework version, a null Scope is written as nothing, leaving an empty
-        /// argument, so callers should set Scope here.
+        /// As in the framework version, a null Scope is written as null.
         /// </summary>
         public string GetRegisterEventString(string controlId, string eventType)
         {
@@ -148,7 +147,7 @@ namespace Talbenor.Web.UI.Util
                 for (int i = 0; i < List.Count; i++)
                 {
                     ClientEvent eventInstance = this[i] as ClientEvent;
-                    builder.AppendFormat("{0}.events.register('{1}', {2}, {3});\r\n", controlId, eventType, eventInstance.Scope, eventInstance.Eventhandler);
+                    builder.AppendFormat("{0}.events.register('{1}', {2}, {3});\r\n", controlId, eventType, eventInstance.Scope == null ? "null" : eventInstance.Scope, eventInstance.Eventhandler);
                 }
             }
 

@@ -1,0 +1,54 @@
+using Jint;
+using Talbenor.Web.UI.OpenLayers;
+using Talbenor.Web.UI.Util;
+using Xunit;
+
+namespace Talbenor.Web.UI.Tests.Map
+{
+    /// <summary>
+    /// What the map's controls write into the map script where no licence check stands in the way: the GeognoSIS
+    /// filter display and dialog, and the client event registrations the map and its controls emit. Each script
+    /// is run against recording stand-ins for the client classes.
+    /// </summary>
+    public class MapControlScriptTests
+    {
+        private const string Fakes =
+            "var window = this; var Talbenor = { OpenLayers: { GeognosisFilterDisplayControl: function (o) { this.o = o; }, GeognosisFilterModalDialog: function (o) { this.o = o; } }," +
+            " Framework: { events: { registered: [], register: function (t, s, h) { this.registered.push(t + ':' + s + ':' + h()); } } } };" +
+            "var filter = { name: 'filter' }, display = { name: 'display' }, registered = [];" +
+            "var sel = { events: { register: function (t, s, h) { registered.push(t + ':' + s + ':' + h()); } } };" +
+            "function onInit() { return 'init'; }";
+
+        [Fact]
+        public void FilterDisplayAndDialogAreCreatedWithTheirOptions()
+        {
+            new Requests("Map.aspx", "");
+            var display = new GeognosisFilterDisplayControl("filter", "display", new GeognosisFilterDisplayLabels()) { ID = "filterDisplay", AutoActivate = true };
+            var dialog = new GeognosisFilterModalDialog { ID = "filterDialog", TitleText = "Query 'link'" };
+
+            var engine = new Engine();
+            engine.Execute(Fakes);
+            engine.Execute("var filterDisplay, filterDialog;" + display.Render("map") + dialog.Render("map"));
+
+            Assert.Equal("filterDisplay filter display true No items found.",
+                engine.Evaluate("var o = filterDisplay.o; o.id + ' ' + o.filterControl.name + ' ' + o.displayControl.name + ' ' + o.autoActivate + ' ' + o.labels.noItemsFound").ToString());
+            Assert.Equal("filterDialog Query 'link'", engine.Evaluate("filterDialog.o.id + ' ' + filterDialog.o.titleText").ToString());
+        }
+
+        [Theory]
+        [InlineData(null, "null")]
+        [InlineData("window", "[object Object]")]
+        public void ClientEventsAreRegisteredWithOrWithoutAScope(string scope, string expectedScope)
+        {
+            var events = new ClientEventCollection();
+            events.Add(new ClientEvent("onInit", scope));
+
+            var engine = new Engine();
+            engine.Execute(Fakes);
+            engine.Execute(events.GetFrameworkRegisterEventString("mapafterinit") + events.GetRegisterEventString("sel", "featurehighlighted"));
+
+            Assert.Equal("mapafterinit:" + expectedScope + ":init", engine.Evaluate("Talbenor.Framework.events.registered.join()").ToString());
+            Assert.Equal("featurehighlighted:" + expectedScope + ":init", engine.Evaluate("registered.join()").ToString());
+        }
+    }
+}
