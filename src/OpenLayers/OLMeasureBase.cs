@@ -59,8 +59,8 @@ namespace Talbenor.Web.UI.OpenLayers
 		/// <returns>Returns a JavaScript string containing the list of client event handlers used.</returns>
 		protected override string GetClientEventHandlers()
 		{
-            // The base handlers may already be a complete events.on(...) statement or empty; the
-            // measure entries are joined after them with a comma.
+            // The base handlers (activate/deactivate) are a bare list or empty; the measure
+            // entries are joined after them with a comma, and the whole list is registered.
             string strHandlers = base.GetClientEventHandlers();
             if (!String.IsNullOrEmpty(m_clientMeasurementHandler) || !String.IsNullOrEmpty(m_clientMeasurePartialHandler))
             {
@@ -76,13 +76,12 @@ namespace Talbenor.Web.UI.OpenLayers
                     sb.Remove(sb.Length - 1, 1);
 
                 strHandlers = sb.ToString();
-
-                if (!String.IsNullOrEmpty(strHandlers))
-                {
-                    // Braces are doubled to emit literal braces, e.g. ID "m1" and handler "f"
-                    // give: m1.events.on({ measure: f } );
-                    strHandlers = string.Format("{0}.events.on({{ {1} }} );", ID, strHandlers);
-                }                
+            }
+            if (!String.IsNullOrEmpty(strHandlers))
+            {
+                // Braces are doubled to emit literal braces, e.g. ID "m1" and handler "f"
+                // give: m1.events.on({ measure: f } );
+                strHandlers = string.Format("{0}.events.on({{ {1} }} );", ID, strHandlers);
             }
             return strHandlers;
 		}

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Jint;
 using Talbenor.Web.UI.OpenLayers;
 using Talbenor.Web.UI.Util;
@@ -33,6 +34,22 @@ namespace Talbenor.Web.UI.Tests.Map
             Assert.Equal("filterDisplay filter display true No items found.",
                 engine.Evaluate("var o = filterDisplay.o; o.id + ' ' + o.filterControl.name + ' ' + o.displayControl.name + ' ' + o.autoActivate + ' ' + o.labels.noItemsFound").ToString());
             Assert.Equal("filterDialog Query 'link'", engine.Evaluate("filterDialog.o.id + ' ' + filterDialog.o.titleText").ToString());
+        }
+
+        [Theory]
+        [InlineData("on", null, "activate")]
+        [InlineData("on", "done", "activate,measure")]
+        [InlineData(null, "done", "measure")]
+        public void MeasureHandlersAreRegisteredOnTheControl(string activated, string measured, string expected)
+        {
+            var measure = new OLMeasureLine { ID = "m1", ClientControlActivated = activated, ClientMeasurementHandler = measured };
+            string handlers = (string)typeof(OLMeasureBase).GetMethod("GetClientEventHandlers", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(measure, null);
+
+            var engine = new Engine();
+            engine.Execute("var on = 1, done = 2, m1 = { events: { on: function (o) { this.keys = Object.keys(o).join(); } } };");
+            engine.Execute(handlers);
+
+            Assert.Equal(expected, engine.Evaluate("m1.events.keys").ToString());
         }
 
         [Theory]
