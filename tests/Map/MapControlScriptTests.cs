@@ -36,6 +36,18 @@ namespace Talbenor.Web.UI.Tests.Map
             Assert.Equal("filterDialog Query 'link'", engine.Evaluate("filterDialog.o.id + ' ' + filterDialog.o.titleText").ToString());
         }
 
+        [Fact]
+        public void FeatureInfoQueriesTheServersWithTheConfiguredToleranceAndFormat()
+        {
+            var info = new OLFeatureInfo { ID = "fi", ResponseType = FeatureInfoResponseType.html, Mode = FeatureInfoModeEnum.Hover, HoverDelay = 300 };
+            string options = (string)typeof(OLFeatureInfo).GetMethod("GetOptionsJS", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(info, null);
+
+            var engine = new Engine();
+            engine.Execute("var Talbenor = { noVisibleOverlays: 'none visible' }; var o = {" + options + "};");
+
+            Assert.Equal("fi text/html 5 300 true none visible", engine.Evaluate("[o.id, o.infoFormat, o.vendorParams.PIXEL_RADIUS, o.handlerOptions.hover.delay, o.hover, o.eventListeners.nogetfeatureinfo].join(' ')").ToString());
+        }
+
         [Theory]
         [InlineData("on", null, "activate")]
         [InlineData("on", "done", "activate,measure")]
