@@ -48,6 +48,16 @@ namespace Talbenor.Web.UI.Tests.Map
         }
 
         [Fact]
+        public void NoMapInTheStoreOrWebConfigFailsAskingForOne()
+        {
+            new Requests("Map.aspx", "");
+            var map = new OpenLayers.Map { ID = "main" };
+
+            var e = Assert.Throws<System.Configuration.ConfigurationErrorsException>(() => map.GetMapConfiguration());
+            Assert.Contains("set map configuration in your web.config", e.Message);
+        }
+
+        [Fact]
         public void UnknownMapIsSentToMapNotFound()
         {
             m_db.AddMap("main", true);
