@@ -341,9 +341,9 @@ namespace Talbenor.Web.UI.FindMyNearest
 
             HtmlAnchor changeLocationLink = new HtmlAnchor() { HRef = "javascript:void(null)" };
 
-            // The map is found as a window global named by AssociatedMapID, and the single-click
-            // id must match the one the subclass registers on the map.
-            changeLocationLink.Attributes.Add("onclick", String.Format("Talbenor.FMN.EnableClick(window.{1},'{0}_singleClick');return false;", this.m_controlPrefix, this.AssociatedMapID));
+            // The map is the one the map control creates as Talbenor.<AssociatedMapID>, and the
+            // single-click id must match the one the subclass registers on the map.
+            changeLocationLink.Attributes.Add("onclick", String.Format("Talbenor.FMN.EnableClick(Talbenor.{1},'{0}_singleClick');return false;", this.m_controlPrefix, this.AssociatedMapID));
 
             changeLocationLink.InnerText = this.UserSelectedLinkText;
 
