@@ -143,7 +143,10 @@ namespace Talbenor.Web.UI.Tests.Search
             Assert.Equal(200, status);
             Assert.Contains(expected, answer);
             if (connector != null)
+            {
+                Assert.Contains("<td>Central</td>", answer);
                 Assert.Contains("<td><a href=\"http://127.0.0.1/central\" target=\"_blank\">url</a></td>", answer);
+            }
         }
 
         [Theory]
