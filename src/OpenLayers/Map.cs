@@ -1359,13 +1359,12 @@ namespace Talbenor.Web.UI.OpenLayers
 			}
 
 			// The map script is built during PreRender, after add-in controls have been created,
-			// so they are included. The script block key is shared, so only one map's script is
-			// registered per page through this fallback.
+			// so they are included. Each map registers its script under its own key.
 			string jsToRender = RenderJS();
-			if (!RenderJavascript("mapscript", jsToRender))
+			if (!RenderJavascript("mapscript" + ID, jsToRender))
 			{
-				if (!Page.ClientScript.IsClientScriptBlockRegistered(typeof(ControlBase), "mapscript"))
-					Page.ClientScript.RegisterClientScriptBlock(typeof(ControlBase), "mapscript", jsToRender);
+				if (!Page.ClientScript.IsClientScriptBlockRegistered(typeof(ControlBase), "mapscript" + ID))
+					Page.ClientScript.RegisterClientScriptBlock(typeof(ControlBase), "mapscript" + ID, jsToRender);
 			}
 
 			if (Context.Trace.IsEnabled)
@@ -1410,9 +1409,9 @@ namespace Talbenor.Web.UI.OpenLayers
 				for (int i = 0; i < m_mapConfig.KnownProjections.Projections.Length; i++)
 				{
 					Projection p = m_mapConfig.KnownProjections.Projections[i];
-					// The Contains check compares a resource name against a list of URLs.
 					if (m_mapConfig.KnownProjections.EmbeddedProjections.ContainsKey(p.Code) &&
-						!urls.Contains(m_mapConfig.KnownProjections.EmbeddedProjections[p.Code]))
+						!urls.Contains(csm.GetWebResourceUrl(m_mapConfig.KnownProjections.GetType(),
+							m_mapConfig.KnownProjections.EmbeddedProjections[p.Code])))
 						urls.Add(csm.GetWebResourceUrl(m_mapConfig.KnownProjections.GetType(),
 							m_mapConfig.KnownProjections.EmbeddedProjections[p.Code]));
 				}
