@@ -89,7 +89,11 @@ namespace Talbenor.Web.UI.Controls.Print
             catch (Exception) { 
             
             }
-            return new Bitmap(response.GetResponseStream());
+            // The image is copied and the response closed, so its connection to the image host is freed.
+            MemoryStream image = new MemoryStream();
+            using (response)
+                response.GetResponseStream().CopyTo(image);
+            return new Bitmap(image);
         }
 
         private double PixelToM(int Pixel)
@@ -134,9 +138,10 @@ namespace Talbenor.Web.UI.Controls.Print
                 }
 
                 isSuccess = true;
-                var response = request.GetResponse();
-
-                string status = ((HttpWebResponse)response).StatusDescription;
+                using (var response = request.GetResponse())
+                {
+                    string status = ((HttpWebResponse)response).StatusDescription;
+                }
             }
             catch (Exception) {
                 isSuccess = false;

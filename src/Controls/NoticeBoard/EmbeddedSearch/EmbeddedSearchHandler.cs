@@ -96,10 +96,11 @@ namespace Talbenor.Web.UI.Controls.NoticeBoard.EmbeddedSearch
 			qs.GeolocateUncapableText = Utilities.GetResourceString(resourceFile,"NB_GeoLocation_Uncapable_Text");
 			qs.NothingFoundText = Utilities.GetResourceString(resourceFile,"QS_NothingFoundText");
 			
-			context.Response.ContentType = "application/x-javascript";
 			context.Response.ClearHeaders();
 			context.Response.Clear();
 			context.Response.Buffer = true;
+			// Set after ClearHeaders, which would put it back to text/html.
+			context.Response.ContentType = "application/x-javascript";
 			context.Response.Cache.SetCacheability(HttpCacheability.NoCache);
 			context.Response.Cache.SetNoTransforms();
 			context.Response.Cache.SetAllowResponseInBrowserHistory(true);

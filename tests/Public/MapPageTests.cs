@@ -1,0 +1,105 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Web.SessionState;
+using System.Web.UI;
+using Talbenor.Web.UI.Controls;
+using Talbenor.Web.UI.Controls.Button;
+using Talbenor.Web.UI.Controls.Dialog;
+using Talbenor.Web.UI.Controls.OpenLayers;
+using Talbenor.Web.UI.OpenLayers;
+using Talbenor.Web.UI.Tests.Configuration;
+using Xunit;
+
+namespace Talbenor.Web.UI.Tests.Public
+{
+    /// <summary>
+    /// The map page's dialogs, buttons and chrome, each on a page holding the map "Town" from a configuration
+    /// database, run through the page life cycle; then what the licensed branch sends to the client.
+    /// </summary>
+    [Collection("Configuration database")]
+    public class MapPageTests : IDisposable
+    {
+        private readonly ConfigDatabase m_db = new ConfigDatabase();
+        private readonly long m_map;
+        private readonly long m_icon;
+
+        public MapPageTests()
+        {
+            m_icon = m_db.Insert("INSERT INTO Icons (Name, IconFile, IconWidth, IconHeight) VALUES ('Pin', 'img/pin.png', 20, 30)");
+            long extent = m_db.Insert("INSERT INTO Extents (Name, MinX, MinY, MaxX, MaxY) VALUES ('Market Square', 430100, 290200, 430400, 290500)");
+            long knowledge = m_db.Insert("INSERT INTO LocalKnowledge (Name) VALUES ('Near you')");
+            long report = m_db.Insert("INSERT INTO ReportIt (Name, IconID) VALUES ('Street problems', @p0)", m_icon);
+            m_db.Insert("INSERT INTO ReportItProblemTypes (ReportID, Text) VALUES (@p0, 'Pothole')", report);
+            long styles = m_db.Insert("INSERT INTO StyleMaps (Name) VALUES ('town')");
+            m_db.Insert("INSERT INTO Styles (StyleMapID, Intent, StyleType, LineColour, LineDashStyleID, IconID) VALUES (@p0, 0, 0, '#ff0000', 3, @p1)", styles, m_icon);
+            m_db.Insert("INSERT INTO Styles (StyleMapID, Intent, StyleType, TextColour, LineDashStyleID, IconID) VALUES (@p0, 0, 1, '#123456', 3, @p1)", styles, m_icon);
+            m_map = m_db.AddMap("Town");
+            m_db.Insert("UPDATE Map SET SearchByAreaIconID = @p0, ZoomToCoordinateIconID = @p0, LocalKnowledgeID = @p1, ReportID = @p2, StyleMapID = @p3, " +
+                        "GeolocationResolution = 2.5, ShowFrontPage = 1, FrontPageContent = '<p>Welcome</p>', FrontPageWidth = 300, FrontPageHeight = 200 WHERE MapID = @p4",
+                        m_icon, knowledge, report, styles, m_map);
+            m_db.Insert("INSERT INTO Bookmarks (MapID, ExtentID) VALUES (@p0, @p1)", m_map, extent);
+            m_db.Insert("INSERT INTO MapFontSizes (MapID, FontSize) VALUES (@p0, 14)", m_map);
+            m_db.Insert("INSERT INTO MapControls (MapID, ControlID, Visible) VALUES (@p0, 'printMenuItem', 1)", m_map);
+            m_db.Insert("INSERT INTO Urls (UrlID, Url) VALUES (3, 'http://127.0.0.1/help.aspx')");
+            m_db.Insert("INSERT OR REPLACE INTO AppSettings (Key, Value) VALUES ('Talbenor.Web.UI.Share.HideSocialMediaButtons', 'true')");
+            Talbenor.Configuration.ConfigurationManager.ResetMapConfiguration("Town");
+            Talbenor.Configuration.ConfigurationManager.RefreshAppSettings();
+        }
+
+        public void Dispose()
+        {
+            m_db.Dispose();
+        }
+
+        private static string Call(object control, string method)
+        {
+            return (string)control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null)
+                .Invoke(control, null);
+        }
+
+        private static Control Dialog(string name)
+        {
+            switch (name)
+            {
+                case "bookmarks": return new BookmarksDialog { ID = "d", MapId = "map1" };
+                case "drawing": return new DrawingDialog { ID = "d", MapId = "map1" };
+                case "localknowledge": return new LocalKnowledgeDialog { ID = "d", MapId = "map1" };
+                case "reportit": return new ReportItDialog { ID = "d", MapId = "map1" };
+                case "searchbyarea": return new SearchByAreaDialog { ID = "d", MapId = "map1" };
+                case "share": return new ShareDialog { ID = "d", MapId = "map1" };
+                case "zoomtocoordinate": return new ZoomToCoordinateDialog { ID = "d", MapId = "map1" };
+                case "measure": return new MeasureDialog { ID = "d", MapId = "map1" };
+                case "dialogbutton": return new DialogButton { ID = "d", DialogId = "bookmarks", DialogControllerId = "dialogs" };
+                case "linkbutton": return new LinkButton { ID = "d", LinkUrlID = 3 };
+                case "geolocate": return new GeoLocateButton { ID = "d", MapId = "map1", IconId = 1 };
+                case "placepoint": return new PlacePointButton { ID = "d", IconId = "Pin" };
+                default: return new ResetButton { ID = "d", ResetHandler = "onReset" };
+            }
+        }
+
+        [Theory]
+        [InlineData("bookmarks", "bookmarks:{'Market Square': {id: 1, name: \"Market Square\", minX: 430100, minY: 290200, maxX: 430400, maxY: 290500}}")]
+        [InlineData("drawing", "fontSizes:[14]")]
+        [InlineData("localknowledge", "localKnowledgeID:1")]
+        [InlineData("reportit", "Pothole")]
+        [InlineData("searchbyarea", "disablePrint: false")]
+        [InlineData("share", "hideSocialMedia:true")]
+        [InlineData("zoomtocoordinate", "marker:{id: 1, name: \"Pin\", file: \"/img/pin.png\", height: 30, width: 20")]
+        [InlineData("measure", "measureDistanceControlId:'d_measureLine',measureAreaControlId:'d_measureArea'")]
+        [InlineData("dialogbutton", "dialogControllerId:\"dialogs\", dialogId:\"bookmarks\"")]
+        [InlineData("linkbutton", "linkUrl:\"http://127.0.0.1/help.aspx\"")]
+        [InlineData("geolocate", "geolocationResolution: 2.5")]
+        [InlineData("placepoint", "icon:{id: 1, name: \"Pin\"")]
+        [InlineData("reset", "event:{ 'reset': { handler:onReset")]
+        public void ControlConfigComesFromTheMapsConfiguration(string control, string expected)
+        {
+            PublicPage page = new PublicPage("Town");
+            Control dialog = page.Add(Dialog(control));
+
+            page.Run();
+
+            Assert.Contains(expected, Call(dialog, "GetConfig"));
+        }
+    }
+}
