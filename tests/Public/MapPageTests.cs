@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Web.SessionState;
+using System.Web;
+using Microsoft.AspNet.Identity.Owin;
 using System.Web.UI;
 using Talbenor.Web.UI.Controls;
 using Talbenor.Web.UI.Controls.Button;
@@ -100,6 +102,113 @@ namespace Talbenor.Web.UI.Tests.Public
             page.Run();
 
             Assert.Contains(expected, Call(dialog, "GetConfig"));
+        }
+
+        [Fact]
+        public void DrawingDialogRaisesItsLoadEventOnce()
+        {
+            PublicPage page = new PublicPage("Town");
+            DrawingDialog dialog = page.Add(new DrawingDialog { ID = "drawing", MapId = "map1" });
+            int inits = 0, loads = 0;
+            dialog.Init += (s, e) => inits++;
+            dialog.Load += (s, e) => loads++;
+
+            page.Run();
+
+            Assert.Equal(1, inits);
+            Assert.Equal(1, loads);
+            Assert.Contains(page.Map.Controls.Cast<Control>(), c => c.ID == "drawing_modifyFeature");
+        }
+
+        [Fact]
+        public void MoreMappingLayersAreLeftInTheSessionForTheScriptHandler()
+        {
+            long layer = m_db.Insert("INSERT INTO MapAdditionalWMSLayers (MapID, Name) VALUES (@p0, 'Schools')", m_map);
+            m_db.Insert("INSERT INTO LayerUrls (LayerType, LayerID, Url) VALUES ('additionalwms', @p0, 'http://127.0.0.1:8095/wms')", layer);
+            Talbenor.Configuration.ConfigurationManager.ResetMapConfiguration("Town");
+            PublicPage page = new PublicPage("Town");
+            LayersDialog dialog = page.Add(new LayersDialog { ID = "layers", MapId = "map1", ShowMoreMapping = true });
+            page.Run("", context => SessionStateUtility.AddHttpSessionStateToContext(context,
+                new HttpSessionStateContainer("s1", new SessionStateItemCollection(), new System.Web.HttpStaticObjectsCollection(), 20, true,
+                                              System.Web.HttpCookieMode.UseCookies, SessionStateMode.InProc, false)));
+
+            string script = dialog.GetJSObject();
+
+            Assert.Contains("Schools", script);
+            Assert.Contains("http://127.0.0.1:8095/wms", (string)page.Context.Session["addtionalurls"]);
+            Assert.Contains("layers_Locations", (string)page.Context.Session["addtionalurls"]);
+        }
+
+        [Fact]
+        public void UnknownMapSendsTheBrowserToMapNotFound()
+        {
+            PublicPage page = new PublicPage("Town");
+            page.Add(new BookmarksDialog { ID = "bookmarks", MapId = "map1" });
+
+            // Outside a host, Redirect cannot end the request; in one it does, and nothing after it runs.
+            Assert.ThrowsAny<Exception>(() => page.Run("MapName=Nowhere"));
+
+            Assert.Equal(302, page.Context.Response.StatusCode);
+            Assert.Equal("/MapNotFound.aspx?MapName=Nowhere", page.RedirectLocation);
+        }
+
+        private class MapPage : WebMapLayersPage
+        {
+            public override void VerifyRenderingInServerForm(Control control)
+            {
+            }
+        }
+
+        [Theory]
+        [InlineData(0, false)]
+        [InlineData(1, true)]
+        public void PageHidesTheControlsTheMapSwitchesOff(int visible, bool shown)
+        {
+            m_db.Insert("UPDATE MapControls SET Visible = @p0 WHERE MapID = @p1", visible, m_map);
+            PublicPage page = new PublicPage("Town", new MapPage { MapID = "map1" });
+            Control print = page.Add(new System.Web.UI.WebControls.Label { ID = "printMenuItem" });
+
+            page.Run();
+
+            Assert.Equal(shown, print.Visible);
+        }
+
+        [Fact]
+        public void FrontPageShowsTheMapsTemplate()
+        {
+            PublicPage page = new PublicPage("Town");
+            FrontPageControl front = page.Add(new FrontPageControl { ID = "front", MapId = "map1", CloseText = "Go to the map" });
+
+            page.Run();
+
+            string html = PublicPage.Children(front);
+            Assert.Contains("<p>Welcome</p>", html);
+            Assert.Contains("Go to the map", html);
+        }
+
+        [Fact]
+        public void ResetLinkShowsTheFormForAValidTokenOnly()
+        {
+            using (Talbenor.Web.UI.Tests.Security.SecurityDatabaseFixture security = new Talbenor.Web.UI.Tests.Security.SecurityDatabaseFixture())
+            {
+                string connection = security.ConnectionString;
+                var users = security.NewRequest().GetOwinContext().Get<Talbenor.Web.Security.ClaimsAware.Identity.Models.ApplicationUserManager>();
+                var dave = new Talbenor.Web.Security.ClaimsAware.Identity.Models.ApplicationUser { Id = Guid.NewGuid().ToString(), UserName = "dave", SecurityStamp = Guid.NewGuid().ToString() };
+                Microsoft.AspNet.Identity.UserManagerExtensions.Create(users, dave, "old");
+                string token = Microsoft.AspNet.Identity.UserManagerExtensions.GeneratePasswordResetToken(users, dave.Id);
+
+                foreach (bool valid in new[] { true, false })
+                {
+                    PublicPage page = new PublicPage("Town");
+                    ResetPasswordDialog dialog = page.Add(new ResetPasswordDialog { ID = "reset", MapId = "map1" });
+                    page.Run("a=" + System.Web.HttpUtility.UrlEncode(valid ? token : "x" + token) + "&b=" + dave.Id,
+                             context => Talbenor.Web.Security.ClaimsAware.IdentityOwinModule.Register(context, connection, Talbenor.Web.Security.ClaimsAware.AuthenticationType.ClaimsAware));
+
+                    string html = PublicPage.Children(dialog);
+                    Assert.Equal(valid, html.Contains(">dave</span>"));
+                    Assert.Equal(valid, html.Contains("type=\"password\""));
+                }
+            }
         }
     }
 }

@@ -13,13 +13,28 @@ namespace Talbenor.Web.UI.Tests.Public
     /// </summary>
     internal sealed class PublicPage
     {
-        public readonly Page Page = new Page();
+        /// <summary>The site's pages hold their controls in a server form.</summary>
+        private class SitePage : Page
+        {
+            public override void VerifyRenderingInServerForm(Control control)
+            {
+            }
+        }
+
+        public readonly Page Page;
         public readonly Map Map;
         public HttpContext Context;
+
+        /// <summary>What the response was sent to (a redirect's location, for one).</summary>
+        public string RedirectLocation
+        {
+            get { return Context.Response.RedirectLocation; }
+        }
         public string Output;
 
-        public PublicPage(string mapName)
+        public PublicPage(string mapName, Page page = null)
         {
+            Page = page ?? new SitePage();
             Page.Controls.Add(new LiteralControl("<html><body>"));
             if (mapName != null)
             {
@@ -35,13 +50,26 @@ namespace Talbenor.Web.UI.Tests.Public
             return control;
         }
 
+        /// <summary>The markup of a control's children, as its licensed Render writes it between its own tags.</summary>
+        public static string Children(Control control)
+        {
+            StringWriter writer = new StringWriter();
+            HtmlTextWriter html = new HtmlTextWriter(writer);
+            foreach (Control child in control.Controls)
+            {
+                child.RenderControl(html);
+            }
+            return writer.ToString();
+        }
+
         /// <summary>Runs the page for Map.aspx with the query string given.</summary>
-        public PublicPage Run(string query = "")
+        public PublicPage Run(string query = "", Action<HttpContext> prepare = null)
         {
             Page.Controls.Add(new LiteralControl("</body></html>"));
             StringWriter writer = new StringWriter();
             Context = new HttpContext(new HttpRequest("Map.aspx", "http://127.0.0.1/Map.aspx" + (query.Length > 0 ? "?" + query : ""), query), new HttpResponse(writer));
             HttpContext.Current = Context;
+            prepare?.Invoke(Context);
             Page.ProcessRequest(Context);
             Output = writer.ToString();
             return this;

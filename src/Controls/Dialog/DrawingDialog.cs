@@ -271,8 +271,6 @@ namespace Talbenor.Web.UI.Controls.Dialog
 		/// <param name="e">EventArgs</param>
 		protected override void OnLoad(EventArgs e)
 		{
-			base.OnInit(e); // base class init does locate MapId (before DrawingDialog)
-
 			// If the map is not found, m_mapName stays null, and that null is passed to the style
 			// lookup below.
 			Map map = ReallyFindControl(Page.Controls, MapId) as Map;
@@ -297,6 +295,9 @@ namespace Talbenor.Web.UI.Controls.Dialog
 			// These dash styles feed both the line style picker and the lineDashStyles entry in
 			// the client config.
 			m_lineDashImages = allStyles.AvailableLineDashStyles;
+
+			// The base load raises Load and creates the child controls, which need the styles above.
+			base.OnLoad(e);
 		}
 
 		/// <summary>
