@@ -78,8 +78,6 @@ namespace Talbenor.Web.UI.Controls
             // takes precedence over the built-in English default.
             String NoMapsMessage = GetTextFromResources(m_noMapsAvailableText, "UI_SelectMaps_NoMapsAvailable_Text", "You have no maps available to view.");
 
-            NoMapsMessage = GetJsonString(NoMapsMessage);
-
             // A null result and an empty array both fall through to the no-maps message.
             if (((Maps != null) && (Maps.Length > 0)))
             {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Principal;
 using System.Web;
 using System.Web.UI;
 using Talbenor.Web.UI.OpenLayers;
@@ -69,6 +70,8 @@ namespace Talbenor.Web.UI.Tests.Public
             StringWriter writer = new StringWriter();
             Context = new HttpContext(new HttpRequest("Map.aspx", "http://127.0.0.1/Map.aspx" + (query.Length > 0 ? "?" + query : ""), query), new HttpResponse(writer));
             HttpContext.Current = Context;
+            // As the host's default authentication leaves an anonymous request.
+            Context.User = new GenericPrincipal(new GenericIdentity(""), new string[0]);
             prepare?.Invoke(Context);
             Page.ProcessRequest(Context);
             Output = writer.ToString();
