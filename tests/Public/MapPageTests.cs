@@ -210,5 +210,59 @@ namespace Talbenor.Web.UI.Tests.Public
                 }
             }
         }
+
+        [Fact]
+        public void PlacePointButtonsCssClassReachesTheClient()
+        {
+            PublicPage page = new PublicPage("Town");
+            PlacePointButton button = page.Add(new PlacePointButton { ID = "pin", IconId = "Pin", ButtonCssClass = "pinButton" });
+
+            page.Run();
+
+            Assert.Contains("\"ui-button-icon\":\"pinButton\"", Call(button, "GetButtonConfig"));
+        }
+
+        [Fact]
+        public void DrawingTextStartsAsTheSampleTextWhateverTheLineCaption()
+        {
+            PublicPage page = new PublicPage("Town");
+            DrawingDialog dialog = page.Add(new DrawingDialog { ID = "drawing", MapId = "map1", LineColourLabel = "Line colour" });
+
+            page.Run();
+
+            Assert.Contains("Sample Text</textarea>", PublicPage.Children(dialog));
+        }
+
+        [Fact]
+        public void ForgottenPasswordSaysItIsSendingWhileItSends()
+        {
+            PublicPage page = new PublicPage("Town");
+            ForgottenPasswordDialog dialog = page.Add(new ForgottenPasswordDialog { ID = "forgotten", MapId = "map1" });
+
+            page.Run();
+
+            string script = ((Talbenor.Web.UI.Controls.Security.SecurityControlBase)dialog.Controls[0]).GetJSObject();
+            Assert.Contains("failedMessage: \"we have not been able to send an email\"", script);
+            Assert.Contains("sendingEmailText:\"sending you an email\"", script);
+        }
+
+        [Fact]
+        public void ResetPasswordControlRaisesInitAndLoadOnceEach()
+        {
+            using (Talbenor.Web.UI.Tests.Security.SecurityDatabaseFixture security = new Talbenor.Web.UI.Tests.Security.SecurityDatabaseFixture())
+            {
+                PublicPage page = new PublicPage("Town");
+                var control = page.Add(new Talbenor.Web.UI.Controls.Security.ResetPasswordControl { ID = "reset" });
+                int inits = 0, loads = 0;
+                control.Init += (s, e) => inits++;
+                control.Load += (s, e) => loads++;
+
+                page.Run("a=token&b=user", context => Talbenor.Web.Security.ClaimsAware.IdentityOwinModule.Register(context, security.ConnectionString,
+                                                                                                                  Talbenor.Web.Security.ClaimsAware.AuthenticationType.ClaimsAware));
+
+                Assert.Equal(1, inits);
+                Assert.Equal(1, loads);
+            }
+        }
     }
 }

@@ -722,7 +722,7 @@ namespace Talbenor.Web.UI.Controls.Dialog
                     FontFamily = m_fontFamily,
                     FontSize = m_fontSize,
                     TextColour = m_textColour,
-                    Text = GetTextFromResources(m_lineColourLabel, "LayersAdmin_DrawingStyles_SampleText", "Sample Text"),
+                    Text = GetTextFromResources(null, "LayersAdmin_DrawingStyles_SampleText", "Sample Text"),
                     InitialPreviewImage = InitialPreviewImage
                 };
 
@@ -784,7 +784,7 @@ namespace Talbenor.Web.UI.Controls.Dialog
                 TextBox inputForTextArea = new TextBox
                 {
                     ID = "inputTextSource",
-                    Text = GetTextFromResources(m_lineColourLabel, "LayersAdmin_DrawingStyles_SampleText", "Sample Text"),
+                    Text = GetTextFromResources(null, "LayersAdmin_DrawingStyles_SampleText", "Sample Text"),
                     TextMode = TextBoxMode.MultiLine
                 };
                 inputForTextArea.Attributes.Add("class", "drawTextArea");

@@ -133,7 +133,7 @@ namespace Talbenor.Web.UI.Controls.Dialog
         /// <summary>
         /// the forgotten password email sending text
         /// </summary>
-        private const string Text_ForgottenPassword_Email_Sending_Text_Def = "we have not been able to send an email";
+        private const string Text_ForgottenPassword_Email_Sending_Text_Def = "sending you an email";
 
         /// <summary>
         /// This uses the same product key and minimum version as the other account dialogs, so the

@@ -15,7 +15,6 @@ namespace Talbenor.Web.UI.Controls.OpenLayers
         private ImageInfo m_imageInfo;
         private string m_IconId;
         private string m_markerPlacedHandler;
-        private string m_buttonCssClass;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="PlacePointButton"/> class.
@@ -25,16 +24,6 @@ namespace Talbenor.Web.UI.Controls.OpenLayers
         {
         }
 
-
-        /// <summary>
-        /// Gets or sets the custom CSS class name of the button.
-        /// </summary>
-        /// <value>The custom CSS class name for the button.</value>
-        public string ButtonCssClass
-        {
-            get { return m_buttonCssClass; }
-            set { m_buttonCssClass = value; }
-        }
 
         /// <summary>
         /// Gets or sets the name of a JavaScript function to be called when a point is placed on the map by the

@@ -178,7 +178,7 @@ namespace Talbenor.Web.UI.Controls.Security
                         Utilities.GetErrorLogFolder());
             }
 
-            base.OnLoad(e);
+            base.OnInit(e);
         }
     }
 }
