@@ -212,6 +212,17 @@ namespace Talbenor.Web.UI.Tests.Public
         }
 
         [Fact]
+        public void ZoomToCoordinateWithoutItsMapHasNoMarker()
+        {
+            PublicPage page = new PublicPage("Town");
+            ZoomToCoordinateDialog dialog = page.Add(new ZoomToCoordinateDialog { ID = "zoom", MapId = "otherMap" });
+
+            page.Run();
+
+            Assert.EndsWith(", marker:null", dialog.GetConfig());
+        }
+
+        [Fact]
         public void PlacePointButtonsCssClassReachesTheClient()
         {
             PublicPage page = new PublicPage("Town");

@@ -61,11 +61,10 @@ namespace Talbenor.Web.UI.Controls.Dialog
         /// <returns></returns>
         public override string GetConfig()
         {
-            // If the map control cannot be found, the marker stays null and formats as an empty
-            // value, which produces "marker:" with nothing after it. A found map with no icon
-            // writes the literal null instead.
+            // If the map control cannot be found, or the map has no icon, the marker is the
+            // literal null.
             Map map = ReallyFindControl(Page.Controls, MapId) as Map;
-            string zoomToCoordinateIcon = null;
+            string zoomToCoordinateIcon = "null";
 
             if (map != null)
             {
