@@ -221,5 +221,28 @@ namespace Talbenor.Web.UI.Tests.Public
 
             Assert.Empty(control.Controls);
         }
+
+        [Theory]
+        [InlineData("login", "type=\"password\"")]
+        [InlineData("changepassword", "type=\"password\"")]
+        [InlineData("forgottenpassword", "type=\"text\"")]
+        [InlineData("account", "value=\"carol@example.org\"")]
+        public void AccountDialogsShowTheirForms(string name, string expected)
+        {
+            PublicPage page = new PublicPage("Town");
+            DialogBase dialog = page.Add(name == "login" ? new LoginDialog { ID = name } :
+                                         name == "changepassword" ? new ChangePasswordDialog { ID = name } :
+                                         name == "forgottenpassword" ? (DialogBase)new ForgottenPasswordDialog { ID = name } :
+                                         new UserAccountDialog { ID = name });
+
+            page.Run("", context => context.User = new ClaimsPrincipal(new ClaimsIdentity(
+                new[] { new Claim(ClaimTypes.Name, "carol"), new Claim(ClaimTypes.Email, "carol@example.org") }, "Forms")));
+
+            Assert.Contains(expected, PublicPage.Children(dialog.Controls[0]));
+            if (name == "login")
+            {
+                Assert.Contains("ForgottenPassword.aspx\"", PublicPage.Children(dialog));
+            }
+        }
     }
 }
