@@ -244,5 +244,36 @@ namespace Talbenor.Web.UI.Tests.Public
                 Assert.Contains("ForgottenPassword.aspx\"", PublicPage.Children(dialog));
             }
         }
+
+        private static Control Chrome(string name)
+        {
+            switch (name)
+            {
+                case "basemaps": return new Talbenor.Web.UI.Controls.BaseMapSwitcher.BaseMapSwitcher { ID = "basemaps" };
+                case "slider": return new SliderControl { ID = "slider", Min = 0, Max = 100, Value = 40, MinLabel = "Clear", MaxLabel = "Solid" };
+                case "settings": return new SettingsDialog { ID = "settings", MapId = "map1", CookiePolicyUrl = "cookies.aspx" };
+                case "location": return new NoticeBoardCurrentLocation { ID = "location", CurrentLocation = new Location("Market Square", 430250, 290350, 27700) };
+                default:
+                    CookiePolicy policy = new CookiePolicy { ID = "cookies", Title = "Cookies" };
+                    ((IParserAccessor)policy).AddParsedSubObject(new LiteralControl("We use cookies to keep your bookmarks."));
+                    return policy;
+            }
+        }
+
+        [Theory]
+        [InlineData("basemaps", "id=\"basemaps_dropDownContainer\" class=\"baseMapSwitcherDropDownContainer\"")]
+        [InlineData("slider", ">Clear</label>")]
+        [InlineData("settings", "href=\"cookies.aspx\"")]
+        [InlineData("location", "class=\"currentLocationText\">Market Square</span>")]
+        [InlineData("cookies", "We use cookies to keep your bookmarks.")]
+        public void ChromeControlsLayOutTheirMarkup(string name, string expected)
+        {
+            PublicPage page = new PublicPage("Town");
+            Control control = page.Add(Chrome(name));
+
+            page.Run();
+
+            Assert.Contains(expected, PublicPage.Children(control));
+        }
     }
 }

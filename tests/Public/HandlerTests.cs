@@ -235,6 +235,7 @@ namespace Talbenor.Web.UI.Tests.Public
             HttpContext context = Request("GetSearchStyles.axd", "");
 
             Run(new StyleSheetHandler(), context);
+            Directory.Delete(folder, true);
 
             Assert.Equal("text/css", context.Response.ContentType);
             Assert.Equal(".close { background: url(http://127.0.0.1/img/embeddedsearch/close_button.png); }", m_output.ToString());
