@@ -30,7 +30,9 @@ namespace Talbenor.Web.UI.Tests.Public
         {
             m_icon = m_db.Insert("INSERT INTO Icons (Name, IconFile, IconWidth, IconHeight) VALUES ('Pin', 'img/pin.png', 20, 30)");
             long extent = m_db.Insert("INSERT INTO Extents (Name, MinX, MinY, MaxX, MaxY) VALUES ('Market Square', 430100, 290200, 430400, 290500)");
+            long template = m_db.Insert("INSERT INTO Templates (TemplateName, TemplateHtml) VALUES ('bins', 'Collection day: {DAY}')");
             long knowledge = m_db.Insert("INSERT INTO LocalKnowledge (Name) VALUES ('Near you')");
+            m_db.Insert("INSERT INTO LocalKnowledgeLayerTemplates (LocalKnowledgeID, OverlayName, IconID, FullTemplateID) VALUES (@p0, 'Bins', @p1, @p2)", knowledge, m_icon, template);
             long report = m_db.Insert("INSERT INTO ReportIt (Name, IconID) VALUES ('Street problems', @p0)", m_icon);
             m_db.Insert("INSERT INTO ReportItProblemTypes (ReportID, Text) VALUES (@p0, 'Pothole')", report);
             long styles = m_db.Insert("INSERT INTO StyleMaps (Name) VALUES ('town')");
@@ -84,8 +86,10 @@ namespace Talbenor.Web.UI.Tests.Public
         [InlineData("bookmarks", "bookmarks:{'Market Square': {id: 1, name: \"Market Square\", minX: 430100, minY: 290200, maxX: 430400, maxY: 290500}}")]
         [InlineData("drawing", "fontSizes:[14]")]
         [InlineData("localknowledge", "localKnowledgeID:1")]
+        [InlineData("localknowledge", "Collection day: {DAY}")]
+        [InlineData("localknowledge", "img/pin.png")]
         [InlineData("reportit", "Pothole")]
-        [InlineData("searchbyarea", "disablePrint: false")]
+        [InlineData("searchbyarea", "name: \"Pin\", file: \"/img/pin.png\"")]
         [InlineData("share", "hideSocialMedia:true")]
         [InlineData("zoomtocoordinate", "marker:{id: 1, name: \"Pin\", file: \"/img/pin.png\", height: 30, width: 20")]
         [InlineData("measure", "measureDistanceControlId:'d_measureLine',measureAreaControlId:'d_measureArea'")]
@@ -167,10 +171,12 @@ namespace Talbenor.Web.UI.Tests.Public
             m_db.Insert("UPDATE MapControls SET Visible = @p0 WHERE MapID = @p1", visible, m_map);
             PublicPage page = new PublicPage("Town", new MapPage { MapID = "map1" });
             Control print = page.Add(new System.Web.UI.WebControls.Label { ID = "printMenuItem" });
+            SearchByAreaDialog search = page.Add(new SearchByAreaDialog { ID = "search", MapId = "map1" });
 
             page.Run();
 
             Assert.Equal(shown, print.Visible);
+            Assert.Contains("disablePrint: " + (!shown).ToString().ToLower(), search.GetConfig());
         }
 
         [Fact]
