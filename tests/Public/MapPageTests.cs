@@ -78,6 +78,8 @@ namespace Talbenor.Web.UI.Tests.Public
                 case "linkbutton": return new LinkButton { ID = "d", LinkUrlID = 3 };
                 case "geolocate": return new GeoLocateButton { ID = "d", MapId = "map1", IconId = 1 };
                 case "placepoint": return new PlacePointButton { ID = "d", IconId = "Pin" };
+                case "button": return new Talbenor.Web.UI.Controls.Button.Button { ID = "d", ClickHandler = "onGo", LabelText = "Go", ShowText = true };
+                case "checkbox": return new CheckBoxRadioButton { ID = "d", ChangeHandler = "onSnap", IconCssClass = "snapIcon" };
                 default: return new ResetButton { ID = "d", ResetHandler = "onReset" };
             }
         }
@@ -97,6 +99,10 @@ namespace Talbenor.Web.UI.Tests.Public
         [InlineData("linkbutton", "linkUrl:\"http://127.0.0.1/help.aspx\"")]
         [InlineData("geolocate", "geolocationResolution: 2.5")]
         [InlineData("placepoint", "icon:{id: 1, name: \"Pin\"")]
+        [InlineData("button", "clickHandler:onGo")]
+        [InlineData("button", "showLabel:true,label:\"Go\"")]
+        [InlineData("checkbox", "\"ui-checkboxradio-icon\":\"snapIcon\"")]
+        [InlineData("checkbox", "changeHandler:onSnap")]
         [InlineData("reset", "event:{ 'reset': { handler:onReset")]
         public void ControlConfigComesFromTheMapsConfiguration(string control, string expected)
         {
@@ -105,7 +111,8 @@ namespace Talbenor.Web.UI.Tests.Public
 
             page.Run();
 
-            Assert.Contains(expected, Call(dialog, "GetConfig"));
+            ButtonBase button = dialog as ButtonBase;
+            Assert.Contains(expected, button != null ? button.RenderJavascript() : Call(dialog, "GetConfig"));
         }
 
         [Fact]
@@ -236,7 +243,7 @@ namespace Talbenor.Web.UI.Tests.Public
 
             page.Run();
 
-            Assert.Contains("\"ui-button-icon\":\"pinButton\"", Call(button, "GetButtonConfig"));
+            Assert.Contains("\"ui-button-icon\":\"pinButton\"", button.RenderJavascript());
         }
 
         [Fact]
