@@ -43,6 +43,8 @@ namespace Talbenor.Web.UI.Tests.Public
                         "GeolocationResolution = 2.5, ShowFrontPage = 1, FrontPageContent = '<p>Welcome</p>', FrontPageWidth = 300, FrontPageHeight = 200 WHERE MapID = @p4",
                         m_icon, knowledge, report, styles, m_map);
             m_db.Insert("INSERT INTO Bookmarks (MapID, ExtentID) VALUES (@p0, @p1)", m_map, extent);
+            long layers = m_db.Insert("INSERT INTO WMSFromCapabilitiesOverlays (MapID, Name, ProjectionID) VALUES (@p0, 'Town layers', 1)", m_map);
+            m_db.Insert("INSERT INTO LayerUrls (LayerType, LayerID, Url) VALUES ('wmsfromcapabilities', @p0, 'http://127.0.0.1:8095/wms')", layers);
             m_db.Insert("INSERT INTO MapFontSizes (MapID, FontSize) VALUES (@p0, 14)", m_map);
             m_db.Insert("INSERT INTO MapControls (MapID, ControlID, Visible) VALUES (@p0, 'printMenuItem', 1)", m_map);
             m_db.Insert("INSERT INTO Urls (UrlID, Url) VALUES (3, 'http://127.0.0.1/help.aspx')");
@@ -67,6 +69,7 @@ namespace Talbenor.Web.UI.Tests.Public
             switch (name)
             {
                 case "bookmarks": return new BookmarksDialog { ID = "d", MapId = "map1" };
+                case "layers": return new LayersDialog { ID = "d", MapId = "map1" };
                 case "drawing": return new DrawingDialog { ID = "d", MapId = "map1" };
                 case "localknowledge": return new LocalKnowledgeDialog { ID = "d", MapId = "map1" };
                 case "reportit": return new ReportItDialog { ID = "d", MapId = "map1" };
@@ -87,6 +90,8 @@ namespace Talbenor.Web.UI.Tests.Public
         [Theory]
         [InlineData("bookmarks", "bookmarks:{'Market Square': {id: 1, name: \"Market Square\", minX: 430100, minY: 290200, maxX: 430400, maxY: 290500}}")]
         [InlineData("drawing", "fontSizes:[14]")]
+        [InlineData("layers", "groups:[{")]
+        [InlineData("layers", "Town layers")]
         [InlineData("localknowledge", "localKnowledgeID:1")]
         [InlineData("localknowledge", "Collection day: {DAY}")]
         [InlineData("localknowledge", "img/pin.png")]
