@@ -133,7 +133,19 @@ namespace Talbenor.Web.UI.Tests.Public
 
             Assert.Equal(1, inits);
             Assert.Equal(1, loads);
-            Assert.Contains(page.Map.Controls.Cast<Control>(), c => c.ID == "drawing_modifyFeature");
+        }
+
+        [Theory]
+        [InlineData("drawing", "drawing_drawPolygon,drawing_drawPoint,drawing_drawLine,drawing_drawText,drawing_drawCircle,drawing_modifyFeature")]
+        [InlineData("measure", "measure_measureArea,measure_measureLine")]
+        public void DialogsPutTheirToolsOnTheMap(string dialog, string tools)
+        {
+            PublicPage page = new PublicPage("Town");
+            page.Add(dialog == "drawing" ? (Control)new DrawingDialog { ID = dialog, MapId = "map1" } : new MeasureDialog { ID = dialog, MapId = "map1" });
+
+            page.Run();
+
+            Assert.Equal(tools, string.Join(",", page.Map.OLControls.Cast<Control>().Select(c => c.ID)));
         }
 
         [Fact]
