@@ -51,6 +51,8 @@ namespace Talbenor.Web.UI.Tests.Public
             m_db.Insert("INSERT OR REPLACE INTO AppSettings (Key, Value) VALUES ('Talbenor.Web.UI.Share.HideSocialMediaButtons', 'true')");
             Talbenor.Configuration.ConfigurationManager.ResetMapConfiguration("Town");
             Talbenor.Configuration.ConfigurationManager.RefreshAppSettings();
+            Talbenor.Configuration.ConfigurationManager.ResetLocalKnowledge();
+            Talbenor.Configuration.ConfigurationManager.ResetReports();
         }
 
         public void Dispose()
