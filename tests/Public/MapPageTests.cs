@@ -151,22 +151,28 @@ namespace Talbenor.Web.UI.Tests.Public
         }
 
         [Fact]
-        public void MoreMappingLayersAreLeftInTheSessionForTheScriptHandler()
+        public void MoreMappingLayersReachTheScriptHandlerThroughTheSession()
         {
             long layer = m_db.Insert("INSERT INTO MapAdditionalWMSLayers (MapID, Name) VALUES (@p0, 'Schools')", m_map);
             m_db.Insert("INSERT INTO LayerUrls (LayerType, LayerID, Url) VALUES ('additionalwms', @p0, 'http://127.0.0.1:8095/wms')", layer);
             Talbenor.Configuration.ConfigurationManager.ResetMapConfiguration("Town");
             PublicPage page = new PublicPage("Town");
             LayersDialog dialog = page.Add(new LayersDialog { ID = "layers", MapId = "map1", ShowMoreMapping = true });
-            page.Run("", context => SessionStateUtility.AddHttpSessionStateToContext(context,
-                new HttpSessionStateContainer("s1", new SessionStateItemCollection(), new System.Web.HttpStaticObjectsCollection(), 20, true,
-                                              System.Web.HttpCookieMode.UseCookies, SessionStateMode.InProc, false)));
+            HttpSessionStateContainer session = new HttpSessionStateContainer("s1", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true,
+                                                                              HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+            page.Run("", context => SessionStateUtility.AddHttpSessionStateToContext(context, session));
 
             string script = dialog.GetJSObject();
 
+            // The page's include of JavascriptHandler.axd then serves what the dialog left in the session.
+            System.IO.StringWriter served = new System.IO.StringWriter();
+            HttpContext include = new HttpContext(new HttpRequest("JavascriptHandler.axd", "http://127.0.0.1/JavascriptHandler.axd?seed=1&param=addtionalurls", "seed=1&param=addtionalurls"),
+                                                  new HttpResponse(served));
+            SessionStateUtility.AddHttpSessionStateToContext(include, session);
+            new JavascriptHandler().ProcessRequest(include);
             Assert.Contains("Schools", script);
-            Assert.Contains("http://127.0.0.1:8095/wms", (string)page.Context.Session["addtionalurls"]);
-            Assert.Contains("layers_Locations", (string)page.Context.Session["addtionalurls"]);
+            Assert.Contains("http://127.0.0.1:8095/wms", served.ToString());
+            Assert.Contains("layers_Locations", served.ToString());
         }
 
         [Fact]
