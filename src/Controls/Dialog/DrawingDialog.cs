@@ -271,8 +271,6 @@ namespace Talbenor.Web.UI.Controls.Dialog
 		/// <param name="e">EventArgs</param>
 		protected override void OnLoad(EventArgs e)
 		{
-			base.OnInit(e); // base class init does locate MapId (before DrawingDialog)
-
 			// If the map is not found, m_mapName stays null, and that null is passed to the style
 			// lookup below.
 			Map map = ReallyFindControl(Page.Controls, MapId) as Map;
@@ -297,6 +295,9 @@ namespace Talbenor.Web.UI.Controls.Dialog
 			// These dash styles feed both the line style picker and the lineDashStyles entry in
 			// the client config.
 			m_lineDashImages = allStyles.AvailableLineDashStyles;
+
+			// The base load raises Load and creates the child controls, which need the styles above.
+			base.OnLoad(e);
 		}
 
 		/// <summary>
@@ -721,7 +722,7 @@ namespace Talbenor.Web.UI.Controls.Dialog
                     FontFamily = m_fontFamily,
                     FontSize = m_fontSize,
                     TextColour = m_textColour,
-                    Text = GetTextFromResources(m_lineColourLabel, "LayersAdmin_DrawingStyles_SampleText", "Sample Text"),
+                    Text = GetTextFromResources(null, "LayersAdmin_DrawingStyles_SampleText", "Sample Text"),
                     InitialPreviewImage = InitialPreviewImage
                 };
 
@@ -783,7 +784,7 @@ namespace Talbenor.Web.UI.Controls.Dialog
                 TextBox inputForTextArea = new TextBox
                 {
                     ID = "inputTextSource",
-                    Text = GetTextFromResources(m_lineColourLabel, "LayersAdmin_DrawingStyles_SampleText", "Sample Text"),
+                    Text = GetTextFromResources(null, "LayersAdmin_DrawingStyles_SampleText", "Sample Text"),
                     TextMode = TextBoxMode.MultiLine
                 };
                 inputForTextArea.Attributes.Add("class", "drawTextArea");
