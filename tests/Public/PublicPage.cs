@@ -7,6 +7,8 @@ using Talbenor.Web.UI.OpenLayers;
 
 namespace Talbenor.Web.UI.Tests.Public
 {
+    using Map = Talbenor.Web.UI.OpenLayers.Map;
+
     /// <summary>
     /// The map page as the site joins it: a Page holding a Map (ID "map1") and the controls under test,
     /// run through the whole page life cycle on a real request. Afterwards HttpContext.Current stays the
