@@ -4,6 +4,9 @@ UPDATE AppSettings SET Value = '127.0.0.1:3890' WHERE Key = 'Talbenor.Security.A
 UPDATE AppSettings SET Value = 'ou=Users,dc=talbenor,dc=test' WHERE Key = 'Talbenor.Security.ADUserContainer';
 UPDATE AppSettings SET Value = 'ou=Groups,dc=talbenor,dc=test' WHERE Key = 'Talbenor.Security.ADGroupContainer';
 UPDATE AppSettings SET Value = 'http://127.0.0.1:8095/geognosis/' WHERE Key = 'Talbenor.Web.UI.LocalKnowledge.GeognoSISAPIURL';
+UPDATE AppSettings SET Value = '/Uploads' WHERE Key = 'UploadHandler.StorageRoot';
+UPDATE AppSettings SET Value = 'EmbeddedMap.axd' WHERE Key = 'Talbenor.Web.UI.Admin.InitialMapLocation.MapUrl';
+UPDATE AppSettings SET Value = 'Default' WHERE Key = 'Talbenor.Web.UI.Admin.InitialMapLocation.MapName';
 INSERT INTO AppSettings (Key, Value) VALUES ('FindMyNearestConnection', 'spatial');
 
 INSERT INTO ConnectionStrings (ConnectionStringID, Name, ConnectionType, ProviderName, ConnectionString) VALUES
