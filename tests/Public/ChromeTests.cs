@@ -275,5 +275,36 @@ namespace Talbenor.Web.UI.Tests.Public
 
             Assert.Contains(expected, PublicPage.Children(control));
         }
+
+        [Fact]
+        public void FooterListIsRenderedForTheOtherControlsToWriteInto()
+        {
+            PublicPage page = new PublicPage("Town");
+            page.Add(new Talbenor.Web.UI.Controls.Footer.Footer { ID = "footer", CssClass = "mapFooter" });
+
+            page.Run();
+
+            Assert.Contains("<ul id=\"footer\" class=\"mapFooter\" ></ul>", page.Output);
+        }
+
+        [Fact]
+        public void UseMyLocationButtonCarriesItsTextsAndRegistersItsHandlers()
+        {
+            Talbenor.Web.UI.Controls.NoticeBoard.GeoLocateButton button = new Talbenor.Web.UI.Controls.NoticeBoard.GeoLocateButton
+            {
+                ID = "locate",
+                GeolocateCurrentText = "Finding you",
+                ClientSideLocationUpdated = "onLocated"
+            };
+            new PublicPage("Town").Add(button);
+
+            string config = (string)Call(button, "GetConfig");
+            string registration = (string)button.GetType().GetMethod("GetEvent", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(button, new object[] { "locationUpdated", button.ClientSideLocationUpdated });
+
+            Assert.Contains("geolocateCurrentText:\"Finding you\"", config);
+            Assert.Contains("id:'locate'", config);
+            Assert.Equal("Talbenor.locate.events.register('locationUpdated', Talbenor.locate, onLocated);\r\n", registration);
+        }
     }
 }
