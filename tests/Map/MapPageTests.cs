@@ -1,6 +1,7 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
+using Talbenor.Configuration;
 using Talbenor.Web.UI.Tests.Configuration;
 using Xunit;
 
@@ -48,13 +49,16 @@ namespace Talbenor.Web.UI.Tests.Map
         }
 
         [Fact]
-        public void NoMapInTheStoreOrWebConfigFailsAskingForOne()
+        public void WithNoMapInTheStoreTheMapIsReadFromWebConfig()
         {
             new Requests("Map.aspx", "");
-            var map = new OpenLayers.Map { ID = "main" };
 
-            var e = Assert.Throws<System.Configuration.ConfigurationErrorsException>(() => map.GetMapConfiguration());
-            Assert.Contains("set map configuration in your web.config", e.Message);
+            MapConfiguration config = new OpenLayers.Map { ID = "main", MapName = "Fallback" }.GetMapConfiguration();
+
+            Assert.Equal("3857", config.Projection);
+            Assert.Equal("Base map", Assert.IsType<XYZOverlay>(Assert.Single(config.Overlays)).Name);
+            var e = Assert.Throws<System.Configuration.ConfigurationErrorsException>(() => new OpenLayers.Map { ID = "other" }.GetMapConfiguration());
+            Assert.Contains("No MapName property has been set", e.Message);
         }
 
         [Fact]
