@@ -59,6 +59,7 @@ namespace Talbenor.Web.UI.Tests.Admin.More
         [InlineData(typeof(AppSettingsDialog), typeof(ApplicationSettingsControl))]
         [InlineData(typeof(EditFrontInfoPageDialog), typeof(EditFrontPageInfoControl))]
         [InlineData(typeof(ManageWatermarksDialog), typeof(Talbenor.Web.UI.Controls.Admin.Watermarks.ManageWatermarksControl))]
+        [InlineData(typeof(WatermarkUploadDialog), typeof(Talbenor.Web.UI.Controls.Admin.Watermarks.WatermarkUploadControl))]
         [InlineData(typeof(ManageCRSDialog), typeof(ManageCRSControl))]
         [InlineData(typeof(ProxyDialog), typeof(ProxyControl))]
         [InlineData(typeof(ManageImageUploadsDialog), typeof(ManageUploadsControl))]
