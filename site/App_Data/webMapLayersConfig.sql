@@ -251,13 +251,6 @@ CREATE TABLE MapFontSizes (
     FontSize INTEGER NOT NULL
 );
 
--- Icons offered on a map (the initial-location marker list).
-CREATE TABLE MapIcons (
-    MapIconID INTEGER PRIMARY KEY,
-    MapID INTEGER NOT NULL REFERENCES Map(MapID) ON DELETE CASCADE,
-    IconID INTEGER NOT NULL REFERENCES Icons(IconID) ON DELETE CASCADE
-);
-
 CREATE TABLE MapControls (
     MapControlID INTEGER PRIMARY KEY,
     MapID INTEGER NOT NULL REFERENCES Map(MapID) ON DELETE CASCADE,

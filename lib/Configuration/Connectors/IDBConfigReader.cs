@@ -87,7 +87,7 @@ namespace Talbenor.Configuration.Connectors
         /// <returns>The bookmarks, by name.</returns>
         ConfigurationDataSet.BookmarksDataTable GetBookmarks(string mapName);
 
-        /// <summary>The icons offered on a map.</summary>
+        /// <summary>A map's initial-location marker icon (none when it has no marker).</summary>
         /// <param name="mapName">Map name.</param>
         /// <returns>The icons.</returns>
         ConfigurationDataSet.IconsDataTable GetMapIcons(string mapName);

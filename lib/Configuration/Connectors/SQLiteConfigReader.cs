@@ -168,14 +168,14 @@ namespace Talbenor.Configuration.Connectors
             return table;
         }
 
-        /// <summary>The icons offered on a map.</summary>
+        /// <summary>A map's initial-location marker icon (none when it has no marker).</summary>
         /// <param name="mapName">Map name.</param>
         /// <returns>The icons.</returns>
         public ConfigurationDataSet.IconsDataTable GetMapIcons(string mapName)
         {
             ConfigurationDataSet.IconsDataTable table = new ConfigurationDataSet.IconsDataTable();
-            Fill(table, "SELECT i.IconID, i.Name, i.IconFile, i.IconWidth, i.IconHeight, i.OffsetX, i.OffsetY FROM MapIcons mi " +
-                        "JOIN Icons i ON i.IconID = mi.IconID JOIN Map m ON m.MapID = mi.MapID WHERE m.MapName = @p0 ORDER BY i.Name", mapName);
+            Fill(table, "SELECT i.IconID, i.Name, i.IconFile, i.IconWidth, i.IconHeight, i.OffsetX, i.OffsetY FROM Map m " +
+                        "JOIN Icons i ON i.IconID = m.MarkerIconID WHERE m.MapName = @p0", mapName);
             return table;
         }
 

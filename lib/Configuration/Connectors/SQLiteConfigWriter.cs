@@ -117,7 +117,7 @@ namespace Talbenor.Configuration.Connectors
                 db.Execute("INSERT INTO Bookmarks (MapID, ExtentID) VALUES (@MapID, @ExtentID)", "@MapID", mapId, "@ExtentID", CopyExtent(db, row[0]));
             }
 
-            foreach (var table in new[] { "Resolutions:ResolutionID", "MapFontSizes:MapFontSizeID", "MapIcons:MapIconID", "MapControls:MapControlID", "MapAddIns:MapAddInID", "PrintTemplates:PrintTemplateID" })
+            foreach (var table in new[] { "Resolutions:ResolutionID", "MapFontSizes:MapFontSizeID", "MapControls:MapControlID", "MapAddIns:MapAddInID", "PrintTemplates:PrintTemplateID" })
             {
                 var parts = table.Split(':');
                 db.CopyRows(parts[0], parts[1], "MapID", sourceId, mapId);

@@ -419,9 +419,9 @@ namespace Talbenor.Web.UI.Controls.Admin
             m_projectionDropDownList.DataTextField = "Key";
             m_projectionDropDownList.DataValueField = "Value";
             m_projectionDropDownList.DataBind();
-            // The stored projection is matched by the item's display text (Key), not by its value.
-            // If nothing matches, no item is marked and the list shows its first entry.
-            ListItem projectionItem = m_projectionDropDownList.Items.FindByText(config.Projection);
+            // The stored projection (its bare EPSG code) is matched by the item's display text (Key),
+            // not by its value. If nothing matches, no item is marked and the list shows its first entry.
+            ListItem projectionItem = m_projectionDropDownList.Items.FindByText("EPSG:" + config.Projection);
             if (projectionItem != null)
             {
                 projectionItem.Selected = true;
@@ -440,7 +440,7 @@ namespace Talbenor.Web.UI.Controls.Admin
             m_displayProjectionDropDownList.DataValueField = "Value";
             m_displayProjectionDropDownList.DataBind();
             // Matched by text as for Projection; an unknown name leaves the first entry shown.
-            ListItem displayProjectionItem = m_displayProjectionDropDownList.Items.FindByText(config.DisplayProjection);
+            ListItem displayProjectionItem = m_displayProjectionDropDownList.Items.FindByText("EPSG:" + config.DisplayProjection);
             if (displayProjectionItem != null)
             {
                 displayProjectionItem.Selected = true;
@@ -564,6 +564,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                 m_localKnowledgeDropDownList.DataTextField = "Name";
                 m_localKnowledgeDropDownList.DataValueField = "LocalKnowledgeID";
                 m_localKnowledgeDropDownList.DataBind();
+                m_localKnowledgeDropDownList.Items.Insert(0, new ListItem("None", "-1"));
                 // -1 stands for no local knowledge assigned. The list must contain an item with
                 // that value and with any stored ID, or setting SelectedValue throws.
                 m_localKnowledgeDropDownList.SelectedValue = config.LocalKnowledgeID == null ? "-1" : config.LocalKnowledgeID.Value.ToString();
@@ -581,6 +582,7 @@ namespace Talbenor.Web.UI.Controls.Admin
             m_searchByAreaIconDropDownList.DataTextField = "Name";
             m_searchByAreaIconDropDownList.DataValueField = "IconID";
             m_searchByAreaIconDropDownList.DataBind();
+            m_searchByAreaIconDropDownList.Items.Insert(0, new ListItem("None", "-1"));
             // A missing icon yields "-1" through the null-conditional and null-coalescing
             // operators. For example, an icon with id 7 selects the item whose value is "7".
             m_searchByAreaIconDropDownList.SelectedValue = config.SearchByAreaIcon?.id.ToString() ?? "-1";
@@ -595,6 +597,7 @@ namespace Talbenor.Web.UI.Controls.Admin
             m_zoomToCoordinateIconDropDownList.DataTextField = "Name";
             m_zoomToCoordinateIconDropDownList.DataValueField = "IconID";
             m_zoomToCoordinateIconDropDownList.DataBind();
+            m_zoomToCoordinateIconDropDownList.Items.Insert(0, new ListItem("None", "-1"));
             // Same rule as the search-by-area icon: no icon selects "-1".
             m_zoomToCoordinateIconDropDownList.SelectedValue = config.ZoomToCoordinateIcon?.id.ToString() ?? "-1";
             AddControlWithContainer(m_zoomToCoordinateIconDropDownList, new Label()
@@ -650,6 +653,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                 reportDropDownList.DataTextField = "name";
                 reportDropDownList.DataValueField = "reportId";
                 reportDropDownList.DataBind();
+                reportDropDownList.Items.Insert(0, new ListItem("None", "-1"));
                 // A map without a report selects "-1".
                 reportDropDownList.SelectedValue = config.ReportId?.ToString() ?? "-1";
                 AddControlWithContainer(reportDropDownList, new Label()

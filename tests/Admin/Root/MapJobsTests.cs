@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Web;
 using Talbenor.Configuration;
 using Talbenor.Configuration.Configuration.Exceptions;
@@ -171,11 +172,38 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
             Assert.Contains("printMenuItem", new GeneralMapSettingsControl { MapName = "j5 map" }.GetConfig());
         }
 
+        /// <summary>The value of the chosen option of a rendered drop-down, or null when none is chosen.</summary>
+        private static string Chosen(string form, string listId)
+        {
+            Match list = Regex.Match(form, "<select[^>]*id=\"[^\"]*" + listId + "\"[^>]*>(.*?)</select>", RegexOptions.Singleline);
+            Assert.True(list.Success, listId);
+            Match option = Regex.Match(list.Groups[1].Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
+            return option.Success ? option.Groups[1].Value : null;
+        }
+
+        [Fact]
+        public void Job5_ShowsTheStoredProjectionsAndNoneForWhatIsNotAssigned()
+        {
+            m_db.AddMap("j5 stored", true);
+            m_db.Insert("INSERT INTO Icons (Name, IconFile) VALUES ('Pin', 'pin.png')");
+            m_db.Insert("INSERT INTO LocalKnowledge (Name) VALUES ('Schools')");
+            m_db.Insert("INSERT INTO ReportIt (Name) VALUES ('Potholes')");
+            string form = AdminKit.Children(AdminKit.Build(new GeneralMapSettingsControl { MapName = "j5 stored" }, "general"));
+
+            Assert.Equal("1", Chosen(form, "_ProjectionDropDownList"));
+            Assert.Equal("2", Chosen(form, "DisplayProjectionDropDownList"));
+            foreach (string list in new[] { "LocalKnowledgeDropDownList", "SearchByAreaIconDropDownList", "ZoomToCoordinateIconDropDownList", "reportDropDownList" })
+            {
+                Assert.Equal("-1", Chosen(form, list));
+            }
+        }
+
         [Fact]
         public void Job6_SetsTheInitialLocation()
         {
             m_db.AddMap("j6 map", true);
-            Assert.True(AdminPage.UpdateInitialLocation("j6 map", 430000.5, 290000, 2500, 1.75, true, -1));
+            long iconId = m_db.Insert("INSERT INTO Icons (Name, IconFile) VALUES ('Flag', 'flag.png')");
+            Assert.True(AdminPage.UpdateInitialLocation("j6 map", 430000.5, 290000, 2500, 1.75, true, (int)iconId));
 
             InitialLocation location = ConfigurationManager.GetMapConfiguration("j6 map").InitialLocation;
             Assert.Equal(430000.5, location.X);
@@ -184,6 +212,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
             var control = new InitialLocationControl { MapName = "j6 map" };
             AdminKit.Children(AdminKit.Build(control, "initial"));
             Assert.Contains("430000.5", control.GetConfig());
+            Assert.Contains("currentMarker: \"Flag\"", control.GetConfig());
         }
 
         [Fact]
