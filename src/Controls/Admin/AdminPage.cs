@@ -1155,7 +1155,7 @@ namespace Talbenor.Web.UI.Controls.Admin
             WMTSSettings settings = null;
             try
             {
-				string capabilitiesUrl = string.Format("{0}?request=GetCapabilities", url);
+				string capabilitiesUrl = string.Format("{0}{1}request=GetCapabilities", url, url.Contains("?") ? "&" : "?");
 				if(!string.IsNullOrEmpty(apiKey) && !string.IsNullOrEmpty(apiKeyParam))
 					capabilitiesUrl = $"{capabilitiesUrl}&{apiKeyParam}={apiKey}";
 

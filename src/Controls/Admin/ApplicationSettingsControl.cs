@@ -115,11 +115,10 @@ namespace Talbenor.Web.UI.Controls.Admin
             List<string> formattedSettings = new List<string>();
             foreach (KeyValuePair<string, string> kvp in appSettings)
             {
-                // A null value is sent as an empty string. Backslashes are doubled before the JSON
-                // quoting, so a path such as C:\maps reaches the client with its backslashes still
-                // there after the client reads the string.
+                // A null value is sent as an empty string. The value is escaped before the JSON
+                // quoting, so a path such as C:\maps or a quote reaches the client as it is stored.
                 formattedSettings.Add(string.Format(
-                                    @"{{ key:{0}, value:{1} }}", Common.Util.Utilities.GetJsonString(kvp.Key), Common.Util.Utilities.GetJsonString(kvp.Value?.Replace(@"\", @"\\") ?? string.Empty)));
+                                    @"{{ key:{0}, value:{1} }}", Common.Util.Utilities.GetJsonString(kvp.Key), Common.Util.Utilities.GetJsonString(Common.Util.Utilities.EscapeInvalidJavascriptChars(kvp.Value) ?? string.Empty)));
             }
             return string.Join(",", formattedSettings.ToArray());
         }

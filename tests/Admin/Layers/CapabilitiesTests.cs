@@ -48,6 +48,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
         [Theory]
         [InlineData("wmts", null, null)]
         [InlineData("keyed/wmts", "stand-in-key", "key")]
+        [InlineData("wmts?service=WMTS", null, null)]
         public void WMTSLayersAndMatrixSetsAreReadFromTheCapabilities(string path, string apiKey, string apiKeyParam)
         {
             WMTSSettings settings = AdminPage.GetWMTSCapabilities(Server + path, apiKey, apiKeyParam, false, null, null);

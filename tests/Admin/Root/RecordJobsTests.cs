@@ -73,6 +73,10 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
 
             Assert.True(AdminPage.UpdateAppSetting("UploadHandler.StorageRoot", "~/Files/"));
             Assert.Equal("~/Files/", ConfigurationManager.GetAppSetting("UploadHandler.StorageRoot"));
+
+            Assert.True(AdminPage.UpdateAppSetting("UploadHandler.StorageRoot", @"C:\Files ""old"""));
+            string script = AdminKit.Build(new ApplicationSettingsControl(), "appSettings").GetJSObject();
+            Assert.Equal(@"C:\Files ""old""", More.AdminHost.Eval(script, "Talbenor.UI.Admin.appSettings.appSettings.filter(function (s) { return s.key == 'UploadHandler.StorageRoot'; })[0].value"));
         }
     }
 }
