@@ -57,8 +57,8 @@
         </dlg:DialogController>
         <tal:PrintUI ID="printUI" runat="server" MapId="map" />
         <tal:ImageCreator ID="imageCreator" runat="server" />
-        <fmn:FMNControl ID="findMyNearest" runat="server" AssociatedMapID="map" ConnectorClass="Talbenor.Web.UI.FindMyNearest.PostGISFMNConnector, Talbenor.Web.UI" />
-        <fmn:AboutPropertyControl ID="aboutProperty" runat="server" AssociatedMapID="map" ConnectorClass="Talbenor.Web.UI.FindMyNearest.PostGISFMNConnector, Talbenor.Web.UI" />
+        <fmn:FMNControl ID="FMN" runat="server" AssociatedMapID="map" ConnectorClass="Talbenor.Web.UI.FindMyNearest.PostGISFMNConnector, Talbenor.Web.UI" />
+        <fmn:AboutPropertyControl ID="AMP" runat="server" AssociatedMapID="map" ConnectorClass="Talbenor.Web.UI.FindMyNearest.PostGISFMNConnector, Talbenor.Web.UI" />
         <gaz:GazetteerControl ID="gazetteer" runat="server" />
         <rep:ReportControl ID="reportControl" runat="server" AssociatedMapID="map" />
         <tal:CookiePolicy ID="cookiePolicy" runat="server" />

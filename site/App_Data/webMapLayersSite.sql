@@ -19,6 +19,7 @@ INSERT INTO LayerUrls (LayerType, LayerID, Url) VALUES ('xyz', 1, 'http://127.0.
 INSERT INTO StyleMaps (StyleMapID, Name) VALUES (1, 'Default');
 INSERT INTO Styles (StyleMapID, Intent, StyleType) VALUES (1, 0, 0), (1, 0, 1), (1, 1, 0), (1, 1, 1), (1, 2, 0), (1, 2, 1);
 UPDATE Map SET StyleMapID = 1 WHERE MapID = 1;
+INSERT INTO MapFontSizes (MapID, FontSize) VALUES (1, 8), (1, 10), (1, 15), (1, 20), (1, 30), (1, 50);
 INSERT INTO LayerCredentials (LayerType, LayerID) VALUES ('xyz', 1);
 INSERT INTO Icons (IconID, Name, IconFile, IconWidth, IconHeight, OffsetX, OffsetY) VALUES (1, 'Pin', 'Uploads/pin.png', 20, 20, -10, -10);
 UPDATE Styles SET IconID = 1 WHERE StyleMapID = 1;

@@ -74,9 +74,9 @@ namespace Talbenor.Web.UI.OpenLayers {
             // Resolution wins over scale when both are set on the client map. Doubled braces are
             // literal braces in the format string.
             String sButtonOptions = String.Format("trigger: function() {{ " +
-                    "if(window.{0}.initialLocation) {{ window.{0}.setCenter(window.{0}.initialLocation); }} " +
-                    "if(window.{0}.initialResolution) {{ window.{0}.zoomTo(window.{0}.getZoomForResolution(window.{0}.initialResolution), true); }} "  +
-                    "else if( window.{0}.initialScale ) {{ window.{0}.zoomToScale(window.{0}.initialScale, true); }} " +
+                    "if(Talbenor.{0}.initialLocation) {{ Talbenor.{0}.setCenter(Talbenor.{0}.initialLocation); }} " +
+                    "if(Talbenor.{0}.initialResolution) {{ Talbenor.{0}.zoomTo(Talbenor.{0}.getZoomForResolution(Talbenor.{0}.initialResolution), true); }} "  +
+                    "else if( Talbenor.{0}.initialScale ) {{ Talbenor.{0}.zoomToScale(Talbenor.{0}.initialScale, true); }} " +
                    " }}", mapID);
 
             if (string.IsNullOrEmpty(sControlOptions))

@@ -73,7 +73,7 @@ namespace Talbenor.Web.UI.Tests.Configuration
             }
         }
 
-        private static string FindSchema()
+        internal static string FindSchema()
         {
             for (DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
             {

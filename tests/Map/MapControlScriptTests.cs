@@ -48,6 +48,17 @@ namespace Talbenor.Web.UI.Tests.Map
             Assert.Equal("fi text/html 5 300 true none visible", engine.Evaluate("[o.id, o.infoFormat, o.vendorParams.PIXEL_RADIUS, o.handlerOptions.hover.delay, o.hover, o.eventListeners.nogetfeatureinfo].join(' ')").ToString());
         }
 
+        [Fact]
+        public void ZoomHomeReturnsTheMapTheMapControlCreatedToItsInitialLocation()
+        {
+            string options = (string)typeof(OLZoomHome).GetMethod("GetButtonOptionsJS", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new OLZoomHome { ID = "home" }, new object[] { "map1" });
+
+            var engine = new Engine();
+            engine.Execute("var window = this; var Talbenor = { map1: { initialLocation: 'home', setCenter: function (l) { this.centre = l; } } }; var o = {" + options + "}; o.trigger();");
+
+            Assert.Equal("home", engine.Evaluate("Talbenor.map1.centre").ToString());
+        }
+
         [Theory]
         [InlineData("on", null, "activate")]
         [InlineData("on", "done", "activate,measure")]

@@ -137,6 +137,18 @@ namespace Talbenor.Web.UI.Tests.Public
             Assert.Equal(1, loads);
         }
 
+        [Fact]
+        public void ABlankMapMadeByTheAdminOpensWithItsDrawingDialog()
+        {
+            Assert.True(Talbenor.Web.UI.Controls.Admin.AdminPage.AddNewMap(false, "", "Blank"));
+            PublicPage page = new PublicPage("Blank");
+            DrawingDialog dialog = page.Add(new DrawingDialog { ID = "drawing", MapId = "map1" });
+
+            page.Run();
+
+            Assert.Contains("pointStyleControl:Talbenor.drawing_PointStylePatternPickerControl", Call(dialog, "GetConfig"));
+        }
+
         [Theory]
         [InlineData("drawing", "drawing_drawPolygon,drawing_drawPoint,drawing_drawLine,drawing_drawText,drawing_drawCircle,drawing_modifyFeature")]
         [InlineData("measure", "measure_measureArea,measure_measureLine")]

@@ -43,5 +43,18 @@ namespace Talbenor.Web.UI.Tests.Search
             engine.Execute("(function () {" + onclick + "})();");
             Assert.Equal("the map AMP_singleClick", engine.Evaluate("Talbenor.FMN.clicked").ToString());
         }
+
+        [Theory]
+        [InlineData("FMNControl", typeof(FMNControl))]
+        [InlineData("AboutPropertyControl", typeof(AboutPropertyControl))]
+        public void TheStartPageNamesEachFormAsItsClickControlIsNamed(string tag, System.Type form)
+        {
+            string page = File.ReadAllText(Path.Combine(Path.GetDirectoryName(Configuration.ConfigDatabase.FindSchema()), "..", "Default.aspx"));
+            string id = Regex.Match(page, "<fmn:" + tag + " ID=\"([^\"]*)\"").Groups[1].Value;
+
+            // The page's hidden input names "<ID>_singleClick"; the form registers "<prefix>_singleClick".
+            object prefix = typeof(CompassAboutBase).GetField("m_controlPrefix", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(System.Activator.CreateInstance(form));
+            Assert.Equal(prefix, id);
+        }
     }
 }

@@ -80,12 +80,17 @@ namespace Talbenor.Configuration.Connectors
                 }
                 else
                 {
-                    mapId = db.Insert("INSERT INTO Map (MapName, DefaultMap) VALUES (@MapName, 0)", "@MapName", mapName);
-                    // A blank map gets the default styles of every intent and style type, as the admin page reads them.
+                    // A blank map gets the first projection (the one the settings form shows first), the font sizes the style
+                    // editor falls back to and the default styles of every intent and style type (a solid line, the first icon as
+                    // its pin), as the admin page and the map page read them.
+                    mapId = db.Insert("INSERT INTO Map (MapName, DefaultMap, ProjectionID, DisplayProjectionID) " +
+                                      "SELECT @MapName, 0, MIN(ProjectionID), MIN(ProjectionID) FROM Projections", "@MapName", mapName);
                     int styleMapId = db.Insert("INSERT INTO StyleMaps (Name) VALUES (@Name)", "@Name", UniqueStyleMapName(db, mapName));
-                    db.Execute("INSERT INTO Styles (StyleMapID, Intent, StyleType) SELECT @StyleMapID, i.v, t.v FROM (SELECT 0 AS v UNION SELECT 1 UNION SELECT 2) i, (SELECT 0 AS v UNION SELECT 1) t",
+                    db.Execute("INSERT INTO Styles (StyleMapID, Intent, StyleType, LineDashStyleID, IconID) SELECT @StyleMapID, i.v, t.v, 1, (SELECT MIN(IconID) FROM Icons) " +
+                               "FROM (SELECT 0 AS v UNION SELECT 1 UNION SELECT 2) i, (SELECT 0 AS v UNION SELECT 1) t",
                                "@StyleMapID", styleMapId);
                     db.Execute("UPDATE Map SET StyleMapID = @StyleMapID WHERE MapID = @MapID", "@StyleMapID", styleMapId, "@MapID", mapId);
+                    db.Execute("INSERT INTO MapFontSizes (MapID, FontSize) VALUES (@MapID, 8), (@MapID, 10), (@MapID, 15), (@MapID, 20), (@MapID, 30), (@MapID, 50)", "@MapID", mapId);
                 }
                 db.Commit();
                 return mapId;
