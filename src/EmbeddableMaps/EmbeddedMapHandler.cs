@@ -103,7 +103,7 @@ namespace Talbenor.Web.UI.EmbeddableMaps
 			}
 			string[] controlsArray = m_controlsString.Split(',');
 
-			map.Controls.Add(new OLGenericControl() { ID = "Pinch", ControlType = "PinchZoom", Options = "autoActivate:true" });
+			map.OLControls.Add(new OLGenericControl() { ID = "Pinch", ControlType = "PinchZoom", Options = "autoActivate:true" });
 
 			if (controlsArray.Length > 0)
 			{

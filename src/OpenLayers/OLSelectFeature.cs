@@ -224,11 +224,11 @@ namespace Talbenor.Web.UI.OpenLayers
                 // Each collection is registered only when it has entries, so empty collections add
                 // no script.
                 if (m_beforeFeatureHighlighted.Count > 0)
-                    control.AppendFormat(m_beforeFeatureHighlighted.GetRegisterEventString(this.ID, "beforefeaturehighlighted"));
+                    control.Append(m_beforeFeatureHighlighted.GetRegisterEventString(this.ID, "beforefeaturehighlighted"));
                 if (m_featureUnHighlighted.Count > 0)
-                    control.AppendFormat(m_featureUnHighlighted.GetRegisterEventString(this.ID, "featureunhighlighted"));
+                    control.Append(m_featureUnHighlighted.GetRegisterEventString(this.ID, "featureunhighlighted"));
                 if (m_featureHighlighted.Count > 0)
-                    control.AppendFormat(m_featureHighlighted.GetRegisterEventString(this.ID, "featurehighlighted"));
+                    control.Append(m_featureHighlighted.GetRegisterEventString(this.ID, "featurehighlighted"));
 
                 strRender = control.ToString();
             }

@@ -400,7 +400,7 @@ namespace Talbenor.Web.UI.Reporting
 
                 // When RenderJavascript returns false, the script is written inline so the
                 // instance is still created.
-                if (!RenderJavascript("reportingcontrol", js))
+                if (!RenderJavascript("reportingcontrol", "<script type=\"text/javascript\">" + js + "</script>"))
                 {
                     writer.Write( "<script type=\"text/javascript\">");
                     writer.Write(js);
