@@ -73,6 +73,11 @@ namespace Talbenor.Configuration.Connectors
         /// <returns>The ID, or -1 when unknown.</returns>
         int GetTransitionEffectIDFromName(string name);
 
+        /// <summary>ID of a style map, or -1.</summary>
+        /// <param name="name">Style map name.</param>
+        /// <returns>The ID, or -1 when unknown.</returns>
+        int GetStyleMapIDFromName(string name);
+
         /// <summary>Every map.</summary>
         /// <returns>The maps, by name.</returns>
         ConfigurationDataSet.MapDataTable GetMaps();

@@ -443,8 +443,8 @@ namespace Talbenor.Configuration.Connectors
             string layerName = GetString(row, "LayerName");
             wfs.Layers = string.IsNullOrEmpty(layerName) ? new string[0] : new[] { layerName };
             int? styleMapId = GetNullableInt(row, "StyleMapID");
-            // A layer without a style map has an empty style set (the admin editor reads its name).
-            wfs.DrawingStyles = styleMapId.HasValue ? GetDrawingStyles(styleMapId.Value, "wfsStyleMap" + layerId.ToString(CultureInfo.InvariantCulture)) : new DrawingStyles();
+            // Named as its stored style map (the admin editor looks the ID up by it); none gives an empty style set.
+            wfs.DrawingStyles = styleMapId.HasValue ? GetDrawingStyles(styleMapId.Value, (string)Scalar("SELECT Name FROM StyleMaps WHERE StyleMapID = @p0", styleMapId.Value)) : new DrawingStyles();
             return wfs;
         }
 
@@ -472,6 +472,7 @@ namespace Talbenor.Configuration.Connectors
             GeognoSIS8Overlay geognosis = Http(new GeognoSIS8Overlay(), row, urls);
             geognosis.Swd = GetString(row, "SwdPath");
             geognosis.SingleTile = GetBool(row, "SingleTile");
+            geognosis.ExpandDataLayerGroups = GetBool(row, "ExpandDataLayerGroups");
             geognosis.PhotometricInterpretation = (string)Scalar("SELECT Name FROM PhotometricInterpretations WHERE PhotometricInterpretationID = @p0",
                                                                  GetNullableInt(row, "PhotometricInterpretationID"));
             return geognosis;
@@ -483,6 +484,9 @@ namespace Talbenor.Configuration.Connectors
             tileService.f = GetDouble(row, "Factor");
             tileService.ox = GetDouble(row, "OriginX");
             tileService.oy = GetDouble(row, "OriginY");
+            tileService.Increment = GetInt(row, "Increment");
+            tileService.InitialSize = GetInt(row, "InitialSize");
+            tileService.Buffer = GetInt(row, "Buffer");
             string layer = GetString(row, "Layer");
             tileService.Layers = string.IsNullOrEmpty(layer) ? new string[0] : new[] { layer };
             return tileService;

@@ -138,6 +138,14 @@ namespace Talbenor.Configuration.Connectors
             return GetID("SELECT TransitionEffectID FROM TransitionEffects WHERE Name = @p0", name);
         }
 
+        /// <summary>ID of a style map, or -1.</summary>
+        /// <param name="name">Style map name.</param>
+        /// <returns>The ID, or -1 when unknown.</returns>
+        public int GetStyleMapIDFromName(string name)
+        {
+            return GetID("SELECT StyleMapID FROM StyleMaps WHERE Name = @p0", name);
+        }
+
         /// <summary>Every map.</summary>
         /// <returns>The maps, by name.</returns>
         public ConfigurationDataSet.MapDataTable GetMaps()

@@ -186,6 +186,15 @@ namespace Talbenor.Configuration
         /// <summary>Tile origin y.</summary>
         public double oy { get; set; }
 
+        /// <summary>Zoom increment between tile levels.</summary>
+        public int Increment { get; set; }
+
+        /// <summary>Zoom initial size.</summary>
+        public int InitialSize { get; set; }
+
+        /// <summary>Tiles loaded beyond the view on each side.</summary>
+        public int Buffer { get; set; }
+
         /// <summary>Layer names; the first is drawn.</summary>
         public string[] Layers { get; set; }
 
@@ -264,6 +273,9 @@ namespace Talbenor.Configuration
 
         /// <summary>Whether the layer is one image for the view rather than tiles.</summary>
         public bool SingleTile { get; set; }
+
+        /// <summary>Whether the layer tree shows the data layer groups expanded.</summary>
+        public bool ExpandDataLayerGroups { get; set; }
 
         /// <summary>
         /// GeognoSIS' REST layer class.

@@ -188,6 +188,9 @@ namespace Talbenor.Web.UI.Controls.Admin
                     ImageFormat = tileService.ImageFormat,
                     OriginX = tileService.ox,
                     OriginY = tileService.oy,
+                    Increment = tileService.Increment,
+                    InitialSize = tileService.InitialSize,
+                    Buffer = tileService.Buffer,
                     Projection = tileService.Projection,
                     TileHeight = tileService.TileSize.Height,
                     TileWidth = tileService.TileSize.Width,
@@ -231,6 +234,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                     TileWidthValue = gsis8.TileSize.Width,
                     TileHeightValue = gsis8.TileSize.Height,
                     SwdPathValue = gsis8.Swd,
+                    ExpandDataLayerGroupsValue = gsis8.ExpandDataLayerGroups,
                     PhotometricInterpretationValue = gsis8.PhotometricInterpretation,
                     IncludeInLayerTreeValue = gsis8.IncludeInLayerTree,
                     ScriptContentPlaceHolder = this.ScriptContentPlaceHolder,
@@ -359,8 +363,6 @@ namespace Talbenor.Web.UI.Controls.Admin
                     url[i] = wfs.BaseUrl[i].GetFullUrl();
                 }
 
-                // The style map id comes from a name lookup that currently yields -1 for every
-                // name.
                 control = new LayerControls.WFSLayerControl()
                 {
                     ID = "WFSLayer" + wfs.LayerId,
@@ -549,8 +551,8 @@ namespace Talbenor.Web.UI.Controls.Admin
         /// </summary>		
         private int GetStyleMapIDFromName(string name)
         {
-            // Ignores the name and always returns -1.
-            return -1;
+            IDBConfigReader reader = Utilities.GetConfigConnector();
+            return reader.GetStyleMapIDFromName(name);
         }
 
         /// <summary>

@@ -106,6 +106,25 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
             Assert.DoesNotContain("new Talbenor.UI.Admin.ManageLayers." + scriptClass + "(", Refresh(additional));
         }
 
+        /// <summary>Editor's script class, save of a layer with values other than the editor's defaults, the settings read, their values.</summary>
+        public static IEnumerable<object[]> StoredValues()
+        {
+            yield return new object[] { "GeognoSIS8LayerControl", (Func<bool>)(() => AdminPage.AddUpdateGeognoSIS8Layer(Map, -1, "g8", Server + "geognosis", 1, true, "(c)", 256, 256, @"C:\maps\town.swd", 1, true, false)), "[o.expandDataLayerGroups, o.swdPath]", @"true,C:\maps\town.swd" };
+            yield return new object[] { "GeognoSISTileServiceLayerControl", (Func<bool>)(() => AdminPage.AddUpdateGeognoSISTileServiceLayer(Map, -1, "ts", true, Server + "tileservice", "(c)", "base", true, true, 1, 1, 2.0, 3, 100, 0, 0, 256, 256, 1, 2)), "[o.incrementValue, o.initialSizeValue, o.bufferValue]", "3,100,2" };
+            // The map's style set, the first style map of the database.
+            yield return new object[] { "WFSLayerControl", (Func<bool>)(() => AdminPage.UpdateStyle(Map, IntentTypeEnum.drawing, StyleTypeEnum.layer, -1, "#112233", "#445566", 1, -1, 0.3, 0.6, 4, "#778899", 15, 7)
+                && AdminPage.AddUpdateWFSLayer(Map, -1, "wfs", new[] { Server + "wfs" }, "(c)", "1.1.0", false, true, true, 1, 1, true, "geometry", "tb", "http://stand-in.invalid/ns/tb", "500", false, 1, "parks", false)), "o.mapStyleID", "1" };
+        }
+
+        [Theory]
+        [MemberData(nameof(StoredValues))]
+        public void TheEditorShowsTheStoredValues(string scriptClass, Func<bool> save, string expression, string expected)
+        {
+            Assert.True(save());
+
+            Assert.Equal(expected, RunEditorScript(Refresh(false), scriptClass, expression));
+        }
+
         [Fact]
         public void TileCacheLayersKeepTheResolutionsOfTheCacheMetadata()
         {

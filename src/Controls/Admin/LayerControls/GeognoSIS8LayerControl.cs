@@ -79,8 +79,7 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
             {
                 string.Format("nameValue:{0}", GetJsonString(EscapeInvalidJavascriptChars(NameValue))),
                 string.Format("url: {0}", GetJsonString(EscapeInvalidJavascriptChars(m_urlValue))),
-                string.Format("swdPath: {0}", GetJsonString(EscapeInvalidJavascriptChars(m_swdPathValue))
-                .Replace(@"\", @"\\"))
+                string.Format("swdPath: {0}", GetJsonString(EscapeInvalidJavascriptChars(m_swdPathValue)))
             };
 
             // Projection is added only when it is set, and it is quoted raw rather than
