@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Talbenor.Configuration;
 using Talbenor.Web.UI.Admin;
 using Talbenor.Web.UI.Controls.Admin;
@@ -71,6 +72,21 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
 
             Assert.Equal(layers.Select(o => o.Name).Reverse(), ConfigurationManager.GetMapConfiguration("j15 map").Overlays.Select(o => o.Name));
             Assert.False(AdminPage.SaveLayersOrder(new[] { "OSMOverlays" }, "j15 map"));
+        }
+
+        [Fact]
+        public void Job15_ReordersLayersAsTheirPanelsNameThem()
+        {
+            AdminKit.NewMap("j15 panels");
+            AddEveryLayer("j15 panels");
+            string panels = AdminPage.RefreshLayersControl("layers", "ph", "j15 panels");
+            string[] order = Regex.Matches(panels, "data-id=\"(\\d+)\" data-layertype=\"(\\w+)\"").Cast<Match>()
+                .Select(m => m.Groups[2].Value + "#" + m.Groups[1].Value).Reverse().ToArray();
+            string[] reversed = ConfigurationManager.GetMapConfiguration("j15 panels").Overlays.Select(o => o.Name).Reverse().ToArray();
+
+            Assert.True(AdminPage.SaveLayersOrder(order, "j15 panels"));
+
+            Assert.Equal(reversed, ConfigurationManager.GetMapConfiguration("j15 panels").Overlays.Select(o => o.Name));
         }
     }
 }

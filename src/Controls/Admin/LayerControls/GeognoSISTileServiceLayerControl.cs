@@ -483,7 +483,7 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
         {
             // This value is used as a type key, so changing it moves the layer to a different
             // kind.
-            return "TileServiceLayers";
+            return "TileServiceOverlays";
         }
 
         #region properties
