@@ -3,6 +3,7 @@ using System.Reflection;
 using Talbenor.Configuration;
 using Talbenor.Web.UI.Controls.Admin;
 using Talbenor.Web.UI.Controls.Admin.Styles;
+using Talbenor.Web.UI.Controls.Drawing;
 using Talbenor.Web.UI.Tests.Configuration;
 using Xunit;
 
@@ -51,6 +52,25 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
             StyleControl other = Editor("no such map", IntentTypeEnum.drawing);
             LayerEditorTests.RenderLicensedBranch(other);
             Assert.Contains("styleMapId: -1", other.GetConfig());
+        }
+
+        [Fact]
+        public void EachLabelOfTheEditorTakesItsOwnText()
+        {
+            m_db.AddMap("labelled", true);
+            StyleControl editor = Editor("labelled", IntentTypeEnum.drawing);
+            editor.LineColourLabel = "Outline";
+            editor.FillColourLabel = "Inside";
+            editor.Text = "Hello";
+            string html = LayerEditorTests.RenderLicensedBranch(editor);
+
+            Func<string, string> label = id => ((ColourPickerControl)editor.FindControl("style_" + id)).LabelText;
+            Assert.Equal("Outline|Inside|Text", label("LineColourPickerControl") + "|" + label("FillColourPickerControl") + "|" + label("TextColourPickerControl"));
+            Assert.Equal("Hello", ((CanvasControl)editor.FindControl("style_CanvasControl")).Text);
+            foreach (string heading in new[] { "Stroke Opacity", "Fill Opacity", "Line Width", "Font Size" })
+            {
+                Assert.Contains(">" + heading + "</h3>", html);
+            }
         }
     }
 }

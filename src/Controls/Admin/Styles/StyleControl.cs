@@ -311,7 +311,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Styles
 			m_canvasControl.FontSize = FontSize;
 			m_canvasControl.TextColour = TextColour;
 			// With text controls hidden, the preview text is empty, so no sample text is drawn.
-			m_canvasControl.Text = ShowTextControls ? GetTextFromResources(m_lineColourLabel, "LayersAdmin_DrawingStyles_SampleText", "Sample Text") : "";
+			m_canvasControl.Text = ShowTextControls ? GetTextFromResources(m_text, "LayersAdmin_DrawingStyles_SampleText", "Sample Text") : "";
 			
 			ContentContainer.Controls.Add(m_canvasControl);
 
@@ -328,7 +328,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Styles
 			m_fillColourPicker.CssClass = FillColourCssClass;
 			m_fillColourPicker.ID = this.ID + "_FillColourPickerControl";
 			m_fillColourPicker.ShowHexField = ShowHexColour;
-			m_fillColourPicker.LabelText = GetTextFromResources(m_lineColourLabel, "LayersAdmin_DrawingStyles_FillColour", "Fill");
+			m_fillColourPicker.LabelText = GetTextFromResources(m_fillColourLabel, "LayersAdmin_DrawingStyles_FillColour", "Fill");
 			m_fillColourPicker.Value = FillColour;
 
 			// line styles control
@@ -391,7 +391,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Styles
 			
 			// stroke transparency slider control
 			HtmlGenericControl sliderStrokeOpacityHeading = new HtmlGenericControl("h3");
-			sliderStrokeOpacityHeading.InnerText = GetTextFromResources(m_lineColourLabel, "LayersAdmin_DrawingStyles_StrokeOpacity", "Stroke Opacity");
+			sliderStrokeOpacityHeading.InnerText = GetTextFromResources(null, "LayersAdmin_DrawingStyles_StrokeOpacity", "Stroke Opacity");
 			sliderStrokeOpacityHeading.Attributes.Add("style", "clear:both");
 			ContentContainer.Controls.Add(sliderStrokeOpacityHeading);
 			m_strokeTransparencySlider = new SliderControl();
@@ -411,7 +411,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Styles
 
 			// fill transparency slider control
 			HtmlGenericControl sliderFillOpacityHeading = new HtmlGenericControl("h3");
-			sliderFillOpacityHeading.InnerText = GetTextFromResources(m_lineColourLabel, "LayersAdmin_DrawingStyles_FillOpacity", "Fill Opacity");
+			sliderFillOpacityHeading.InnerText = GetTextFromResources(null, "LayersAdmin_DrawingStyles_FillOpacity", "Fill Opacity");
 			sliderFillOpacityHeading.Attributes.Add("style", "clear:both");
 			ContentContainer.Controls.Add(sliderFillOpacityHeading);
 			m_fillTransparencySlider = new SliderControl();
@@ -430,7 +430,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Styles
 
 			//line width slider control
 			HtmlGenericControl sliderLineWidthHeading = new HtmlGenericControl("h3");
-			sliderLineWidthHeading.InnerText = GetTextFromResources(m_lineColourLabel, "LayersAdmin_DrawingStyles_LineWidth", "Line Width");
+			sliderLineWidthHeading.InnerText = GetTextFromResources(null, "LayersAdmin_DrawingStyles_LineWidth", "Line Width");
 			sliderLineWidthHeading.Attributes.Add("style", "clear:both");
 			ContentContainer.Controls.Add(sliderLineWidthHeading);
 			m_lineWidthSlider = new SliderControl();
@@ -484,13 +484,13 @@ namespace Talbenor.Web.UI.Controls.Admin.Styles
 				m_fontColourPicker = new ColourPickerControl();
 				m_fontColourPicker.ID = this.ID + "_TextColourPickerControl";
 				m_fontColourPicker.ShowHexField = ShowHexColour;
-				m_fontColourPicker.LabelText = GetTextFromResources(m_lineColourLabel, "LayersAdmin_DrawingStyles_TextColour", "Text");
+				m_fontColourPicker.LabelText = GetTextFromResources(null, "LayersAdmin_DrawingStyles_TextColour", "Text");
 				m_fontColourPicker.Value = TextColour;
 				AddPickerContainer(ContentContainer, "adminAlignRight", m_fontColourPicker, new Literal(), "textColourPicker");
 
 				// font size slider control
 				HtmlGenericControl fontSizeHeading = new HtmlGenericControl("h3");
-				fontSizeHeading.InnerText = GetTextFromResources(m_lineColourLabel, "LayersAdmin_DrawingStyles_FontSize", "Font Size");
+				fontSizeHeading.InnerText = GetTextFromResources(null, "LayersAdmin_DrawingStyles_FontSize", "Font Size");
 				fontSizeHeading.Attributes.Add("style", "clear:both");
 				ContentContainer.Controls.Add(fontSizeHeading);
 				int[] fontSizes = GetFontSizes();
