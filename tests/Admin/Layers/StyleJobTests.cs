@@ -72,5 +72,15 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
                 Assert.Contains(">" + heading + "</h3>", html);
             }
         }
+
+        [Fact]
+        public void TextStyleEditorScriptCreatesItsClientObject()
+        {
+            More.AdminHost.NewRequest();
+            TextStyleControl editor = More.AdminHost.Load(new TextStyleControl { ID = "textStyles" });
+
+            Assert.Equal("textStyles", More.AdminHost.Eval(editor.GetJSObject(),
+                "Talbenor.UI.Admin.textStyles instanceof Talbenor.UI.Admin.Styles.TextStyleControl ? Talbenor.UI.Admin.textStyles.id : 'none'"));
+        }
     }
 }

@@ -18,6 +18,8 @@ namespace Talbenor.Web.UI.Controls.Admin.Styles
         /// </summary>
         public TextStyleControl()
         {
+            // control class name, for the client object the base pre-render registers under this ID
+            this.ControlClass = "Talbenor.UI.Admin.Styles.TextStyleControl";
         }
 
         #region Private Implementation
@@ -64,8 +66,9 @@ namespace Talbenor.Web.UI.Controls.Admin.Styles
                     );
 
                 // The script block is registered with the page only when RenderJavascript returns
-                // false, and only once per control ID, so two controls sharing an ID emit a single
-                // constructor call.
+                // false, and only once per control ID: under the licence the base pre-render has
+                // already placed this control's object under the same ID, so no second constructor
+                // call is emitted.
                 if (!RenderJavascript(ID, csPosCtrl))
                 {
                     if (!this.Page.ClientScript.IsClientScriptBlockRegistered(typeof(ControlBase), this.ID))
