@@ -108,6 +108,13 @@ namespace Talbenor.Web.UI.Tests.Admin.More
         }
 
         [Fact]
+        public void UploadDialogKeepsTheFormsImageFilter()
+        {
+            FileUploadControl form = AdminHost.Child<FileUploadControl>(AdminHost.Load(new FileUploadDialog()));
+            Assert.Equal("true|false", AdminHost.Config(form.GetConfig(), "cfg.acceptFileTypes.test('pin.PNG') + '|' + cfg.acceptFileTypes.test('notes.txt')"));
+        }
+
+        [Fact]
         public void ImageThatIsNotAnIconAddsNoRowAndASecondUploadKeepsTheFirst()
         {
             var first = Send(new FileUploadHandler(), new HandlerRequest("POST", "/imageuploadhandler.axd", "").File("logo.png", Png(40, 20)));

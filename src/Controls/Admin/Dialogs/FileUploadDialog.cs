@@ -15,8 +15,9 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
     public class FileUploadDialog : DialogBase, INamingContainer
     {
         /// <summary>
-        /// The texts and file pattern below are all null unless the page sets them, and are passed
-        /// to the upload control unchanged.
+        /// The texts and file pattern below are all null unless the page sets them. The add success
+        /// and failure texts and the file pattern reach the upload control only when set; the other
+        /// texts are passed unchanged.
         /// </summary>
         private String m_addButtonText;
         private String m_startUploadButtonText;
@@ -124,14 +125,14 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
                 AddButtonText = AddButtonText,
                 StartUploadButtonText = StartUploadButtonText,
                 CancelUploadButtonText = CancelUploadButtonText,
-                AcceptFileRegEx = AcceptFileRegEx,
                 InvalidFileTypeText = InvalidFileTypeText,
                 InstructionText = InstructionText
             };
 
-            // Only texts the page sets replace the control's own defaults.
+            // Only texts and a file pattern the page sets replace the control's own defaults.
             fileUploadControl.AddSuccessText = AddSuccessText ?? fileUploadControl.AddSuccessText;
             fileUploadControl.AddFailedText = AddFailedText ?? fileUploadControl.AddFailedText;
+            fileUploadControl.AcceptFileRegEx = AcceptFileRegEx ?? fileUploadControl.AcceptFileRegEx;
             Controls.Add(fileUploadControl);
         }
 
