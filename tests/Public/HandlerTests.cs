@@ -213,6 +213,7 @@ namespace Talbenor.Web.UI.Tests.Public
             Assert.Contains("containerID:'box1'", script);
             Assert.Contains("var baseUrl = 'http://127.0.0.1/noticeboard.aspx?board=x';", script);
             Assert.Contains("styleTag.href = 'http://127.0.0.1/GetSearchStyles.axd';", script);
+            Assert.Contains("initialText:\"Type an address or place to search\"", script);
         }
 
         [Theory]

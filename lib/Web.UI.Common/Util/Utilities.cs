@@ -184,13 +184,19 @@ namespace Talbenor.Web.UI.Common.Util
         #region Resources
 
         /// <summary>
-        /// A global resource string, or null when there is none.
+        /// The texts shipped for the keys of "Talbenor.Web.Resources" that the code reads with no
+        /// default of its own (Talbenor.Web.Resources.resx beside this file).
+        /// </summary>
+        private static readonly ResourceManager ShippedTexts = new ResourceManager("Talbenor.Web.Resources", typeof(Utilities).Assembly);
+
+        /// <summary>
+        /// A global resource string; when there is none, the shipped text for the key, or null.
         /// </summary>
         /// <param name="resourceBase">The global resource class key, e.g. "Talbenor.Web.Resources".</param>
         /// <param name="key">The resource key.</param>
         public static string GetResourceString(string resourceBase, string key)
         {
-            return GetResourceString(resourceBase, key, null);
+            return GetResourceString(resourceBase, key, resourceBase == ShippedTexts.BaseName ? ShippedTexts.GetString(key) : null);
         }
 
         /// <summary>

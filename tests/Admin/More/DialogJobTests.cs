@@ -126,6 +126,13 @@ namespace Talbenor.Web.UI.Tests.Admin.More
         }
 
         [Fact]
+        public void CoordinateSystemEditorHasATextForEveryLabel()
+        {
+            string config = AdminHost.Child<ManageCRSControl>(AdminHost.Load(new ManageCRSDialog())).GetConfig();
+            Assert.Equal("EPSG Code|", AdminHost.Config(config, "cfg.labels.epsgCode + '|' + Object.keys(cfg.labels).filter(function (k) { return !cfg.labels[k]; }).join()"));
+        }
+
+        [Fact]
         public void TemplateAddedInItsDialogIsListedUntilRemoved()
         {
             var add = AdminHost.Child<TemplateControl>(AdminHost.Load(new AddTemplateDialog()));
