@@ -13,7 +13,7 @@
 <body>
     <form id="form1" runat="server">
         <menu:Menu ID="menu" runat="server" MapId="map" DialogControllerID="dialogs" AdminMenu="true">
-            <amenu:SelectMapsMenuItem ID="selectMapsMenuItem" runat="server" Text="Maps" />
+            <amenu:SelectMapsSubMenu ID="selectMapsSubMenu" runat="server" Text="Maps" />
             <amenu:GeneralSettingsMenuItem ID="generalSettingsMenuItem" runat="server" Text="Settings" />
             <amenu:ManageUsersMenuItem ID="manageUsersMenuItem" runat="server" Text="Users" />
             <amenu:UserMenuItem ID="userMenuItem" runat="server" Text="User permissions" />
@@ -27,22 +27,30 @@
             <adlg:AddTemplateDialog ID="addTemplateDialog" runat="server" />
             <adlg:AppSettingsDialog ID="appSettingsDialog" runat="server" />
             <adlg:EditFrontInfoPageDialog ID="editFrontInfoPageDialog" runat="server" />
-            <adlg:ManageWatermarksDialog ID="manageWatermarksDialog" runat="server" />
-            <adlg:WatermarkUploadDialog ID="watermarkUploadDialog" runat="server" />
+            <adlg:ManageWatermarksDialog ID="manageWatermarksDialog" runat="server" PreviewHeaderText="Preview" NameHeaderText="Name"
+                WidthHeaderText="Width" HeightHeaderText="Height" UpdateButtonText="Update" DeleteButtonText="Remove"
+                ConfirmTitleText="Remove watermark" ConfirmMessage="Are you sure you want to remove this watermark?"
+                ConfirmOkButtonText="Yes" ConfirmCancelButtonText="Cancel" />
+            <adlg:WatermarkUploadDialog ID="watermarkUploadDialog" runat="server" AddButtonText="Add files..."
+                StartUploadButtonText="Start upload" CancelUploadButtonText="Cancel upload" />
             <adlg:AddLayersDialog ID="addLayersDialog" runat="server" />
             <adlg:AddMapsDialog ID="addMapsDialog" runat="server" />
             <adlg:AdminBookmarksDialog ID="adminBookmarksDialog" runat="server" />
             <adlg:CreateUserDialog ID="createUserDialog" runat="server" />
             <adlg:DrawingStylesDialog ID="drawingStylesDialog" runat="server" />
             <adlg:ExtentsDialog ID="extentsDialog" runat="server" />
-            <adlg:FileUploadDialog ID="fileUploadDialog" runat="server" />
+            <adlg:FileUploadDialog ID="fileUploadDialog" runat="server" AddButtonText="Add files..."
+                StartUploadButtonText="Start upload" CancelUploadButtonText="Cancel upload" />
             <adlg:GeneralMapSettingsDialog ID="generalMapSettingsDialog" runat="server" />
             <adlg:GroupsDialog ID="groupsDialog" runat="server" />
             <adlg:InitialLocationDialog ID="initialLocationDialog" runat="server" />
             <adlg:ManageAdditionalLayersDialog ID="manageAdditionalLayersDialog" runat="server" />
             <adlg:ManageCRSDialog ID="manageCRSDialog" runat="server" />
             <adlg:ManageDatabaseConnectionsDialog ID="manageDatabaseConnectionsDialog" runat="server" />
-            <adlg:ManageImageUploadsDialog ID="manageImageUploadsDialog" runat="server" />
+            <adlg:ManageImageUploadsDialog ID="manageImageUploadsDialog" runat="server" PreviewHeaderText="Preview" NameHeaderText="Name"
+                WidthHeaderText="Width" HeightHeaderText="Height" OffsetXHeaderText="Offset X" OffsetYHeaderText="Offset Y"
+                ConfirmTitleText="Remove image" ConfirmMessage="Are you sure you want to remove this image?"
+                ConfirmOkButtonText="Yes" ConfirmCancelButtonText="Cancel" />
             <adlg:ManageLayersDialog ID="manageLayersDialog" runat="server" />
             <adlg:ManageLocalKnowledgeDialog ID="manageLocalKnowledgeDialog" runat="server" />
             <adlg:ManageReportItDialog ID="manageReportItDialog" runat="server" />
@@ -50,7 +58,9 @@
             <adlg:ManageUsersDialog ID="manageUsersDialog" runat="server" />
             <adlg:NoticeBoardDialog ID="noticeBoardDialog" runat="server" />
             <adlg:ProxyDialog ID="proxyDialog" runat="server" />
-            <adlg:RemoveMapDialog ID="removeMapDialog" runat="server" />
+            <adlg:RemoveMapDialog ID="removeMapDialog" runat="server" DeleteDialogTitle="Remove map"
+                DeleteDialogText="Are you sure you want to remove this map?" DeleteDialogConfirmButtonText="Yes"
+                DeleteDialogCancelButtonText="Cancel" />
             <adlg:ResolutionsDialog ID="resolutionsDialog" runat="server" />
             <adlg:SearchesDialog ID="searchesDialog" runat="server" />
             <adlg:SecurityDialog ID="securityDialog" runat="server" />
