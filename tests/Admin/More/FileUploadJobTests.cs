@@ -10,6 +10,7 @@ using System.Web;
 using Talbenor.Configuration;
 using Talbenor.Web.UI.Controls.Admin.Dialogs;
 using Talbenor.Web.UI.Controls.Admin.FileUpload;
+using Talbenor.Web.UI.Controls.Admin.Watermarks;
 using Talbenor.Web.UI.Tests.Configuration;
 using Xunit;
 
@@ -108,10 +109,14 @@ namespace Talbenor.Web.UI.Tests.Admin.More
         }
 
         [Fact]
-        public void UploadDialogKeepsTheFormsImageFilter()
+        public void UploadDialogsKeepTheirFormsImageFilter()
         {
             FileUploadControl form = AdminHost.Child<FileUploadControl>(AdminHost.Load(new FileUploadDialog()));
-            Assert.Equal("true|false", AdminHost.Config(form.GetConfig(), "cfg.acceptFileTypes.test('pin.PNG') + '|' + cfg.acceptFileTypes.test('notes.txt')"));
+            WatermarkUploadControl watermarks = AdminHost.Child<WatermarkUploadControl>(AdminHost.Load(new WatermarkUploadDialog()));
+            foreach (string config in new[] { form.GetConfig(), watermarks.GetConfig() })
+            {
+                Assert.Equal("true|false", AdminHost.Config(config, "cfg.acceptFileTypes.test('pin.PNG') + '|' + cfg.acceptFileTypes.test('notes.txt')"));
+            }
         }
 
         [Fact]

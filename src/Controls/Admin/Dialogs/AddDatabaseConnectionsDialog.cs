@@ -892,11 +892,11 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
             uploadControl.AddButtonText = AddButtonText;
             uploadControl.StartUploadButtonText = StartUploadButtonText;
             uploadControl.CancelUploadButtonText = CancelUploadButtonText;
-            // The file-type pattern and all prompt texts are copied onto the upload control at
-            // creation, so later changes to these properties do not reach it.
-            uploadControl.AcceptFileRegEx = AcceptFileRegEx;
+            // The prompt texts are copied onto the upload control at creation, so later changes to
+            // these properties do not reach it.
             uploadControl.InvalidFileTypeText = InvalidFileTypeText;
-            // Only texts the page sets replace the control's own defaults.
+            // Only texts and a file pattern the page sets replace the control's own defaults.
+            uploadControl.AcceptFileRegEx = AcceptFileRegEx ?? uploadControl.AcceptFileRegEx;
             uploadControl.AddSuccessText = AddSuccessText ?? uploadControl.AddSuccessText;
             uploadControl.AddFailedText = AddFailedText ?? uploadControl.AddFailedText;
             uploadControl.InstructionText = InstructionText;
