@@ -338,14 +338,17 @@ namespace Talbenor.Web.UI
         }
 
         /// <summary>
-        /// The loop runs once, because the recursive call either returns a control or recurses
-        /// further. Reaching the root with no match gives a null Parent and throws.
+        /// The check runs once, because the recursive call either returns a control or recurses
+        /// further. Reaching the root with no match returns null.
         /// </summary>
         protected Control ReallyFindControlInParents(Control control, string cntrlToFind)
         {
+            if (control == null)
+                return null;
+
             Control returnControl = null;
 
-            while (returnControl == null)
+            if (returnControl == null)
             {
                 if (control.FindControl(cntrlToFind) != null)
                 {
