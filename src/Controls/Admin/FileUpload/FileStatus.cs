@@ -84,9 +84,9 @@ namespace Talbenor.Web.UI.Controls.Admin.FileUpload
                 this.url = fileName;
                 
                 this.id = iconId;
-                // The file name goes into the query strings without URL escaping.
-                this.thumbnailUrl = String.Format("thumbnailhandler.axd?f={0}", fileName);
-                this.deleteUrl = String.Format("imageuploadhandler.axd?f={0}&iconId={1}", fileName, this.id);
+                // The file name goes into the query strings URL-escaped.
+                this.thumbnailUrl = String.Format("thumbnailhandler.axd?f={0}", Uri.EscapeDataString(fileName));
+                this.deleteUrl = String.Format("imageuploadhandler.axd?f={0}&iconId={1}", Uri.EscapeDataString(fileName), this.id);
                 this.deleteType = "DELETE";
                 
             }
