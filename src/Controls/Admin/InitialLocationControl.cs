@@ -74,9 +74,9 @@ namespace Talbenor.Web.UI.Controls.Admin
             }
             if (m_scaleValue.HasValue)
             {
-                // Unlike the other numbers, scale is formatted with the current culture, so on a
-                // comma-decimal server 2500.5 becomes "2500,5".
-                jsonValues.Add(String.Format("scale: {0}", m_scaleValue));
+                // Like the other numbers, scale is formatted with the invariant culture, so 2500.5
+                // stays "2500.5" on any server.
+                jsonValues.Add(String.Format(CultureInfo.InvariantCulture.NumberFormat, "scale: {0}", m_scaleValue));
             }
             if (m_resolutionValue.HasValue)
             {
