@@ -151,11 +151,11 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
             fieldValues.Add(string.Format("copyrightValue:{0}", GetJsonString(this.EscapeInvalidJavascriptChars(this.m_copyright))));
             if (!string.IsNullOrEmpty(this.m_layer))
             {
-                // Layer, projection, image format and transition effect are put inside single
-                // quotes without escaping. A value that contains a quote or a comma would break
-                // the pair list, so these fields should only hold list values or plain
-                // identifiers. When one is null or empty, its key is left out.
-                fieldValues.Add(string.Format("layerValue:'{0}'", m_layer));
+                // Layer goes through JSON string encoding. Projection, image format and transition
+                // effect are put inside single quotes without escaping. A value that contains a
+                // quote or a comma would break the pair list, so those fields should only hold list
+                // values or plain identifiers. When one is null or empty, its key is left out.
+                fieldValues.Add(string.Format("layerValue:{0}", this.GetJsonString(this.EscapeInvalidJavascriptChars(this.m_layer))));
             }
             if (!string.IsNullOrEmpty(this.m_projection))
             {
