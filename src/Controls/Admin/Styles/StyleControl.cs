@@ -121,7 +121,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Styles
 			return theConfig + ", " + String.Format(CultureInfo.InvariantCulture.NumberFormat,
 			"canvasControl: Talbenor.{0}, lineColourControl: Talbenor.{1},fillColourControl:Talbenor.{2}, lineStyleControl: Talbenor.{3}, strokeTransparencySlider:Talbenor.{4}, lineWidthSlider:Talbenor.{5}, lineWidth:{6}, fillTransparencySlider: Talbenor.{7}, intent: {8}, lineStyle: {9},strokeOpacity: {10},fillOpacity: {11},lineColour: {12}, fillColour: {13}, pointStyle: {14}, lineWidth: {15}, styleMapId: {16}, styleType:{17},lineDashStyles:{18}, icons:{19},pointRadiusSlider:Talbenor.{20},mapName:{21} {22}",
 			m_canvasControl.ID, m_lineColourPicker.ID, m_fillColourPicker.ID, m_lineStylePatternPicker.ID, m_strokeTransparencySlider.ID, m_lineWidthSlider.ID, LineWidth, m_fillTransparencySlider.ID, GetJsonString(IntentName.ToString().ToLower()), LineStyle != null ? LineStyle.ToJSON() : "null",
-			StrokeOpacity, FillOpacity, GetJsonString(LineColour), GetJsonString(FillColour), PointStyle == null ? "null" : GetJsonString(PointStyle.FileName), LineWidth, StyleMapId, GetJsonString(StyleType.ToString()), GetLineDashStyles(), GetAllIcons(), m_pointRadiusSlider.ID, "'" + MapName + "'", AddAdditionalControls());
+			StrokeOpacity, FillOpacity, GetJsonString(LineColour), GetJsonString(FillColour), PointStyle == null ? "null" : GetJsonString(PointStyle.FileName), LineWidth, StyleMapId, GetJsonString(StyleType.ToString()), GetLineDashStyles(), GetAllIcons(), m_pointRadiusSlider.ID, "'" + EscapeInvalidJavascriptChars(MapName) + "'", AddAdditionalControls());
 		}
 
 		#region Overrides
