@@ -87,7 +87,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Templates
             m_textEditorControl = new HtmlGenericControl( "textarea" )
                                   {
                                       ID = "TemplateTextArea",
-                                      InnerHtml = !string.IsNullOrEmpty(TemplateHtml) ? TemplateHtml.Replace( "<\\/script>", "</script>" ) : ""
+                                      InnerHtml = !string.IsNullOrEmpty(TemplateHtml) ? HttpUtility.HtmlEncode( TemplateHtml.Replace( "<\\/script>", "</script>" ) ) : ""
                                   };
             m_textEditorContainer.Controls.Add( m_textEditorControl );
             // Linking the label to the textarea's ID lets clicking the label focus the editor
