@@ -190,7 +190,7 @@ namespace Talbenor.Web.UI.Controls.Dialog
                 Boolean.TryParse(isMobileStr, out isMobile);
             }
 
-            return string.Format("id:'{0}', prefix:'{1}', mapId: {2}, menuId:{3}, menuItemId:{4}, footerId:{5}, titleText:{6}, closeText:{7}, modal:{8}, "
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "id:'{0}', prefix:'{1}', mapId: {2}, menuId:{3}, menuItemId:{4}, footerId:{5}, titleText:{6}, closeText:{7}, modal:{8}, "
                                  + "alreadyOpen:{9}, stayOpen:{10},dialogWidth:{11},heightFactor:{12},isMobileDevice:{13}",
                                  ID, ClientID, GetJsonString(m_mapId), GetJsonString(m_menuId), GetJsonString(m_menuItemID), GetJsonString(m_footerId),
                                  GetJsonString(EscapeInvalidJavascriptChars(m_titleText)), GetJsonString(EscapeInvalidJavascriptChars(m_closeText)), Modal.ToString().ToLower(),
