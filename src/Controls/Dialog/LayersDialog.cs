@@ -333,7 +333,7 @@ namespace Talbenor.Web.UI.Controls.Dialog
                 additionalLayersUrls = additionalLayersStringBuilder.ToString();                
             }
             // Unlike the other labels, SelectAnnotationLayerText and AnnotationLayerEnabled are
-            // placed inside hand-written quotes without GetJsonString or escaping.
+            // placed inside hand-written quotes without GetJsonString; the label text is encoded for JavaScript.
             return string.Format("{0},moreDataText:{1}, additionalLayers:{2}{3}, additionalLayersDialogTitleText:{4}, additionalLayersDialogOkText:{5}, additionalLayersHelpText:{6}, autoLegend:{7}, showBaseLayers:{8}, removeLayerAltText:{9}, metaDataDialogTitle:{10}, selectAllLayersText:{11}, selectAnnotationLayerText:'{12}', annotationLayerEnabled:'{13}'",
                    config,
                    GetJsonString(Talbenor.Web.UI.Common.Util.Utilities.EscapeInvalidJavascriptChars(m_moreDataText)),
@@ -347,7 +347,7 @@ namespace Talbenor.Web.UI.Controls.Dialog
                    GetJsonString(Talbenor.Web.UI.Common.Util.Utilities.EscapeInvalidJavascriptChars(m_removeLayersAltText)),
                    GetJsonString(Talbenor.Web.UI.Common.Util.Utilities.EscapeInvalidJavascriptChars(MetaDataDialogTitle)),
                    GetJsonString(Talbenor.Web.UI.Common.Util.Utilities.EscapeInvalidJavascriptChars(SelectAllLayersText)),
-                   SelectAnnotationLayerText,
+                   HttpUtility.JavaScriptStringEncode(SelectAnnotationLayerText),
                    mapConfiguration.AnnotationLayerEnabled);
         }
     }
