@@ -247,14 +247,15 @@ namespace Talbenor.Web.UI.Controls.Dialog.SearchByArea
                     request.ContentType = context.Request.Headers["Content-Type"];
                     try
                     {
-                        // Failures at the server (non-2xx) arrive as WebException and become a 500
-                        // carrying the URL.
+                        // Failures at the server (non-2xx) arrive as WebException; the details are
+                        // logged and the client gets a 500.
                         webResponse = request.GetResponse();
                     }
                     catch(WebException webException)
                     {
                         request.Abort();
-                        throw new ProxyException(string.Format("url : {0}\r\n{1}", url, webException.ToString()), 500);
+                        ErrorReporter.WriteError("Proxy process request", string.Format("url : {0}\r\n{1}", url, webException.ToString()), Utilities.GetErrorLogFolder());
+                        throw new ProxyException("upstream request failed", 500);
                     }
 
                     if (webResponse == null)
@@ -302,7 +303,7 @@ namespace Talbenor.Web.UI.Controls.Dialog.SearchByArea
             catch (ProxyException pex)
             {
                 response.StatusCode = pex.ErrorCode;
-                response.StatusDescription = pex.Message;
+                response.StatusDescription = pex.Message.Length > 512 ? pex.Message.Substring(0, 512) : pex.Message;
                 response.Write(pex.Message);
                 ErrorReporter.WriteError("Proxy process request", pex.Message, Utilities.GetErrorLogFolder());
             }
