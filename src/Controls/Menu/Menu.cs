@@ -153,7 +153,7 @@ namespace Talbenor.Web.UI.Controls.Menu
 		        string jsText = string.Format("<script type=\"text/javascript\">\r\n//<![CDATA[\r\n{0}\r\nTalbenor.{1} = new Talbenor.UI.Menu({{ id:'{1}', text:'{2}', showImageOnly:{3}, itemArray:[{4}], dialogControllerID:{5} }});\r\n//]]\r\n</script>",
 		                                      GetMenuItemsJS(),
 		                                      ID,
-		                                      Text, m_showImageOnly.ToString().ToLower(), GetMenuItemNames(),GetJsonString(m_dialogControllerID));
+		                                      Utilities.EscapeInvalidJavascriptChars(Text), m_showImageOnly.ToString().ToLower(), GetMenuItemNames(),GetJsonString(m_dialogControllerID));
 		                                  
 		        if (!this.RenderJavascript(ID, jsText))
 		        {
