@@ -45,9 +45,14 @@ namespace Talbenor.Web.UI.Controls.NoticeBoard
 
         public string GetUrlParams()
         {
-            // The text values are inserted without URL encoding, so an '&' or '=' in them would
-            // split into extra parameters.
-            return String.Format(CultureInfo.InvariantCulture.NumberFormat, "x={0}&y={1}&epsgCode={2}&currentLocation={3}&currentLocationText={4}",x,y, epsgCode, Text, CurrentLocationText);
+            // The text values are URL encoded, so an '&' or '=' in them stays inside its own
+            // parameter.
+            return String.Format(CultureInfo.InvariantCulture.NumberFormat, "x={0}&y={1}&epsgCode={2}&currentLocation={3}&currentLocationText={4}",x,y, epsgCode, UrlEncodeText(Text), UrlEncodeText(CurrentLocationText));
+        }
+
+        private static string UrlEncodeText(string text)
+        {
+            return string.IsNullOrEmpty(text) ? text : Uri.EscapeDataString(text);
         }
     }
 }
