@@ -136,18 +136,17 @@ namespace Talbenor.Web.UI.Controls.OpenLayers
             var resolution = mapConfig.GeolocationResolution;
 
             // The string is spliced into an object literal after the base config, so it starts
-            // with a comma and needs no braces. LocationFailedMessage goes in raw between single
-            // quotes, unlike the other messages, so a quote inside it ends the literal early. The
-            // key locationErrorTile carries the ErrorDialogTitle value and must match the client
-            // script's spelling.
-            return String.Format("{0},autoActivate:{1},bind:{2},watch:{3},geolocationOptions:{4},locationUncapableMessage:{5},locationFailedMessage:'{6}', geolocationResolution: {7}, locationErrorTile:{8},showLocation:{9}{10}",
+            // with a comma and needs no braces. LocationFailedMessage is encoded as a JSON string
+            // like the other messages. The key locationErrorTile carries the ErrorDialogTitle
+            // value and must match the client script's spelling.
+            return String.Format("{0},autoActivate:{1},bind:{2},watch:{3},geolocationOptions:{4},locationUncapableMessage:{5},locationFailedMessage:{6}, geolocationResolution: {7}, locationErrorTile:{8},showLocation:{9}{10}",
                 base.GetConfig(),
                 AutoActivate.ToString().ToLower(),
                 Bind.ToString().ToLower(),
                 Watch.ToString().ToLower(),
                 GetJsonObject(GeolocationOptions),
                 GetJsonString(LocationUncapableMessage),
-                LocationFailedMessage,
+                GetJsonString(LocationFailedMessage),
                 resolution,
                 GetJsonString(ErrorDialogTitle),
                 ShowLocation.ToString().ToLower(),
