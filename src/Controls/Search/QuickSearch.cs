@@ -475,11 +475,11 @@ namespace Talbenor.Web.UI.Controls.Search
                 GetJsonString(m_dialogControllerID),
                 GetJsonString(m_menuId),
                 GetJsonFunction(m_clientSideResultCleared),
-                ResultDialogHeightFactor == -1 ? "null" : ResultDialogHeightFactor.ToString(),
+                ResultDialogHeightFactor == -1 ? "null" : ResultDialogHeightFactor.ToString(System.Globalization.CultureInfo.InvariantCulture),
                 GetJsonString(ClearButtonText),
                 GetJsonString(CloseButtonImageUrl),
                 GetJsonString(LoadingImageUrl),
-                AddressDialogTitle,
+                HttpUtility.JavaScriptStringEncode(AddressDialogTitle),
                 AddressDialogHeight,
                 AddressDialogWidth,
                 GetJsonString(NoSearchesText)
