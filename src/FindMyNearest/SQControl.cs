@@ -3092,7 +3092,7 @@ namespace Talbenor.Web.UI.FindMyNearest
 				                             		ID = "SQWizardQueryTypeDrawFeatureOption",
 				                             		GroupName = "SQQueryType",
 				                             		Checked =  true,
-				                             		Text = this.m_sqWizardQueryTypeSelectionDrawFeatureText,
+				                             		Text = this.SQWizardQueryTypeSelectionDrawFeatureText,
 				                             		CssClass = "SQRadioButton"
 				                             	};
 
@@ -3101,7 +3101,7 @@ namespace Talbenor.Web.UI.FindMyNearest
 				                                      		ID = "SQWizardQueryTypeSelectFeatureOption",
 				                                      		GroupName = "SQQueryType",
 				                                      		CssClass = "SQRadioButton",
-				                                      		Text = this.m_sqWizardQueryTypeSelectionSelectFeatureText
+				                                      		Text = this.SQWizardQueryTypeSelectionSelectFeatureText
 				                                      	};
 
 				querytypeoptionscontainerdiv.Controls.Add(drawqueryRadio);
