@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -280,16 +281,16 @@ namespace Talbenor.Web.UI.GazetteerControl
 
                     name = String.IsNullOrEmpty(search.EastingColumn.Alias) ? search.EastingColumn.ColumnName : search.EastingColumn.Alias;
                     string x = "";
-                    if (!res.IsNull(name)) x = res[name].ToString();
+                    if (!res.IsNull(name)) x = Convert.ToString(res[name], CultureInfo.InvariantCulture);
 
                     name = String.IsNullOrEmpty(search.NorthingColumn.Alias) ? search.NorthingColumn.ColumnName : search.NorthingColumn.Alias;
                     string y = "";
-                    if (!res.IsNull(name)) y = res[name].ToString();
+                    if (!res.IsNull(name)) y = Convert.ToString(res[name], CultureInfo.InvariantCulture);
 
                     if (!String.IsNullOrEmpty(result) && !String.IsNullOrEmpty(x) && !String.IsNullOrEmpty(y))
                     {
                         // x and y go in unquoted, so they must already be valid JavaScript numbers
-                        // as ToString gives them.
+                        // as invariant-culture conversion gives them.
                         sb.AppendFormat("{{ address:'{0}', x:{1}, y:{2}", EscapeInvalidJavascriptChars(result), x, y);
 
                         // add in the the additional columns if set..used for the results callback
