@@ -203,9 +203,9 @@ namespace Talbenor.Web.UI.GazetteerControl
                 // nothing was found
                 else
                 {
-                    // Even with no rows the count is padded past the request, so the drop-down
-                    // still reports further pages to scroll to.
-                    m_Search.ItemCount = args.StartIndex + args.NumItems + m_Search.DropDownPageSize;
+                    // With no rows the count stops at the start of the request, so the drop-down
+                    // reports no further pages to scroll to.
+                    m_Search.ItemCount = args.StartIndex;
                 }
             }
             catch (Exception ex)
