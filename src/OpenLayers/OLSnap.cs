@@ -84,11 +84,12 @@ namespace Talbenor.Web.UI.OpenLayers {
 
             String sHandlerOptions = this.GetHandlerOptions(mapID);
             String sControlOptions = base.GetOptionsJS();
+            sControlOptions = String.IsNullOrEmpty(sControlOptions) ? "" : "," + sControlOptions;
 
             // Target layers are inserted as raw JavaScript inside the array brackets, so they must
-            // be expressions separated by commas. If the base options are empty, this leaves an
-            // empty slot between two commas.
-            return String.Format("{0},{1},layer:{2},targets:[{3}]",
+            // be expressions separated by commas. The base options, when present, carry their own
+            // leading comma.
+            return String.Format("{0}{1},layer:{2},targets:[{3}]",
                     sHandlerOptions,
                     sControlOptions,
                 String.Format(this.m_drawingLayer, mapID),
