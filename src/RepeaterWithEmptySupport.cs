@@ -51,9 +51,15 @@ namespace Talbenor.Web.UI
 
       if (Items.Count <= 0 && EmptyTemplate == null)
       {
-        // With no rows and no empty template the control hides itself. Visible stays false even
-        // after a later bind with data.
+        // With no rows and no empty template the control hides itself. It is shown again when a
+        // later bind has data.
         Visible = false;
+        ViewState["HiddenWhenEmpty"] = true;
+      }
+      else if (ViewState["HiddenWhenEmpty"] != null)
+      {
+        ViewState.Remove("HiddenWhenEmpty");
+        Visible = true;
       }
     }
 
