@@ -24,7 +24,7 @@ namespace Talbenor.Web.UI.Reporting
             // Npgsql and SQL Server get an exact match, while OLE DB matches any name containing
             // "oledb".
             if (provideName.ToLower() == "npgsql")
-                cmdStringWithParams = string.Format("Insert Into {0} ({1}, {2}, {3}, {4}, {5},{6}) values ({7}, {8}, {9}, {10},{11},ST_GeomFromText('POINT({12} {13})', {14}))", new object[] {dbDetails.TableName, dbDetails.ProblemTypeField,dbDetails.ProblemDescriptionField,dbDetails.ProblemLocationXField,dbDetails.ProblemLocationYField,dbDetails.problemSenderEmailField,dbDetails.ProblemLocationGeometryField,
+                cmdStringWithParams = string.Format(System.Globalization.CultureInfo.InvariantCulture, "Insert Into {0} ({1}, {2}, {3}, {4}, {5},{6}) values ({7}, {8}, {9}, {10},{11},ST_GeomFromText('POINT({12} {13})', {14}))", new object[] {dbDetails.TableName, dbDetails.ProblemTypeField,dbDetails.ProblemDescriptionField,dbDetails.ProblemLocationXField,dbDetails.ProblemLocationYField,dbDetails.problemSenderEmailField,dbDetails.ProblemLocationGeometryField,
                     GetDBParameterString(dbDetails.ProblemTypeField,provideName),GetDBParameterString(dbDetails.ProblemDescriptionField,provideName),GetDBParameterString(dbDetails.ProblemLocationXField,provideName),
                     GetDBParameterString(dbDetails.ProblemLocationYField,provideName),GetDBParameterString(dbDetails.problemSenderEmailField,provideName),ProblemToLog.LocationX,ProblemToLog.LocationY,srid});
             // The OLE DB statement has no geometry column: only type, description, X, Y and sender
@@ -36,13 +36,13 @@ namespace Talbenor.Web.UI.Reporting
             // The point is built in SQL text from the X and Y values with a space between them,
             // e.g. X 12.5, Y 40.1 and SRID 4326 gives POINT(12.5 40.1) in that SRID.
             if (provideName.ToLower() == "system.data.sqlclient")
-                cmdStringWithParams = string.Format("Insert Into {0} ({1}, {2}, {3}, {4}, {5},{6}) values ({7}, {8}, {9}, {10},{11},geometry::STGeomFromText('POINT({12} {13})', {14}))", new object[] {dbDetails.TableName, dbDetails.ProblemTypeField,dbDetails.ProblemDescriptionField,dbDetails.ProblemLocationXField,dbDetails.ProblemLocationYField,dbDetails.problemSenderEmailField,dbDetails.ProblemLocationGeometryField,
+                cmdStringWithParams = string.Format(System.Globalization.CultureInfo.InvariantCulture, "Insert Into {0} ({1}, {2}, {3}, {4}, {5},{6}) values ({7}, {8}, {9}, {10},{11},geometry::STGeomFromText('POINT({12} {13})', {14}))", new object[] {dbDetails.TableName, dbDetails.ProblemTypeField,dbDetails.ProblemDescriptionField,dbDetails.ProblemLocationXField,dbDetails.ProblemLocationYField,dbDetails.problemSenderEmailField,dbDetails.ProblemLocationGeometryField,
                     GetDBParameterString(dbDetails.ProblemTypeField,provideName),GetDBParameterString(dbDetails.ProblemDescriptionField,provideName),GetDBParameterString(dbDetails.ProblemLocationXField, provideName),GetDBParameterString(dbDetails.ProblemLocationYField,provideName),
                     GetDBParameterString(dbDetails.problemSenderEmailField,provideName),ProblemToLog.LocationX,ProblemToLog.LocationY,srid});
             // Oracle takes the SRID before the coordinates, so the argument order differs from the
             // other branches; 2001 is the type code for a two-dimensional point.
             if (provideName.ToLower() == "system.data.oracleclient")
-                cmdStringWithParams = string.Format("Insert Into {0} ({1}, {2}, {3}, {4}, {5},{6}) values ({7}, {8}, {9}, {10},{11},SDO_GEOMETRY(2001,{12},SDO_POINT_TYPE({13}, {14}, NULL),NULL,NULL))", new object[] {dbDetails.TableName, dbDetails.ProblemTypeField,dbDetails.ProblemDescriptionField,dbDetails.ProblemLocationXField,dbDetails.ProblemLocationYField,dbDetails.problemSenderEmailField,dbDetails.ProblemLocationGeometryField,
+                cmdStringWithParams = string.Format(System.Globalization.CultureInfo.InvariantCulture, "Insert Into {0} ({1}, {2}, {3}, {4}, {5},{6}) values ({7}, {8}, {9}, {10},{11},SDO_GEOMETRY(2001,{12},SDO_POINT_TYPE({13}, {14}, NULL),NULL,NULL))", new object[] {dbDetails.TableName, dbDetails.ProblemTypeField,dbDetails.ProblemDescriptionField,dbDetails.ProblemLocationXField,dbDetails.ProblemLocationYField,dbDetails.problemSenderEmailField,dbDetails.ProblemLocationGeometryField,
                     GetDBParameterString(dbDetails.ProblemTypeField,provideName) ,GetDBParameterString(dbDetails.ProblemDescriptionField,provideName),GetDBParameterString(dbDetails.ProblemLocationXField,provideName),GetDBParameterString(dbDetails.ProblemLocationYField,provideName),GetDBParameterString(dbDetails.problemSenderEmailField,provideName),srid,ProblemToLog.LocationX,ProblemToLog.LocationY});
 
             // The five parameters match the five placeholders in every branch; the geometry value
