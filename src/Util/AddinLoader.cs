@@ -87,10 +87,9 @@ namespace Talbenor.Web.UI.Util
 
                 foreach (Assembly assembly in assemblies)
                 {
-                    // GetTypes throws ReflectionTypeLoadException when any type in an assembly
-                    // cannot load; that aborts the whole scan, and the catch below only logs each
-                    // loader exception.
-                    foreach (Type type in assembly.GetTypes())
+                    // Types that fail to load are logged and skipped; the remaining types in the
+                    // assembly are still scanned.
+                    foreach (Type type in GetLoadableTypes(assembly))
                     {
                         bool bFoundControl = false;
 
@@ -276,6 +275,27 @@ namespace Talbenor.Web.UI.Util
             fileStream.Dispose();
             return assemblyBytes;
 
+        }
+
+        /// <summary>
+        /// Get the types of an assembly that could be loaded, logging any that could not
+        /// </summary>
+        /// <param name="assembly">The assembly</param>
+        /// <returns>The loadable types</returns>
+        private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException rEx)
+            {
+                foreach (Exception ex in rEx.LoaderExceptions)
+                {
+                    ErrorReporter.WriteError("AddInLoader - Initialise", ex, Utilities.GetErrorLogFolder());
+                }
+                return rEx.Types.Where(t => t != null);
+            }
         }
 
         /// <summary>
