@@ -67,7 +67,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
             list.Run(new WatermarkUploadHandler());
             WatermarkStatus listed = new JavaScriptSerializer().Deserialize<WatermarkStatusResult>(list.ResponseText).files.Single(f => f.id == added[0].id);
             Assert.Equal("Council logo", listed.name);
-            Assert.Equal("thumbnailhandler.axd?f=" + added[0].url, listed.thumbnailUrl);
+            Assert.Equal("thumbnailhandler.axd?f=" + Uri.EscapeDataString(added[0].url), listed.thumbnailUrl);
 
             var download = new HandlerRequest("GET", Page, "f=" + m_name + ".png");
             Assert.Equal("application/octet-stream", download.Run(new WatermarkUploadHandler()).Response.ContentType);

@@ -128,12 +128,11 @@ namespace Talbenor.Web.UI.Controls.Admin.Watermarks
             offsety = offsetY;
             url = fileName;
             id = watermarkId;
-            // The file name is inserted as it stands, with no URL encoding, so names containing &
-            // or # change the query string.
-            thumbnailUrl = String.Format("thumbnailhandler.axd?f={0}", fileName);
+            // The file name goes into the query strings URL-escaped.
+            thumbnailUrl = String.Format("thumbnailhandler.axd?f={0}", Uri.EscapeDataString(fileName));
             // The delete link uses the id field, which is already assigned above, so the order of
             // these assignments matters.
-            deleteUrl = String.Format("watermarkuploadhandler.axd?f={0}&watermarkId={1}",fileName, id);
+            deleteUrl = String.Format("watermarkuploadhandler.axd?f={0}&watermarkId={1}", Uri.EscapeDataString(fileName), id);
             deleteType = "DELETE";
         }
     }
