@@ -838,9 +838,8 @@ namespace Talbenor.Web.UI.OpenLayers
 						useScale.ToString().ToLower());
 
 					responseWriter.AppendFormat("Talbenor.{0} = new OpenLayers.Map('{1}', {0}_options);\r\n", ID, mapDiv);
-					// m_mapName is written inside single quotes without escaping, so a name
-					// containing a quote ends the string literal.
-					responseWriter.AppendFormat("Talbenor.{0}.mapName = '{1}';\r\n", ID, m_mapName);
+					// m_mapName is escaped for the single-quoted string literal.
+					responseWriter.AppendFormat("Talbenor.{0}.mapName = '{1}';\r\n", ID, EscapeInvalidJavascriptChars(m_mapName));
 
 					//The only event handling we need.
 					responseWriter.AppendFormat("Talbenor.{0}.events.register('moveend', Talbenor.{0}, " +

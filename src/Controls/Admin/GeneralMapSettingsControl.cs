@@ -728,9 +728,8 @@ namespace Talbenor.Web.UI.Controls.Admin
             // ToLower turns the "True"/"False" from bool.ToString into script literals
             // "true"/"false".
             fieldValues.Add(string.Format("kineticPan: {0}", m_kineticPan.ToString().ToLower()));
-            // The map name is wrapped in single quotes, so a name containing a quote would change
-            // the output.
-            fieldValues.Add(string.Format("mapName: '{0}'", MapName));
+            // The map name is escaped for the single quotes it is wrapped in.
+            fieldValues.Add(string.Format("mapName: '{0}'", EscapeInvalidJavascriptChars(MapName)));
             fieldValues.Add(string.Format("defaultMap: {0}", m_defaultMap.ToString().ToLower()));
             fieldValues.Add(string.Format("allowAnonymousAccess: {0}", m_allowAnonymousAccess.ToString().ToLower()));
 
