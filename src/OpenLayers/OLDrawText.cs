@@ -90,7 +90,7 @@ namespace Talbenor.Web.UI.OpenLayers
             else
             {
                 options = string.Format("handlerOptions : {{ layerOptions : {{ style :Talbenor.Util.getStyleSymbolizerFromIntentOnLayer({0},'default','Text') }} }}",
-                          DrawingLayer);
+                          string.Format(DrawingLayer, mapId));
             }
 
             return options;

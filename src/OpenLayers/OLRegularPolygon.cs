@@ -100,7 +100,7 @@ namespace Talbenor.Web.UI.OpenLayers
                     sResult = String.Format("handlerOptions : {{documentDrag:true, sides:{0}, irregular:{1}, layerOptions : {{ style : Talbenor.Util.getStyleSymbolizerFromIntentOnLayer(Talbenor.{2}.drawingLayer, 'default', 'Polygon') }} }}", (int)this.m_shape,this.m_irregular.ToString().ToLower(),mapId);
                 }
             } else
-                sResult = String.Format("handlerOptions : {{documentDrag:true,sides:{0}, irregular:{1}, layerOptions : {{ style :Talbenor.Util.getStyleSymbolizerFromIntentOnLayer({2},'default','Polygon') }} }}", (int)this.m_shape, this.m_irregular.ToString().ToLower(), DrawingLayer);
+                sResult = String.Format("handlerOptions : {{documentDrag:true,sides:{0}, irregular:{1}, layerOptions : {{ style :Talbenor.Util.getStyleSymbolizerFromIntentOnLayer({2},'default','Polygon') }} }}", (int)this.m_shape, this.m_irregular.ToString().ToLower(), String.Format(this.DrawingLayer, mapId));
 
             return sResult;
         }
