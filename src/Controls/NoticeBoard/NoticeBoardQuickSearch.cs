@@ -155,7 +155,7 @@ namespace Talbenor.Web.UI.Controls.NoticeBoard
 				GetJsonString(DialogControllerID),
 				GetJsonString(MenuId),
 				GetJsonFunction(ClientSideResultCleared),
-				ResultDialogHeightFactor == -1 ? "null" : ResultDialogHeightFactor.ToString(),
+				ResultDialogHeightFactor == -1 ? "null" : ResultDialogHeightFactor.ToString(System.Globalization.CultureInfo.InvariantCulture),
 				GetJsonString(ClearButtonText),
 				GetJsonString(CloseButtonImageUrl),
 				GetJsonString(LoadingImageUrl));
