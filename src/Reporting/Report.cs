@@ -73,10 +73,10 @@ namespace Talbenor.Web.UI.Reporting
             // Resolution wins when it is zero or more; pass a negative resolution to get a scale
             // link, e.g. -1 with scale 5000 gives "...&scale=5000&marklocation=true".
             if (resolution > -1)
-                url = string.Format("{0}?x={1}&y={2}&resolution={3}&marklocation=true", baseUrl
+                url = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}?x={1}&y={2}&resolution={3}&marklocation=true", baseUrl
                     ,ProblemToLog.LocationX, ProblemToLog.LocationY, resolution);
             else
-                url = string.Format("{0}?x={1}&y={2}&scale={3}&marklocation=true", baseUrl
+                url = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}?x={1}&y={2}&scale={3}&marklocation=true", baseUrl
                     , ProblemToLog.LocationX, ProblemToLog.LocationY, scale);
 
             // reportedByText is passed twice; the template uses the first copy and the fallback

@@ -729,8 +729,8 @@ namespace Talbenor.Web.UI.Reporting
                     // stored as "dont".
                     problem.Description = e.Parameters[1].Replace("'", "");
 
-                    double LocationX = double.Parse(e.Parameters[3]);
-                    double LocationY = double.Parse(e.Parameters[4]);
+                    double LocationX = double.Parse(e.Parameters[3], System.Globalization.CultureInfo.InvariantCulture);
+                    double LocationY = double.Parse(e.Parameters[4], System.Globalization.CultureInfo.InvariantCulture);
                     problem.LocationX = LocationX;
                     problem.LocationY = LocationY;
 
