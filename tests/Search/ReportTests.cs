@@ -1,5 +1,6 @@
 using System;
 using System.Data.Common;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -85,13 +86,26 @@ namespace Talbenor.Web.UI.Tests.Search
             return Directory.GetFiles(MailFolder).Select(File.ReadAllText).Single(m => m.Contains(text));
         }
 
-        [Fact]
-        public void ReportIsLoggedWithItsPointAndMailedToTheProblemsContact()
+        /// <summary>The browser sends its numbers with a decimal point, whatever the server's culture.</summary>
+        [Theory]
+        [InlineData("en-GB")]
+        [InlineData("de-DE")]
+        public void ReportIsLoggedWithItsPointAndMailedToTheProblemsContact(string serverCulture)
         {
             long roads = AddReport(true);
             string description = "Pothole " + Guid.NewGuid().ToString("N");
-
-            string answer = Report(new[] { roads.ToString(), description, "someone@example.org", "430100.5", "290200", "3", "5000", "27700" }, out DropDownList types);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo(serverCulture);
+            string answer;
+            DropDownList types;
+            try
+            {
+                answer = Report(new[] { roads.ToString(), description, "someone@example.org", "430100.5", "290200", "3", "5000", "27700" }, out types);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             Assert.Equal(new[] { "-1", roads.ToString() }, types.Items.Cast<ListItem>().Select(i => i.Value));
             Assert.Contains("window['RPT'].reset();alert('Thanks');", answer);
