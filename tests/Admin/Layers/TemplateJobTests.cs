@@ -44,6 +44,8 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
             Assert.Contains("value=\"Summary\"", html);
             Assert.Contains("title:\"" + m_image + "\"", html);
             Assert.Contains("addMode:false", html);
+            // The textarea holds the stored text HTML-encoded, so the browser gives the editor that same text back.
+            Assert.Contains(">&lt;b&gt;{NAME}&lt;/b&gt; &lt;% x %&gt;</textarea>", html);
 
             string panel = new ManageTemplatesControl { ID = "manage" }.GetConfig();
             Assert.Contains("\"TemplateName\":\"Summary\"", panel);
