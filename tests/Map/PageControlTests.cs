@@ -81,6 +81,21 @@ namespace Talbenor.Web.UI.Tests.Map
             Assert.Equal(expected, writer.ToString());
         }
 
+        [Fact]
+        public void RepeaterWithNoEmptyTemplateHidesWhileEmptyAndShowsRowsBoundLater()
+        {
+            var repeater = new RepeaterWithEmptySupport { ItemTemplate = new Template("item"), DataSource = new string[0] };
+            repeater.DataBind();
+            Assert.False(repeater.Visible);
+
+            repeater.DataSource = new[] { "a", "b" };
+            repeater.DataBind();
+            var writer = new StringWriter();
+            repeater.RenderControl(new HtmlTextWriter(writer));
+
+            Assert.Equal("itemitem", writer.ToString());
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
