@@ -168,8 +168,11 @@ namespace Talbenor.Web.UI.Tests.Search
             Assert.StartsWith(expected, answer);
         }
 
-        [Fact]
-        public void SingleSearchComboIsAnsweredWithAPageOfAddresses()
+        [Theory]
+        [InlineData("high%20st", "{\"itemCount\":203,\"items\":[{\"text\":\"2 High Street\",\"value\":\"430110:290210:uprn\u00ac12\"}," +
+            "{\"text\":\"3 HIGH STREET\",\"value\":\"430120:290220:uprn\u00ac13\"}]}")]
+        [InlineData("no%20such%20street", "{\"itemCount\":1,\"items\":[]}")]
+        public void SingleSearchComboIsAnsweredWithAPageOfAddresses(string filter, string expected)
         {
             var single = new SingleSearchControl { ID = "Single" };
             var combo = new ComponentArt.Web.UI.ComboBox();
@@ -177,11 +180,10 @@ namespace Talbenor.Web.UI.Tests.Search
             typeof(SingleSearchControl).GetMethod("ConfigureComboBox", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(single, new object[] { combo });
             single.Controls.Add(combo);
 
-            string answer = Run(single, "Cart_Single_Single_DataRequest=1&Cart_Single_Single_Filter=high%20st&Cart_Single_Single_StartIndex=1&Cart_Single_Single_NumItems=2", out int status);
+            string answer = Run(single, "Cart_Single_Single_DataRequest=1&Cart_Single_Single_Filter=" + filter + "&Cart_Single_Single_StartIndex=1&Cart_Single_Single_NumItems=2", out int status);
 
             Assert.Equal(200, status);
-            Assert.Equal("{\"itemCount\":203,\"items\":[{\"text\":\"2 High Street\",\"value\":\"430110:290210:uprn\u00ac12\"}," +
-                "{\"text\":\"3 HIGH STREET\",\"value\":\"430120:290220:uprn\u00ac13\"}]}", answer);
+            Assert.Equal(expected, answer);
         }
     }
 }
