@@ -109,6 +109,23 @@ namespace Talbenor.Web.UI.Tests.Admin.More
         }
 
         [Fact]
+        public void AnIconWhoseFileNameHoldsAnAmpersandIsShownAndDeletedThroughItsOwnLinks()
+        {
+            var upload = Send(new FileUploadHandler(), new HandlerRequest("POST", "/imageuploadhandler.axd", "")
+                .Field("iconName", "Chips").Field("iconIsIcon", "true").File("fish & chips.png", Png(16, 24)));
+            var status = (Dictionary<string, object>)upload.Json<ArrayList>()[0];
+
+            var thumbnail = Send(new FileUploadThumbnailHandler(), new HandlerRequest("GET", "/thumbnailhandler.axd", ((string)status["thumbnailUrl"]).Split('?')[1]));
+            using (var image = Image.FromStream(new MemoryStream(thumbnail.Body)))
+            {
+                Assert.Equal(16, image.Width);
+            }
+            Send(new FileUploadHandler(), new HandlerRequest("DELETE", "/imageuploadhandler.axd", ((string)status["deleteUrl"]).Split('?')[1]));
+            Assert.Empty(ConfigurationManager.GetIcons());
+            Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, m_folder, "fish & chips.png")));
+        }
+
+        [Fact]
         public void UploadDialogsKeepTheirFormsImageFilter()
         {
             FileUploadControl form = AdminHost.Child<FileUploadControl>(AdminHost.Load(new FileUploadDialog()));
