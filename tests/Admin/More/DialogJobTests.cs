@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Web.UI;
 using Talbenor.Configuration;
@@ -70,6 +71,22 @@ namespace Talbenor.Web.UI.Tests.Admin.More
             Assert.NotNull(control);
             string script = control.GetJSObject();
             Assert.Equal(control.ID, AdminHost.Eval(script, control.IdPrefix + control.ID + ".id"));
+        }
+
+        [Fact]
+        public void DialogConfigKeepsAFractionalHeightFactorOnACommaDecimalServer()
+        {
+            var dialog = (DialogBase)AdminHost.Load(new ProxyDialog { DialogHeightFactor = 1.5 });
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("1.5", AdminHost.Config(dialog.GetConfig(), "cfg.heightFactor"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Theory]
