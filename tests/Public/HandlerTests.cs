@@ -124,6 +124,7 @@ namespace Talbenor.Web.UI.Tests.Public
         [InlineData("POST", "{\"mapName\":\"sba\",\"endpoint\":\"schools.json\"}", 500, "parameter overlayId is missing")]
         [InlineData("POST", "{\"mapName\":\"nowhere\",\"overlayId\":\"1\",\"endpoint\":\"schools.json\"}", 500, "Map 'nowhere' was not found")]
         [InlineData("GET", null, 405, "")]
+        [InlineData("POST", "{\"mapName\":\"sba\",\"overlayId\":\"OVERLAY\",\"endpoint\":\"nothing.json\"}", 500, "upstream request failed")]
         public void SearchByAreaQueryRefusesWhatItCannotForward(string method, string body, int status, string message)
         {
             long overlay = AddGeognoSISMap("sba");
