@@ -281,10 +281,10 @@ namespace Talbenor.Web.UI
 
         protected string GetLoadingJson()
         {
-            // The values are not escaped, so a quote in them ends the literal. Every value comes
-            // from its getter, with its default.
+            // Only the text is escaped for its single quotes. Every value comes from its getter,
+            // with its default.
             return string.Format("{{ image:'{0}',imageHeight:{1},imageWidth:{2}, cssClass:'{3}', text:'{4}'}}",
-                LoadingImage, LoadingImageHeight, LoadingImageWidth, LoadingPanelCssClass, LoadingText);
+                LoadingImage, LoadingImageHeight, LoadingImageWidth, LoadingPanelCssClass, HttpUtility.JavaScriptStringEncode(LoadingText));
         }
 	}
 }

@@ -47,15 +47,15 @@ namespace Talbenor.Web.UI.Controls
                                       ID,
                                       DialogContainerId,
                                       GetImageButton,
-                                      DialogTitleText,
-                                      DialogText,
-                                      OKButtonText,
-                                      DownloadLinkText,
-                                      LoadingText,
-                                      NoGeognoSISErrorText,
-                                      DownloadingText,
-                                      ExtraDownloadInstructions,
-                                      ErrorText);
+                                      EscapeInvalidJavascriptChars(DialogTitleText),
+                                      EscapeInvalidJavascriptChars(DialogText),
+                                      EscapeInvalidJavascriptChars(OKButtonText),
+                                      EscapeInvalidJavascriptChars(DownloadLinkText),
+                                      EscapeInvalidJavascriptChars(LoadingText),
+                                      EscapeInvalidJavascriptChars(NoGeognoSISErrorText),
+                                      EscapeInvalidJavascriptChars(DownloadingText),
+                                      EscapeInvalidJavascriptChars(ExtraDownloadInstructions),
+                                      EscapeInvalidJavascriptChars(ErrorText));
 
             if (!RenderJavascript(ID, js))
             {

@@ -102,7 +102,7 @@ namespace Talbenor.Web.UI.FindMyNearest
             StringBuilder sb = new StringBuilder("<script type=\"text/javascript\">\r\n//<![CDATA[\r\n");
 
             sb.AppendFormat("Talbenor.AMP.Styles = {{ LoadingPanelCssClass:'{0}' }};\r\n", LoadingPanelCssClass);
-            sb.AppendFormat("Talbenor.AMP.Messages = {{ NoItemsFoundText:'{0}', ErrorText:'{1}' }};\r\n", NoItemsFoundText, ErrorText);
+            sb.AppendFormat("Talbenor.AMP.Messages = {{ NoItemsFoundText:'{0}', ErrorText:'{1}' }};\r\n", EscapeInvalidJavascriptChars(NoItemsFoundText), EscapeInvalidJavascriptChars(ErrorText));
             sb.Append("Talbenor.AMP.Binder = new Talbenor.Binder( { templates: Talbenor.Templates['amp'] } );\r\n");
 
             sb.AppendFormat("Talbenor.AMP.clientSideUserSelectedLocation={0};\r\n", GetJsonFunction(ClientSideUserSelectedLocation));

@@ -132,7 +132,7 @@ namespace Talbenor.Web.UI.FindMyNearest
 
             sb.AppendFormat("Talbenor.FMN.Styles = {{ LoadingPanelCssClass:'{0}' }};\r\n", LoadingPanelCssClass);
 
-            sb.AppendFormat("Talbenor.FMN.Messages = {{ OverlaysErrorText:'{0}', NoItemsFoundText:'{1}', ErrorText:'{2}' }};\r\n", OverlaysErrorText, NoItemsFoundText, ErrorText);
+            sb.AppendFormat("Talbenor.FMN.Messages = {{ OverlaysErrorText:'{0}', NoItemsFoundText:'{1}', ErrorText:'{2}' }};\r\n", EscapeInvalidJavascriptChars(OverlaysErrorText), EscapeInvalidJavascriptChars(NoItemsFoundText), EscapeInvalidJavascriptChars(ErrorText));
 
             sb.Append("Talbenor.FMN.Binder = new Talbenor.Binder( { templates: Talbenor.Templates['fmn'] } );\r\n");
             sb.Append("Talbenor.FMN.Binder.formatDistance=Talbenor.FMN.formatDistance;");

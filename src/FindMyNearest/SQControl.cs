@@ -2811,14 +2811,14 @@ namespace Talbenor.Web.UI.FindMyNearest
 				// The client object is created as a global variable named after the server ID, and
 				// the generated handlers reach it as "window.<ID>". IDs must therefore be valid
 				// JavaScript identifiers and unique on the page. Doubled braces are literal braces
-				// in String.Format. Every string placeholder is wrapped in single quotes, so a
-				// quote inside a configured text would end the JavaScript string early.
+				// in String.Format. Every string placeholder is wrapped in single quotes, and the
+				// configured texts are escaped for them.
 				writer.Write("var {0} = new Talbenor.SpatialQuery( {{id:'{0}', mapID:'{1}', prefix:'{2}', drawCircleToolTip:'{3}', drawAreaToolTip:'{4}', buttonContainerCssClass:'{5}', selectContainerCssClass:'{6}',selectAttributeErrorText:'{7}', selectOperatorErrorText:'{8}', selectValueErrorText:'{9}', operatorConfigs:{10},styleMap:{12}, searchForOverlayCombo:window.SQddlOverlays, loading:{13}, queryOverlaysAllText:{14}, overlaysListIntialText: {15}, ddlAttributes:{16}, ddlOperators:{17}, ddlValues:{18}, attributeInitialText:'{19}', operatorInitialText:'{20}', valuesInitialText:'{21}', maxValues:{22}, ddlQueryWithOverlay:ddlSelectableFeaturesOverlays,resultsTableCssClass:'{23}', resultsTablePropertyNameCssClass:'{24}',resultsRowCssClass:'{25}',alternateResultsRowCssClass:'{26}',resultsDataCssClass:'{27}', showPropertyNamesInResults:{28}, {29} }} );\r\n" + "window.{0}.toggleDisabled(document.getElementById('{11}_numericEntryContainer'), true);",
-					new object[]{this.ID, this.AssociatedMapID, prefix, DrawCircleImageTooltTip, DrawAreaImageTooltTip,
-						this.m_drawingContainerCssClass, this.m_selectableFeaturesOverlaysContainerCssClass, SelectAttributeErrorText, SelectOperatorErrotText, 
-						SelectValuesErrorText, operators, this.ClientID, config.DrawingStyles.MapName, GetLoadingJson(m_overlaysLoadingText), GetJsonString(m_allOverlaysText)
-						, GetJsonString(m_overlaysListInitialText), attributeComboRef, operatorComboRef, valuesComboRef, m_attributeInitialText, 
-						m_operatorsInitialText, m_valueInitialText, config.MaxValues,m_resultsTableCssClass, m_resultsTablePropertyNameCssClass,m_resultsRowCssClass,
+					new object[]{this.ID, this.AssociatedMapID, prefix, EscapeInvalidJavascriptChars(DrawCircleImageTooltTip), EscapeInvalidJavascriptChars(DrawAreaImageTooltTip),
+						this.m_drawingContainerCssClass, this.m_selectableFeaturesOverlaysContainerCssClass, EscapeInvalidJavascriptChars(SelectAttributeErrorText), EscapeInvalidJavascriptChars(SelectOperatorErrotText), 
+						EscapeInvalidJavascriptChars(SelectValuesErrorText), operators, this.ClientID, config.DrawingStyles.MapName, GetLoadingJson(m_overlaysLoadingText), GetJsonString(m_allOverlaysText)
+						, GetJsonString(m_overlaysListInitialText), attributeComboRef, operatorComboRef, valuesComboRef, EscapeInvalidJavascriptChars(m_attributeInitialText), 
+						EscapeInvalidJavascriptChars(m_operatorsInitialText), EscapeInvalidJavascriptChars(m_valueInitialText), config.MaxValues,m_resultsTableCssClass, m_resultsTablePropertyNameCssClass,m_resultsRowCssClass,
 						m_altResultsRowCssClass, m_resultsDataCssClass, m_showPropertyNamesInResults.ToString().ToLower(),imageDetails});
 				// getQueryLayers is called only after the constructor statement, so the object it
 				// runs on already exists.
@@ -2835,7 +2835,7 @@ namespace Talbenor.Web.UI.FindMyNearest
 		private string GetLoadingJson(string text)
 		{
 			return string.Format("{{ image:'{0}',imageHeight:{1},imageWidth:{2}, cssClass:'{3}', text:'{4}'}}",
-								 					new object[]{this.m_loadingImage,this.LoadingImageHeight,this.LoadingImageWidth,this.m_loadingPanelCssClass, text});
+								 					new object[]{this.m_loadingImage,this.LoadingImageHeight,this.LoadingImageWidth,this.m_loadingPanelCssClass, EscapeInvalidJavascriptChars(text)});
 		}
 
 
@@ -2876,7 +2876,7 @@ namespace Talbenor.Web.UI.FindMyNearest
 					// Booleans are lower-cased so they become JavaScript true or false literals.
 					// True.ToString() gives "True", which is not valid JavaScript.
 					operators.AppendFormat("{{ value:'{0}', text:'{1}', dateText:'{2}', boolText:'{3}', stringText:'{4}', canBeUsedForBool:{5}, canBeUsedForDate:{6}, canBeUsedForString:{7} }},",
-						new object[] {config.Operators[i].Value.ToString().ToLower() ,text, dateText, booleanText, stringText, config.Operators[i].CanBeUsedForBooleans.ToString().ToLower(),
+						new object[] {config.Operators[i].Value.ToString().ToLower() ,EscapeInvalidJavascriptChars(text), EscapeInvalidJavascriptChars(dateText), EscapeInvalidJavascriptChars(booleanText), EscapeInvalidJavascriptChars(stringText), config.Operators[i].CanBeUsedForBooleans.ToString().ToLower(),
 						config.Operators[i].CanBeUsedForDates.ToString().ToLower(), config.Operators[i].CanBeUsedForStrings.ToString().ToLower() });					
 				}
 				// This drops the comma after the last entry. The loop always runs at least once

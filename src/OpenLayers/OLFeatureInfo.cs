@@ -189,10 +189,9 @@ namespace Talbenor.Web.UI.OpenLayers
 
             options.AppendFormat("displayNothingFoundText:{0},", m_showNothingFoundMessage.ToString().ToLower());
 
-            // The text is put in single quotes, so a NothingFoundText containing a quote breaks
-            // the script.
+            // The text is escaped for the single quotes it is put in.
             if (m_showNothingFoundMessage && !string.IsNullOrEmpty(m_nothingFoundText))
-                options.AppendFormat("nothingFoundText:'{0}',", NothingFoundText);
+                options.AppendFormat("nothingFoundText:'{0}',", EscapeInvalidJavascriptChars(NothingFoundText));
 
             Int32 searchTol = GetSearchTolerance();
 

@@ -49,7 +49,7 @@ namespace Talbenor.Web.UI.Controls.Menu
 					ClientID,
 					Talbenor.Web.UI.Common.Util.Utilities.EscapeInvalidJavascriptChars(Text),
 					GetJsonString(MapId),
-					MeasureResultsText);
+					Talbenor.Web.UI.Common.Util.Utilities.EscapeInvalidJavascriptChars(MeasureResultsText));
 		}
 		
 

@@ -75,9 +75,9 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
                 "{0}, saveOrderButton:'{1}', waitingText:'{2}', waitingContainerId:'waitingContainer', layersOrderSaved:'{3}',layersOrderError:'{4}'",
                 base.GetConfig(),
                 m_saveOrderButtonId,
-                GetTextFromResources("", "LayersAdmin_Dialog_LayerOrder_Waiting", "LayerOrder_Waiting"),
-                GetTextFromResources("", "LayersAdmin_Dialog_LayerOrder_Saved", "LayerOrder_Saved"),
-                GetTextFromResources("", "LayersAdmin_Dialog_LayerOrder_SavingError", "LayerOrder_SavingError")
+                EscapeInvalidJavascriptChars(GetTextFromResources("", "LayersAdmin_Dialog_LayerOrder_Waiting", "LayerOrder_Waiting")),
+                EscapeInvalidJavascriptChars(GetTextFromResources("", "LayersAdmin_Dialog_LayerOrder_Saved", "LayerOrder_Saved")),
+                EscapeInvalidJavascriptChars(GetTextFromResources("", "LayersAdmin_Dialog_LayerOrder_SavingError", "LayerOrder_SavingError"))
             );
         }
 
