@@ -13,8 +13,7 @@ namespace Talbenor.Web.UI.Tests.Configuration.Write
         {
             var settings = System.Configuration.ConfigurationManager.ConnectionStrings["webMapLayersConfig"]
                 ?? System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).ConnectionStrings.ConnectionStrings["webMapLayersConfig"];
-            string cs = settings.ConnectionString;
-            using (var connection = new SqliteConnection(cs))
+            using (var connection = new SqliteConnection(settings.ConnectionString))
             {
                 connection.Open();
                 using (var command = new SqliteCommand(sql, connection))
