@@ -11,7 +11,7 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.Root
 {
     /// <summary>
-    /// Jobs 14-15 of the admin page: a map's layers of every table ordered, and the page methods' answers
+    /// The admin page's layer jobs: a map's layers of every table ordered, and the page methods' answers
     /// and arguments passing as JSON (the layer editors, their capabilities forms and removal are in
     /// tests/Admin/Layers).
     /// </summary>
@@ -44,7 +44,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Jobs4And14_AnswersAndArgumentsPassAsJson()
+        public void AnswersAndArgumentsPassAsJson()
         {
             AdminKit.NewMap("json map");
             AddEveryLayer("json map");
@@ -60,7 +60,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job15_ReordersLayersOfEveryTable()
+        public void ReordersLayersOfEveryTable()
         {
             AdminKit.NewMap("j15 map");
             AddEveryLayer("j15 map");
@@ -75,7 +75,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job15_ReordersLayersAsTheirPanelsNameThem()
+        public void ReordersLayersAsTheirPanelsNameThem()
         {
             AdminKit.NewMap("j15 panels");
             AddEveryLayer("j15 panels");

@@ -14,7 +14,7 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.Root
 {
     /// <summary>
-    /// Jobs 1-11 of the admin page: maps and their settings, through AdminPage's page methods and
+    /// The admin page's jobs on maps and their settings, through AdminPage's page methods and
     /// the admin controls' licensed branch. Map names are unique per test (the manager's caches
     /// are process-wide).
     /// </summary>
@@ -81,7 +81,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job1_CreatesABlankMapOrACopyFromTheFormsMapList()
+        public void CreatesABlankMapOrACopyFromTheFormsMapList()
         {
             long source = m_db.AddMap("j1 source", true);
             m_db.Insert("INSERT INTO Resolutions (MapID, Resolution, ResolutionIndex) VALUES (@p0, 10, 0)", source);
@@ -99,7 +99,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job2_DeletesAMapButNotTheDefaultOne()
+        public void DeletesAMapButNotTheDefaultOne()
         {
             m_db.AddMap("j2 default", true);
             m_db.AddMap("j2 other");
@@ -115,7 +115,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job3_ShowsTheMapNameWithALinkToTheMap()
+        public void ShowsTheMapNameWithALinkToTheMap()
         {
             m_db.AddMap("j3 map", true);
             var control = new MapNameControl { MapName = "j3 map", TargetPage = "View.aspx" };
@@ -126,7 +126,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job4_LoadsAMapsSettingsAndTakesTheTileCacheResolutions()
+        public void LoadsAMapsSettingsAndTakesTheTileCacheResolutions()
         {
             long mapId = AdminKit.NewMap("j4 map");
             m_db.Insert("INSERT INTO Resolutions (MapID, Resolution, ResolutionIndex) VALUES (@p0, 896, 0), (@p0, 448, 1)", mapId);
@@ -143,7 +143,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job5_EditsTheGeneralMapSettings()
+        public void EditsTheGeneralMapSettings()
         {
             AdminKit.NewMap("j5 map");
             m_db.Insert("UPDATE Map SET Description = 'j5 map description'");
@@ -182,7 +182,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job5_ShowsTheStoredProjectionsAndNoneForWhatIsNotAssigned()
+        public void ShowsTheStoredProjectionsAndNoneForWhatIsNotAssigned()
         {
             m_db.AddMap("j5 stored", true);
             m_db.Insert("INSERT INTO Icons (Name, IconFile) VALUES ('Pin', 'pin.png')");
@@ -199,7 +199,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job6_SetsTheInitialLocation()
+        public void SetsTheInitialLocation()
         {
             m_db.AddMap("j6 map", true);
             long iconId = m_db.Insert("INSERT INTO Icons (Name, IconFile) VALUES ('Flag', 'flag.png')");
@@ -216,7 +216,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job7_SetsTheMaximumExtentByHandOrFromTheTileCache()
+        public void SetsTheMaximumExtentByHandOrFromTheTileCache()
         {
             long mapId = m_db.AddMap("j7 map", true);
             var extent = AdminPage.UpdateMaxExtent("j7 map", -1, "Town", 1, 2, 3, 4);
@@ -230,7 +230,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job8_AddsUpdatesAndRemovesBookmarks()
+        public void AddsUpdatesAndRemovesBookmarks()
         {
             m_db.AddMap("j8 map", true);
             var added = AdminPage.UpdateBookmark("j8 map", "Centre", -1, 1, 2, 3, 4);
@@ -248,7 +248,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job9_AddsAndDeletesResolutionsAndReadsThemFromTheTileCache()
+        public void AddsAndDeletesResolutionsAndReadsThemFromTheTileCache()
         {
             long mapId = m_db.AddMap("j9 map", true);
             Assert.True(AdminKit.Get<bool>(AdminPage.AddResolution("j9 map", 5), "result"));
@@ -268,7 +268,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         [InlineData(1, "updatingText:\"Saving extent\"")]
         [InlineData(1, "updateSuccessMessage: \"Extent saved\"")]
         [InlineData(2, "removeText: \"Delete\"")]
-        public void Jobs7To9_TextsSetOnTheControlReachItsScript(int control, string expected)
+        public void TextsSetOnTheControlReachItsScript(int control, string expected)
         {
             AdminKit.NewMap("texts map");
             AdminControlBase[] controls =
@@ -281,7 +281,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job9_TileCacheResolutionsAreReadTheSameUnderACommaDecimalCulture()
+        public void TileCacheResolutionsAreReadTheSameUnderACommaDecimalCulture()
         {
             long mapId = AdminKit.NewMap("j9 culture");
             TileCache(mapId, "townplan");
@@ -300,7 +300,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job10_EditsTheFrontPageContent()
+        public void EditsTheFrontPageContent()
         {
             m_db.AddMap("j10 map", true);
 
@@ -313,7 +313,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job11_UpdatesAndReadsTheDefaultStyles()
+        public void UpdatesAndReadsTheDefaultStyles()
         {
             AdminKit.NewMap("j11 map");
             Assert.True(AdminPage.UpdateStyle("j11 map", IntentTypeEnum.marker, StyleTypeEnum.layer, -1, "#112233", "#445566", 1, -1, 0.5, 0.25, 3, "#000000", 12, 7));

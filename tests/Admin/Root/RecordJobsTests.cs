@@ -11,7 +11,7 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.Root
 {
     /// <summary>
-    /// Jobs 28 and 33 of the admin page: connections stored, tested and removed, and the application
+    /// The admin page's connection and settings jobs: connections stored, tested and removed, and the application
     /// settings shown and updated (the other shared records' jobs are in tests/Admin/More).
     /// </summary>
     [Collection("Configuration database")]
@@ -48,7 +48,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job28_StoresTestsAndRemovesConnections()
+        public void StoresTestsAndRemovesConnections()
         {
             DBConnectionBase sqlite = ConfigConnection();
             Assert.True(sqlite.ID > 0);
@@ -64,7 +64,7 @@ namespace Talbenor.Web.UI.Tests.Admin.Root
         }
 
         [Fact]
-        public void Job33_ShowsAndUpdatesApplicationSettings()
+        public void ShowsAndUpdatesApplicationSettings()
         {
             AdminKit.Request();
             var control = AdminKit.Build(new ApplicationSettingsControl(), "appSettings");
