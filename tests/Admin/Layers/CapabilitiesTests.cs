@@ -7,7 +7,7 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.Layers
 {
     /// <summary>
-    /// The "get details from the server" buttons of the WMS, WFS and WMTS editors (L8, L10, L11): AdminPage's page
+    /// The "get details from the server" buttons of the WMS, WFS and WMTS editors: AdminPage's page
     /// methods reading the map-server stand-in, and the error each gives back when the server cannot be read.
     /// </summary>
     public class CapabilitiesTests

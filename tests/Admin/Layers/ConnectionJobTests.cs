@@ -10,7 +10,7 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.Layers
 {
     /// <summary>
-    /// D1–D3: a connection of each kind saved from its editor, shown again in the list of stored connections, and
+    /// A connection of each kind saved from its editor, shown again in the list of stored connections, and
     /// tested; and the add panel with one editor per kind.
     /// </summary>
     [Collection("Configuration database")]

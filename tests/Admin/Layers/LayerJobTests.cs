@@ -12,7 +12,7 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.Layers
 {
     /// <summary>
-    /// L1–L13: a layer of each kind saved, shown in its editor, renamed and removed through AdminPage's page
+    /// A layer of each kind saved, shown in its editor, renamed and removed through AdminPage's page
     /// methods, as the admin page's script calls them.
     /// </summary>
     [Collection("Configuration database")]

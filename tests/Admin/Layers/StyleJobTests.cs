@@ -10,7 +10,7 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.Layers
 {
     /// <summary>
-    /// S1: the drawing-style editor shows the map's stored style, as saved by UpdateStyle, with the dash styles,
+    /// The drawing-style editor shows the map's stored style, as saved by UpdateStyle, with the dash styles,
     /// pins and font sizes of the configuration database.
     /// </summary>
     [Collection("Configuration database")]

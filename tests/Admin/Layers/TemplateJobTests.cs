@@ -10,7 +10,7 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.Layers
 {
     /// <summary>
-    /// T1–T3: the template editors as the admin page shows them, offering the files under UploadHandler.StorageRoot.
+    /// The template editors as the admin page shows them, offering the files under UploadHandler.StorageRoot.
     /// </summary>
     [Collection("Configuration database")]
     public class TemplateJobTests : IDisposable

@@ -14,7 +14,7 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.Layers
 {
     /// <summary>
-    /// W3–W7: watermark images uploaded, listed, downloaded and deleted through watermarkuploadhandler.axd, with
+    /// Watermark images uploaded, listed, downloaded and deleted through watermarkuploadhandler.axd, with
     /// the files kept under the configured UploadHandler.StorageRoot (~/Uploads/ in the shipped schema).
     /// </summary>
     [Collection("Configuration database")]
