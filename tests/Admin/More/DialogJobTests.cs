@@ -19,8 +19,8 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.More
 {
     /// <summary>
-    /// The admin dialogs that host another area's control (jobs A1-A21), the admin menus (B24,
-    /// B25), and the proxy (B8), coordinate system (A21) and template (A15, A16) lists they edit.
+    /// The admin dialogs that host another area's control, the admin menus, and the proxy,
+    /// coordinate system and template lists they edit.
     /// </summary>
     [Collection("Configuration database")]
     public class DialogJobTests : IClassFixture<SecurityDatabaseFixture>, IDisposable

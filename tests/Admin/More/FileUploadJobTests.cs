@@ -17,7 +17,7 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.More
 {
     /// <summary>
-    /// Uploaded images and icons (jobs B1-B4): the upload dialog's form, then imageuploadhandler.axd
+    /// Uploaded images and icons: the upload dialog's form, then imageuploadhandler.axd
     /// (upload, list, rename, download, delete) and thumbnailhandler.axd, with the storage root of
     /// the configuration database's UploadHandler.StorageRoot under the application folder.
     /// </summary>

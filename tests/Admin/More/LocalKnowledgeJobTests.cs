@@ -9,7 +9,7 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.More
 {
     /// <summary>
-    /// Local Knowledge entries (jobs B5, B6) and the notice boards built on them (B7), saved through
+    /// Local Knowledge entries and the notice boards built on them, saved through
     /// AdminPage and shown again by the admin dialogs' controls.
     /// </summary>
     [Collection("Configuration database")]

@@ -9,7 +9,7 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.More
 {
     /// <summary>
-    /// ReportIt admin (jobs B9-B11): a report saved through AdminPage is listed by the dialog's
+    /// ReportIt admin: a report saved through AdminPage is listed by the dialog's
     /// control, removed unless a map uses it; the field mapping lists a connection's tables and columns.
     /// </summary>
     [Collection("Configuration database")]

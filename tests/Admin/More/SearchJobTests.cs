@@ -10,7 +10,7 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.More
 {
     /// <summary>
-    /// Searches of the map being edited (jobs B12, B13): the searches dialog in each mode, the
+    /// Searches of the map being edited: the searches dialog in each mode, the
     /// connector lookups, and the searches saved, copied and removed through AdminPage.
     /// </summary>
     [Collection("Configuration database")]

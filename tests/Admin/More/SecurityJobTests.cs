@@ -15,7 +15,7 @@ using Xunit;
 namespace Talbenor.Web.UI.Tests.Admin.More
 {
     /// <summary>
-    /// Security admin (jobs B14-B18, B20-B23, B26): the dialog shown for the site's sign-in kind,
+    /// Security admin: the dialog shown for the site's sign-in kind,
     /// the page methods its control names, and the users, groups and permissions they change.
     /// Each test starts from an empty identity store.
     /// </summary>
