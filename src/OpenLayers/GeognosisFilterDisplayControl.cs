@@ -5,8 +5,6 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using SM=Talbenor.Web.UI.Common.Util;
-using SS=System;
 
 namespace Talbenor.Web.UI.OpenLayers
 {
@@ -84,7 +82,7 @@ namespace Talbenor.Web.UI.OpenLayers
             return JsonConvert.SerializeObject(Labels);         
         }
 
-       protected override void OnPreRender(SS.EventArgs e)
+       protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
             if (Visible && IsLicenced())
