@@ -3,9 +3,6 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using SM=Talbenor.Web.UI.Common.Util;
-using SWU=System.Web.UI;
-using SS=System;
 
 namespace Talbenor.Web.UI.OpenLayers
 {
@@ -42,7 +39,7 @@ namespace Talbenor.Web.UI.OpenLayers
             return string.Format("{0}, titleText: {1}",base.GetOptionsJS(),Utilities .GetJsonString(TitleText));
         }
 
-        protected override void OnPreRender(SS.EventArgs e)
+        protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
             if (Visible && IsLicenced())
