@@ -1,9 +1,7 @@
 using Talbenor.Web.UI.Controls;
 using System.Resources;
 using Talbenor.Web.UI.Common.Util;
-using SR = System.Reflection;
 using Talbenor.Util;
-using Points= Talbenor.Web.UI.Common.Util;
 using Newtonsoft.Json;
 
 namespace Talbenor.Web.UI.OpenLayers
