@@ -163,13 +163,13 @@ namespace Talbenor.Web.UI
                     contentPlaceHolder = Page.FindControl(m_scriptContentPlaceHolder);
 
                 // Find a common location for all scripts to be rendered at
-                WebMapLayersPage ooo = Page as WebMapLayersPage;
+                WebMapLayersPage layersPage = Page as WebMapLayersPage;
 
                 if (contentPlaceHolder != null)
                 {
                     Control container = null;
-                    if (ooo != null)
-                        container = ooo.ScriptTagContainer;
+                    if (layersPage != null)
+                        container = layersPage.ScriptTagContainer;
                     if (container == null)
                         container = ReallyFindControl(contentPlaceHolder.Controls, "scriptTagContainer");
 
@@ -177,8 +177,8 @@ namespace Talbenor.Web.UI
                     {
                         container = new HtmlGenericControl("div") { ID = "scriptTagContainer" };
                         contentPlaceHolder.Controls.Add(container);
-                        if (ooo != null)
-                            ooo.ScriptTagContainer = container;
+                        if (layersPage != null)
+                            layersPage.ScriptTagContainer = container;
                     }
 
                     if (!rendered)
@@ -223,12 +223,12 @@ namespace Talbenor.Web.UI
                     else
                         contentPlaceHolder = Page.FindControl(m_scriptContentPlaceHolder);
 
-                    WebMapLayersPage ooo = Page as WebMapLayersPage;
+                    WebMapLayersPage layersPage = Page as WebMapLayersPage;
                     if (contentPlaceHolder != null)
                     {
                         Control container = null;
-                        if (ooo != null)
-                            container = ooo.ScriptInLineContainer;
+                        if (layersPage != null)
+                            container = layersPage.ScriptInLineContainer;
 
                         if (container == null)
                             container = ReallyFindControl(contentPlaceHolder.Controls, "scriptinlineContainer");
@@ -237,8 +237,8 @@ namespace Talbenor.Web.UI
                         {
                             container = new HtmlGenericControl("div") { ID = "scriptinlineContainer" };
                             contentPlaceHolder.Controls.Add(container);
-                            if (ooo != null)
-                                ooo.ScriptInLineContainer = container;
+                            if (layersPage != null)
+                                layersPage.ScriptInLineContainer = container;
                         }
 
                         // This is reached only when the key is absent, so Items.Add cannot throw
@@ -285,12 +285,12 @@ namespace Talbenor.Web.UI
                     else
                         contentPlaceHolder = Page.FindControl(m_scriptContentPlaceHolder);
 
-                    WebMapLayersPage ooo = Page as WebMapLayersPage;
+                    WebMapLayersPage layersPage = Page as WebMapLayersPage;
                     if (contentPlaceHolder != null)
                     {
                         Control container = null;
-                        if (ooo != null)
-                            container = ooo.ScriptInLineContainer;
+                        if (layersPage != null)
+                            container = layersPage.ScriptInLineContainer;
 
                         // The key is recorded only after the placeholder is found, so a missing
                         // placeholder leaves the include unrecorded. A later call will then try
@@ -304,8 +304,8 @@ namespace Talbenor.Web.UI
                             // load ahead of the inline code that uses them.
                             int index = contentPlaceHolder.Controls.IndexOf(container);
                             contentPlaceHolder.Controls.AddAt(index, new LiteralControl { Text = string.Format("<script src=\"{0}\" type=\"text/javascript\"></script>", url) });
-                            if (ooo != null)
-                                ooo.ScriptInLineContainer = container;
+                            if (layersPage != null)
+                                layersPage.ScriptInLineContainer = container;
                         }
                         else
                             contentPlaceHolder.Controls.Add(new LiteralControl { Text = string.Format("<script src=\"{0}\" type=\"text/javascript\"></script>", url) });
