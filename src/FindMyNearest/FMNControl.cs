@@ -168,8 +168,7 @@ namespace Talbenor.Web.UI.FindMyNearest
 
                 Literal loadingDiv = new Literal();
                 loadingDiv.Text = string.Format("<div id=\"FMNOverlaysSearchingDiv\" class=\"hidden\">{0}&nbsp;<img class=\"spinner\" height=\"{1}\" alt=\"{0}\" src=\"{2}\" width=\"{3}\" /></div>", OverlaysLoadingText, LoadingImageHeight.Value, LoadingImage, LoadingImageWidth.Value);
-                var FMNLoadingDiv = loadingDiv;
-                FMNoverlaysContainer.Controls.Add(FMNLoadingDiv);
+                FMNoverlaysContainer.Controls.Add(loadingDiv);
 
                 //wrap this in a div to absolutely position the DLL
                 ControlsContainer.Controls.Add(FMNoverlaysContainer);
@@ -388,8 +387,7 @@ namespace Talbenor.Web.UI.FindMyNearest
 
                 loadingDiv = new Literal();
                 loadingDiv.Text = string.Format("<div id=\"FMNSearchingDiv\" class=\"hidden\">{1}&nbsp;<img class=\"spinner\" height=\"{2}\" alt=\"{1}\" src=\"{3}\" width=\"{4}\" /></div>", LoadingPanelCssClass, LoadingText, LoadingImageHeight.Value, LoadingImage, LoadingImageWidth.Value);
-                var resultsLoadingDiv = loadingDiv;
-                results.Controls.Add(resultsLoadingDiv);
+                results.Controls.Add(loadingDiv);
 
                 fmnCallback = new CallBack() { ID = "FMNCallback" };
                 if (!string.IsNullOrEmpty(CallbackPrefix))
