@@ -432,7 +432,7 @@ namespace Talbenor.Web.UI.OpenLayers {
 
             // Invariant culture keeps the decimal point in heightFactor a period, so for example
             // 0.5 does not become "0,5" and break the script on a comma-decimal server.
-            oControlOptions.AppendFormat((System.IFormatProvider)System.Globalization.CultureInfo.InvariantCulture.NumberFormat,
+            oControlOptions.AppendFormat(System.Globalization.CultureInfo.InvariantCulture.NumberFormat,
                 ",noVisibleLayersText:{0},showNoVisibleLayersMessage:{1},showMoreText:{2},dialogControllerId:{3},menuId:{4},footerId:{5},titleText:{6},moreInfoTitleText:{7},popupWidth:{8},popupHeight:{9},showingTemplate:{10}, geognosisFeatureLimit:{11},showAllText:{12},dialogHeightFactor:{13},resultDisplayConstructor:{14},nextButtonText:{15}, backButtonText:{16}, dialogWidth:{17},",
                 GetJsonString(this.EscapeInvalidJavascriptChars(this.m_noVisibleLayersText)),
                 this.m_showNoVisibleLayersMessage.ToString().ToLower(),
