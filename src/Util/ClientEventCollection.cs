@@ -106,7 +106,7 @@ namespace Talbenor.Web.UI.Util
             {
                 for (int i = 0; i < List.Count; i++)
                 {
-                    ClientEvent eventInstance = this[i] as ClientEvent;
+                    ClientEvent eventInstance = this[i];
 
                     builder.AppendFormat("{0}({1});", eventInstance.Eventhandler, EventArgs);
                 }
@@ -127,7 +127,7 @@ namespace Talbenor.Web.UI.Util
             {
                 for (int i = 0; i < List.Count; i++)
                 {
-                    ClientEvent eventInstance = this[i] as ClientEvent;
+                    ClientEvent eventInstance = this[i];
                     builder.AppendFormat("Talbenor.Framework.events.register('{0}', {1}, {2});\r\n", eventType, eventInstance.Scope == null ? "null" : eventInstance.Scope, eventInstance.Eventhandler);
                 }
             }
@@ -146,7 +146,7 @@ namespace Talbenor.Web.UI.Util
             {
                 for (int i = 0; i < List.Count; i++)
                 {
-                    ClientEvent eventInstance = this[i] as ClientEvent;
+                    ClientEvent eventInstance = this[i];
                     builder.AppendFormat("{0}.events.register('{1}', {2}, {3});\r\n", controlId, eventType, eventInstance.Scope == null ? "null" : eventInstance.Scope, eventInstance.Eventhandler);
                 }
             }
