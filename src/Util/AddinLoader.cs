@@ -105,11 +105,11 @@ namespace Talbenor.Web.UI.Util
              
                         if (bFoundControl)
                         {
-                            string fullName = assembly.FullName.Substring(0, assembly.FullName.IndexOf(','));
+                            string assemblyName = assembly.FullName.Substring(0, assembly.FullName.IndexOf(','));
 
-                            if (!m_addinList.Contains(fullName))
+                            if (!m_addinList.Contains(assemblyName))
                             {
-                                m_addinList.Add(fullName);
+                                m_addinList.Add(assemblyName);
                             }
                         }
                     }
@@ -194,9 +194,9 @@ namespace Talbenor.Web.UI.Util
 
                     AddIn addIn = new AddIn();
 
-                    string fullName = ((Type)de.Value).Assembly.FullName.Substring(0, ((Type)de.Value).Assembly.FullName.IndexOf(','));
+                    string assemblyName = ((Type)de.Value).Assembly.FullName.Substring(0, ((Type)de.Value).Assembly.FullName.IndexOf(','));
 
-                    addIn.AddInName = fullName;
+                    addIn.AddInName = assemblyName;
                     addIn.IsAuthenticated = instance.IsAuthenticated;
                     addIn.FriendlyName = instance.FriendlyName;
 
