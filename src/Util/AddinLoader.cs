@@ -556,7 +556,7 @@ namespace Talbenor.Web.UI.Util
         public static Dictionary<string, Type> GetWebResources(ClaimsPrincipal principal, string mapName)
         {
             // Keyed by script name; the first add-in in m_addIns order that supplies a key wins.
-            Dictionary<string, Type> aux = new Dictionary<string, Type>();
+            Dictionary<string, Type> webResources = new Dictionary<string, Type>();
             AddIn[] authenticatedAddins = GetAddIns(principal, mapName);
 
             foreach (AddIn addIn in m_addIns)
@@ -566,15 +566,15 @@ namespace Talbenor.Web.UI.Util
                 {
                     foreach (KeyValuePair<string, Type> entry in addIn.WebResources)
                     {
-                        if (!aux.ContainsKey(entry.Key))
+                        if (!webResources.ContainsKey(entry.Key))
                         {
-                            aux.Add(entry.Key, entry.Value);
+                            webResources.Add(entry.Key, entry.Value);
                         }
                     }
                 }
             }
 
-            return aux;
+            return webResources;
         }
 
         /// <summary>
