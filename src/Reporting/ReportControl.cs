@@ -713,7 +713,7 @@ namespace Talbenor.Web.UI.Reporting
         {
             // This flag is set by either the database step or the e-mail step. One failure is
             // enough to show ErrorText, even if the other step succeeded.
-            bool m_errorSendingReport = false;
+            bool errorSendingReport = false;
             StringBuilder sb = new StringBuilder();
 			// 0-p id, 1-de, 2-em, 3-Ln, 4-Lt units, 5-zoom, 6- scale, 7-srid
             Report report = new Report();
@@ -770,7 +770,7 @@ namespace Talbenor.Web.UI.Reporting
                         catch (Exception ex)
                         {
                             ErrorReporter.WriteError("An error has occured while logging the report into database.", ex, Talbenor.Web.UI.Common.Util.Utilities.GetErrorLogFolder());                      
-                            m_errorSendingReport = true;
+                            errorSendingReport = true;
                         }
                     }
                     try
@@ -787,7 +787,7 @@ namespace Talbenor.Web.UI.Reporting
                     catch (Exception ex)
                     {
                         ErrorReporter.WriteError("An error has occured while sending the report.", ex, Talbenor.Web.UI.Common.Util.Utilities.GetErrorLogFolder());
-                        m_errorSendingReport = true;
+                        errorSendingReport = true;
                     }
 
                     // When neither output is enabled, the report goes nowhere. This is only
@@ -802,7 +802,7 @@ namespace Talbenor.Web.UI.Reporting
             {
                 // The reply always resets the client object first, on both success and error.
                 sb.AppendFormat("window['{0}'].reset();", ID); 
-                if (!m_errorSendingReport)
+                if (!errorSendingReport)
                 {
                     sb.Append(String.Format("alert('{0}');\r\n", m_SuccesssMessage));
                     sb.Append(String.Format("window.{0}.RPTCallbackComplete();", ID));
