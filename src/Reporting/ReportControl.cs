@@ -612,9 +612,7 @@ namespace Talbenor.Web.UI.Reporting
         private Problems GetConfiguration()
         {
             // With no Name set, the configuration named default is used.
-            Problems problems = ConfigurationManager.GetReportConfiguration(String.IsNullOrEmpty(Name) ? "default" : Name);
-
-            return problems;
+            return ConfigurationManager.GetReportConfiguration(String.IsNullOrEmpty(Name) ? "default" : Name);
 
         }
 
