@@ -47,13 +47,12 @@ namespace Talbenor.Web.UI
         /// <returns>True if the supplied string is a URL</returns>
         protected bool IsUrl(string inputUrl)
         {
-            string sourceString = inputUrl;
             // Only http and https schemes match, and the whole string must be one URL because of
             // the ^ and $ anchors. The [...] class contains the range "+-=", which also admits
             // every character between '+' and '='.
             string pattern = @"^(((https?):((//)|(\\\\))+[\w\d:#@%/;$()~_?\+-=\\\.&]*))$";
 
-            Match match = Regex.Match(sourceString, pattern);
+            Match match = Regex.Match(inputUrl, pattern);
 
             return match.Success;
         }
