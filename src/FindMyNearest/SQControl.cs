@@ -2849,7 +2849,7 @@ namespace Talbenor.Web.UI.FindMyNearest
 		{
 			QueryConfiguration config = (QueryConfiguration)ConfigurationManager.GetSection("spatialquery");
 			// With no operators configured the client gets an empty list.
-			string o = "[]";
+			string operatorsJson = "[]";
 			if (config.Operators != null && config.Operators.Length > 0)
 			{							
 				StringBuilder operators = new StringBuilder("[");
@@ -2885,9 +2885,9 @@ namespace Talbenor.Web.UI.FindMyNearest
 
 				operators.Append("]");
 
-				o = operators.ToString();
+				operatorsJson = operators.ToString();
 			}
-			return o;
+			return operatorsJson;
 		}
 
 		
