@@ -501,8 +501,8 @@ namespace Talbenor.Web.UI.GazetteerControl
 				RenderChildren(writer);
 				string scale =System.Configuration.ConfigurationManager.AppSettings["LLPG.ZoomScale"];
 				string resolution =System.Configuration.ConfigurationManager.AppSettings["LLPG.ZoomResolution"];
-				string iCount =System.Configuration.ConfigurationManager.AppSettings["LLPG.InitialAddressCount"];
-				string mAddr =System.Configuration.ConfigurationManager.AppSettings["LLPG.MaxRows"];
+				string initialAddressCount =System.Configuration.ConfigurationManager.AppSettings["LLPG.InitialAddressCount"];
+				string maxAddresses =System.Configuration.ConfigurationManager.AppSettings["LLPG.MaxRows"];
 				// The literal is passed to String.Format, so the script's own braces are doubled
 				// as {{ and }}; a single brace here makes Format throw at render time. The ID is
 				// written bare as the script variable name and the config id, while ClientID is
@@ -526,8 +526,8 @@ var {0} = new Talbenor.UI.Gazetteer({{id:'{0}', invalidSearchCriteriaText:{1}, i
 					GetJsonInt(resolution),
 					GetJsonString(NoItemsFoundText),
 					GetJsonString(this.ClientID),
-					GetJsonInt(iCount),
-					GetJsonInt(mAddr));
+					GetJsonInt(initialAddressCount),
+					GetJsonInt(maxAddresses));
 			}
 		}
 
