@@ -129,11 +129,11 @@ namespace Talbenor.Web.UI.Controls.Security
         /// </summary>
         public override string GetConfig()
         {
-            string userId = Current.Request["a"];
-            string resetToken = Current.Request["b"];
+            string resetToken = Current.Request["a"];
+            string userId = Current.Request["b"];
 
             return string.Format(@"{0},a:{1},b:{2},passwordsDoNotMatchText:{3}, loginUrl:{4}", base.GetConfig(), 
-                GetJsonString(userId),GetJsonString(resetToken), GetJsonString(EscapeInvalidJavascriptChars(this.PasswordsDoNotMatchText)), GetJsonString(LoginUrl)
+                GetJsonString(resetToken),GetJsonString(userId), GetJsonString(EscapeInvalidJavascriptChars(this.PasswordsDoNotMatchText)), GetJsonString(LoginUrl)
                 );
         }
 
