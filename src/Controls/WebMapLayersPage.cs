@@ -26,21 +26,21 @@ namespace Talbenor.Web.UI.Controls
                                                                string resourceId,
                                                                string defaultValue)
         {
-            string Test = defaultValue;
+            string text = defaultValue;
 
             if (!string.IsNullOrEmpty(originalValue))
             {
-                Test = originalValue;
+                text = originalValue;
             }
             else
             {
                 string resourceValue = GetValue(resourceId);
                 if (!string.IsNullOrEmpty(resourceValue))
                 {
-                    Test = resourceValue;
+                    text = resourceValue;
                 }
             }
-            return Test;
+            return text;
         }
 
         /// <summary>
