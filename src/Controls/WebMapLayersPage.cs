@@ -61,14 +61,14 @@ namespace Talbenor.Web.UI.Controls
         {
             base.OnPreLoad(e);
 
-            Stopwatch Paintimer = null;
+            Stopwatch timer = null;
             if (Context.Trace.IsEnabled)
-                Paintimer = Stopwatch.StartNew();
+                timer = Stopwatch.StartNew();
 
             if (Context.Trace.IsEnabled)
             {
-                Paintimer.Stop();
-                Context.Trace.Write(ID, $"WebMap Page OnPreLoad took {Paintimer.ElapsedMilliseconds} ms");
+                timer.Stop();
+                Context.Trace.Write(ID, $"WebMap Page OnPreLoad took {timer.ElapsedMilliseconds} ms");
             }
         }
 
