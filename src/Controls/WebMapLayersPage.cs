@@ -113,7 +113,7 @@ namespace Talbenor.Web.UI.Controls
                         for (int i = 0; i < controls.Length; i++)
                         {
                             
-                            MapControl ctrl = (controls[i] as MapControl);
+                            MapControl ctrl = controls[i];
                             // Configured controls that are not on this page are skipped.
                             Control CtrlObj = Talbenor.Web.UI.Common.Util.Utilities.ReallyFindControl(Controls, ctrl.ControlID);
                             if (CtrlObj != null)
