@@ -70,16 +70,16 @@ namespace Talbenor.Web.UI.Controls.BaseMapSwitcher
         {
             // The control implements INamingContainer, so these child ids render prefixed with
             // ClientID, which is the prefix passed to the client script.
-            HtmlGenericControl displayRcontainer = new HtmlGenericControl("div") { ID = "displayContainer" };
-            displayRcontainer.Attributes.Add("class", "baseMapSwitcherDisplayContainer");
+            HtmlGenericControl displayContainer = new HtmlGenericControl("div") { ID = "displayContainer" };
+            displayContainer.Attributes.Add("class", "baseMapSwitcherDisplayContainer");
 
-            this.Controls.Add(displayRcontainer);
+            this.Controls.Add(displayContainer);
 
             //adds the currently used layer to display
             HtmlGenericControl currentBaseLayerContainer = new HtmlGenericControl("div") { ID = "currentBaseLayerContainer" };
             currentBaseLayerContainer.Attributes.Add("class", "currentBaseLayerContainer");
 
-            displayRcontainer.Controls.Add(currentBaseLayerContainer);
+            displayContainer.Controls.Add(currentBaseLayerContainer);
 
             HtmlGenericControl currentBaseLayerImg = new HtmlGenericControl("label") { ID = "currentLayer" };
             currentBaseLayerImg.Attributes.Add("class", "baseMapSwitcherLabel");
@@ -99,12 +99,12 @@ namespace Talbenor.Web.UI.Controls.BaseMapSwitcher
             //drop down button
             HtmlButton dropDownControl = new HtmlButton() { ID = "dropDown" };
             dropDownControl.Attributes.Add("class", "baseMapSwitcherDropDown");
-            displayRcontainer.Controls.Add(dropDownControl);
+            displayContainer.Controls.Add(dropDownControl);
 
             // The spacer has no ID, so the client cannot address it directly.
             HtmlGenericControl spacer = new HtmlGenericControl("div");
             spacer.Attributes.Add("class", "spacer");
-            displayRcontainer.Controls.Add(spacer);
+            displayContainer.Controls.Add(spacer);
 
             // Added beside the display container, not inside it, to hold the drop-down list.
             HtmlGenericControl dropDown = new HtmlGenericControl("div") { ID = "dropDownContainer" };
