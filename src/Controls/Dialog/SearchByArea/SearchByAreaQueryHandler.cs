@@ -207,7 +207,7 @@ namespace Talbenor.Web.UI.Controls.Dialog.SearchByArea
             var response = context.Response;
 
             WebResponse webResponse = null;
-            Stream steam = null;
+            Stream stream = null;
 
             WebRequest request = null;
             HttpWebRequest httpWebRequest = null;
@@ -265,7 +265,7 @@ namespace Talbenor.Web.UI.Controls.Dialog.SearchByArea
 
                     response.ContentType = webResponse.ContentType;
 
-                    steam = webResponse.GetResponseStream();
+                    stream = webResponse.GetResponseStream();
                     
                     
                     // The whole body is buffered before writing. Whenever the buffer fills, one
@@ -273,12 +273,12 @@ namespace Talbenor.Web.UI.Controls.Dialog.SearchByArea
                     // doubles. For example 32768, then 65536, then 131072.
                     byte[] buffer = new byte[32768];
                     int read, total = 0;
-                    while ((read = steam.Read(buffer, total, buffer.Length - total)) > 0)
+                    while ((read = stream.Read(buffer, total, buffer.Length - total)) > 0)
                     {
                         total += read;
                         if (total == buffer.Length)
                         {
-                            int nextByte = steam.ReadByte();
+                            int nextByte = stream.ReadByte();
                             if (nextByte == -1)
                             {
                                 break;
@@ -320,10 +320,10 @@ namespace Talbenor.Web.UI.Controls.Dialog.SearchByArea
                 {
                     webResponse.Close();
                 }
-                if (steam != null)
+                if (stream != null)
                 {
-                    steam.Close();
-                    steam.Dispose();
+                    stream.Close();
+                    stream.Dispose();
                 }
                 // Response.End always runs and ends the request by throwing ThreadAbortException,
                 // so nothing after this handler writes to the response.
