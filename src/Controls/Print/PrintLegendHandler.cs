@@ -104,7 +104,7 @@ namespace Talbenor.Web.UI.Controls.Print
                 result = (double)Pixel * 2.54 / g.DpiY;
             }
 
-            return (double)result * 0.01;
+            return result * 0.01;
         }
 
         private string GetWKT(MapFrameSize mapFrameSize, int topLeftX, int topLeftY, int width, int height)
