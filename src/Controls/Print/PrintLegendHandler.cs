@@ -190,7 +190,7 @@ namespace Talbenor.Web.UI.Controls.Print
                     var result = streamReader.ReadToEnd();
                     streamReader.Close();
                     JObject jObject = JObject.Parse(result);
-                    webmapid = ((JToken)jObject["Data"][0]).ToString();
+                    webmapid = jObject["Data"][0].ToString();
                     webmapid = webmapid.Replace(".json","").Substring(webmapid.IndexOf("/"));
                 }
             }
