@@ -181,7 +181,7 @@ namespace Talbenor.Web.UI.Controls.Print
             request.Method = "GET";
 
             HttpWebResponse response = null;
-            string webmapid = string.Empty;
+            string mapFrameId = string.Empty;
             try
             {
                 response = request.GetResponse() as HttpWebResponse;
@@ -190,8 +190,8 @@ namespace Talbenor.Web.UI.Controls.Print
                     var result = streamReader.ReadToEnd();
                     streamReader.Close();
                     JObject jObject = JObject.Parse(result);
-                    webmapid = jObject["Data"][0].ToString();
-                    webmapid = webmapid.Replace(".json","").Substring(webmapid.IndexOf("/"));
+                    mapFrameId = jObject["Data"][0].ToString();
+                    mapFrameId = mapFrameId.Replace(".json","").Substring(mapFrameId.IndexOf("/"));
                 }
             }
             catch (WebException ex)
@@ -203,7 +203,7 @@ namespace Talbenor.Web.UI.Controls.Print
                 ErrorReporter.WriteError("GetMapFrameItem", string.Format("url : {0}\r\n{1}", url, ex.ToString()), Utilities.GetErrorLogFolder());
             }
 
-            return webmapid;
+            return mapFrameId;
         }
 
         // get Map Frame properties
