@@ -597,8 +597,7 @@ namespace Talbenor.Web.UI.Controls
         /// </summary>
         private String GetText(String originalValue, String resourceText, String defaultValue)
         {
-            String tempValue = GetTextFromResources(originalValue, resourceText, defaultValue);
-            return Utilities.GetJsonString(tempValue);
+            return Utilities.GetJsonString(GetTextFromResources(originalValue, resourceText, defaultValue));
         }
         #endregion
         #region Render
