@@ -918,8 +918,7 @@ namespace Talbenor.Web.UI.Controls.Dialog
 		{
 			var configConnector = Talbenor.Configuration.Util.Utilities.GetConfigConnector();
 			Talbenor.Web.UI.OpenLayers.Map map = (Map)ReallyFindControl(Page.Controls, MapId);
-			int[] fontSizes = configConnector.GetMapFontSizes(map.MapName);
-			return fontSizes;
+			return configConnector.GetMapFontSizes(map.MapName);
 		}
 		#endregion
 
