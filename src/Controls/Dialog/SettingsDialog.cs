@@ -172,8 +172,7 @@ namespace Talbenor.Web.UI.Controls.Dialog
             string config = base.GetConfig();
             // Each text is escaped before quoting, so quotes or line breaks in configured text
             // cannot break the object literal that is built here.
-            string settingsConfig = $@"{config},buttonText:{GetJsonString(EscapeInvalidJavascriptChars(m_buttonText))},creditsText:{GetJsonString(EscapeInvalidJavascriptChars(m_creditsText))},cookiePolicyText:{GetJsonString(EscapeInvalidJavascriptChars(m_cookiePolicyText))}";
-            return settingsConfig;
+            return $@"{config},buttonText:{GetJsonString(EscapeInvalidJavascriptChars(m_buttonText))},creditsText:{GetJsonString(EscapeInvalidJavascriptChars(m_creditsText))},cookiePolicyText:{GetJsonString(EscapeInvalidJavascriptChars(m_cookiePolicyText))}";
         }
 
         /// <summary>
