@@ -74,7 +74,7 @@ namespace Talbenor.Web.UI.Controls.Dialog
             if (String.IsNullOrEmpty(hideSocialMediaButtons))
                 hideSocialMediaButtons = "false";
 
-            string config = string.Format("{0},includeMapPinText:{1},createTinyURLText:{2},copyURLText:{3},tinyURLCreator:{4},errorText:{5},hideSocialMedia:{6}",
+            return string.Format("{0},includeMapPinText:{1},createTinyURLText:{2},copyURLText:{3},tinyURLCreator:{4},errorText:{5},hideSocialMedia:{6}",
                 baseConfig,
 
                 string.IsNullOrEmpty(IncludeMapPinText)
@@ -95,8 +95,6 @@ namespace Talbenor.Web.UI.Controls.Dialog
 
                 hideSocialMediaButtons.ToLower()
             );
-
-            return config;
         }
 
         protected override void OnPreRender(EventArgs e)
