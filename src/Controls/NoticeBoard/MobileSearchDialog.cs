@@ -215,7 +215,7 @@ namespace Talbenor.Web.UI.Controls.NoticeBoard
 
 			// The placeholder numbers must stay in step with the argument order below. Display
 			// texts go through EscapeInvalidJavascriptChars; URLs and numbers do not.
-			String control_config = string.Format( "{0},delay:{1}, minCharsBeforeSearch:{2}, nothingFoundText: {3}, searches:{4}, serviceUrl:{5}, extraResultsToFetch:{6}, initialAmountOfResultsToFetch:{7}, errorText:{8}, moreDataText:{9}, resultSelectedEventHandler: {10}, searchingText:{11}, clearButtonImage:{12},loadingImageUrl:{13}, initialText:{14}, {15}",
+			return string.Format( "{0},delay:{1}, minCharsBeforeSearch:{2}, nothingFoundText: {3}, searches:{4}, serviceUrl:{5}, extraResultsToFetch:{6}, initialAmountOfResultsToFetch:{7}, errorText:{8}, moreDataText:{9}, resultSelectedEventHandler: {10}, searchingText:{11}, clearButtonImage:{12},loadingImageUrl:{13}, initialText:{14}, {15}",
 				base.GetConfig(),
 				GetJsonInt(Delay.ToString()),
 				GetJsonInt(MinimumCharactersBeforeSearch.ToString()),
@@ -232,8 +232,6 @@ namespace Talbenor.Web.UI.Controls.NoticeBoard
 				GetJsonString(LoadingImageUrl),
 				GetJsonString(EscapeInvalidJavascriptChars(m_initialText)),
 				positionConfig);
-
-			return control_config;
 		}
 
 		protected override void CreateChildControls()
