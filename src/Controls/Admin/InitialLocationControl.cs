@@ -134,7 +134,7 @@ namespace Talbenor.Web.UI.Controls.Admin
             // update button added at the end.
             AddFormButtons(mapPlaceholderDiv);
 
-            // EC-94: move the Show Marker CheckBox so it resides after the map.
+            // The Show Marker CheckBox is added after the map.
             m_showMarkerCheckBox = new CheckBox
             {
                 ID = "ShowMarkerCheckBox",
