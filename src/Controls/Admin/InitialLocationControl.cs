@@ -88,8 +88,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                 // unlike the numeric fields.
                 jsonValues.Add(String.Format("currentMarker: {0}", GetJsonString(EscapeInvalidJavascriptChars(m_currentMarker))));
             }
-            string ret = String.Join(",", jsonValues.ToArray());
-            return ret;
+            return String.Join(",", jsonValues.ToArray());
         }
 
         /// <summary>
