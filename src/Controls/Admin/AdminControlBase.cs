@@ -228,14 +228,14 @@ namespace Talbenor.Web.UI.Controls.Admin
                 if (!AllowParentToRender)
                 {
                     //add the JS object to the page
-                    string validatorScript = string.Format("<script type=\"text/javascript\">\r\n//<![CDATA[\r\n {0} \r\n//]]\r\n</script>", GetJSObject());
+                    string jsObject = string.Format("<script type=\"text/javascript\">\r\n//<![CDATA[\r\n {0} \r\n//]]\r\n</script>", GetJSObject());
                     // If the script cannot be placed through RenderJavascript, it falls back to a
                     // page script block keyed by ID. The IsClientScriptBlockRegistered check means
                     // two controls sharing an ID register only the first block.
-                    if (!RenderJavascript(ID, validatorScript))
+                    if (!RenderJavascript(ID, jsObject))
                     {
                         if (!Page.ClientScript.IsClientScriptBlockRegistered(typeof(Talbenor.Web.UI.ControlBase), ID))
-                            Page.ClientScript.RegisterClientScriptBlock(typeof(Talbenor.Web.UI.ControlBase), ID, validatorScript);
+                            Page.ClientScript.RegisterClientScriptBlock(typeof(Talbenor.Web.UI.ControlBase), ID, jsObject);
                     }
                 }
             }
