@@ -342,21 +342,21 @@ namespace Talbenor.Web.UI.Controls.Admin
         {
             // The trailing "adminClear" div ends the floats, so later fields start below this row.
             // The container is returned so callers can change it further.
-            HtmlGenericControl floatload = new HtmlGenericControl("div");
-            floatload.Attributes.Add("class", "adminFormField adminFloat");
+            HtmlGenericControl floatContainer = new HtmlGenericControl("div");
+            floatContainer.Attributes.Add("class", "adminFormField adminFloat");
             if (floatLeft != null)
             {
-                floatload.Controls.Add(floatLeft);
+                floatContainer.Controls.Add(floatLeft);
             }
             if (floatRight != null)
             {
-                floatload.Controls.Add(floatRight);
+                floatContainer.Controls.Add(floatRight);
             }
             HtmlGenericControl clear = new HtmlGenericControl("div");
             clear.Attributes.Add("class", "adminClear");
-            floatload.Controls.Add(clear);
-            Controls.Add(floatload);
-            return floatload;
+            floatContainer.Controls.Add(clear);
+            Controls.Add(floatContainer);
+            return floatContainer;
         }
 
         /// <summary>
@@ -369,27 +369,27 @@ namespace Talbenor.Web.UI.Controls.Admin
         {
             // Null or empty arrays just leave that side empty. The clearing div and the container
             // are still added.
-            HtmlGenericControl floatload = new HtmlGenericControl("div");
-            floatload.Attributes.Add("class", "adminFormField adminFloat");
+            HtmlGenericControl floatContainer = new HtmlGenericControl("div");
+            floatContainer.Attributes.Add("class", "adminFormField adminFloat");
             if (floatLeft != null && floatLeft.Length > 0)
             {
                 for (int i = 0; i < floatLeft.Length; i++)
                 {
-                    floatload.Controls.Add(floatLeft[i]);
+                    floatContainer.Controls.Add(floatLeft[i]);
                 }
             }
             if (floatRight != null && floatRight.Length > 0)
             {
                 for (int i = 0; i < floatRight.Length; i++)
                 {
-                    floatload.Controls.Add(floatRight[i]);
+                    floatContainer.Controls.Add(floatRight[i]);
                 }
             }
             HtmlGenericControl clear = new HtmlGenericControl("div");
             clear.Attributes.Add("class", "adminClear");
-            floatload.Controls.Add(clear);
-            Controls.Add(floatload);
-            return floatload;
+            floatContainer.Controls.Add(clear);
+            Controls.Add(floatContainer);
+            return floatContainer;
         }
 
         /// <summary>
