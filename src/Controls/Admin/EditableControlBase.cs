@@ -90,23 +90,23 @@ namespace Talbenor.Web.UI.Controls.Admin
         {
             // The trailing clearing div makes the container enclose both floated children; either
             // child may be null and is then skipped.
-            HtmlGenericControl contain = new HtmlGenericControl("div");
+            HtmlGenericControl container = new HtmlGenericControl("div");
 
-            contain.Attributes.Add("class", "adminFormField adminFloat");
+            container.Attributes.Add("class", "adminFormField adminFloat");
 
             if (floatLeft != null)
             {
-                contain.Controls.Add(floatLeft);
+                container.Controls.Add(floatLeft);
             }
             if (floatRight != null)
             {
-                contain.Controls.Add(floatRight);
+                container.Controls.Add(floatRight);
             }
 
-            HtmlGenericControl clearroot = new HtmlGenericControl("div");
-            clearroot.Attributes.Add("class", "adminClear");
-            contain.Controls.Add(clearroot);
-            return contain;
+            HtmlGenericControl clear = new HtmlGenericControl("div");
+            clear.Attributes.Add("class", "adminClear");
+            container.Controls.Add(clear);
+            return container;
         }
         
         /// <summary>
