@@ -41,15 +41,15 @@ namespace Talbenor.Web.UI.Controls.Admin
     {
         protected override void OnPreLoad(EventArgs e)
         {
-            System.Diagnostics.Stopwatch strw = null;
-            if (this.Context.Trace.IsEnabled) strw = System.Diagnostics.Stopwatch.StartNew();
+            System.Diagnostics.Stopwatch stopwatch = null;
+            if (this.Context.Trace.IsEnabled) stopwatch = System.Diagnostics.Stopwatch.StartNew();
 
             base.OnPreLoad(e);
 
             if (this.Context.Trace.IsEnabled)
             {
-                strw.Stop();
-                this.Context.Trace.Write(this.ID, $"AdminPage OnPreLoad took {strw.ElapsedMilliseconds} ms");
+                stopwatch.Stop();
+                this.Context.Trace.Write(this.ID, $"AdminPage OnPreLoad took {stopwatch.ElapsedMilliseconds} ms");
             }
         }
 
