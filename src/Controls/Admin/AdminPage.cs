@@ -2160,7 +2160,7 @@ namespace Talbenor.Web.UI.Controls.Admin
         {
             try
             {
-                connectionString.ID = (long) ConfigurationManager.AddUpdateConnectionString(connectionString);
+                connectionString.ID = ConfigurationManager.AddUpdateConnectionString(connectionString);
             }
             catch(Exception ex)
             {
@@ -2183,7 +2183,7 @@ namespace Talbenor.Web.UI.Controls.Admin
         {
             try
             {
-                connectionString.ID = (long)ConfigurationManager.AddUpdateConnectionString(connectionString);
+                connectionString.ID = ConfigurationManager.AddUpdateConnectionString(connectionString);
             }
             catch(Exception ex)
             {
@@ -2206,7 +2206,7 @@ namespace Talbenor.Web.UI.Controls.Admin
         {
             try
             {
-                connectionString.ID = (long)ConfigurationManager.AddUpdateConnectionString(connectionString);
+                connectionString.ID = ConfigurationManager.AddUpdateConnectionString(connectionString);
             }
             catch(Exception ex)
             {
@@ -2229,7 +2229,7 @@ namespace Talbenor.Web.UI.Controls.Admin
         {
             try
             {
-                connectionString.ID = (long)ConfigurationManager.AddUpdateConnectionString(connectionString);
+                connectionString.ID = ConfigurationManager.AddUpdateConnectionString(connectionString);
             }
             catch(Exception ex)
             {
@@ -2252,7 +2252,7 @@ namespace Talbenor.Web.UI.Controls.Admin
         {
             try
             {
-                connectionString.ID = (long)ConfigurationManager.AddUpdateConnectionString(connectionString);
+                connectionString.ID = ConfigurationManager.AddUpdateConnectionString(connectionString);
             }
             catch(Exception ex)
             {
@@ -2275,7 +2275,7 @@ namespace Talbenor.Web.UI.Controls.Admin
         {
             try
             {
-                connectionString.ID = (long)ConfigurationManager.AddUpdateConnectionString(connectionString);
+                connectionString.ID = ConfigurationManager.AddUpdateConnectionString(connectionString);
             }
             catch(Exception ex)
             {
