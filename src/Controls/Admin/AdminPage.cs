@@ -2738,7 +2738,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                 var users = new List<object>();
                 foreach(var user in manager.Users)
                 {
-                    users.Add(new { id = (string)user.Id, userName = (string)user.UserName });
+                    users.Add(new { id = user.Id, userName = user.UserName });
                 }
                 returnValue = users.ToArray();
             }
@@ -2762,7 +2762,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                 var roles = new List<object>();
                 foreach(var role in manager.Roles)
                 {
-                    roles.Add(new { id = (string)role.Id, roleName = (string)role.Name });
+                    roles.Add(new { id = role.Id, roleName = role.Name });
                 }
 
                 returnValue = roles.ToArray();
