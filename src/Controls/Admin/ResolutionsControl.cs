@@ -123,7 +123,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                 // For example, 1,000,000 × 0.00028 = 280.
                 foreach (Matrix matrix in wmtsOverlay.MatrixIds)
                 {
-                    double tileRes = ((double)matrix.ScaleDenominator) * 0.00028;
+                    double tileRes = matrix.ScaleDenominator * 0.00028;
                     tileResolutions.Add(tileRes);
                 }
             }
