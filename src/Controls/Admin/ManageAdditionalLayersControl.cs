@@ -108,8 +108,8 @@ namespace Talbenor.Web.UI.Controls.Admin
             EditableControlBase control = new AdditionalGeognoSIS8LayerControl
                                     {
                                         ID = "AdditionalGeognoSIS8FileLayer" + overlay.LayerId,
-                                        PathValue = ((OverlayBase)overlay).GetUrls()[0].GetFullUrl(),
-                                        NameValue = ((Overlay)overlay).Name,
+                                        PathValue = overlay.GetUrls()[0].GetFullUrl(),
+                                        NameValue = overlay.Name,
                                         DatabaseIdValue = overlay.LayerId,
                                     };
             
@@ -121,42 +121,42 @@ namespace Talbenor.Web.UI.Controls.Admin
         protected EditableControlBase GetLayerControl(WMSOverlay overlay)
         {
             // Every base URL is expanded to its full form so the editor lists all of them.
-            string[] urls = new string[(((HttpOverlay)overlay).BaseUrl).Count<Url>()];
+            string[] urls = new string[overlay.BaseUrl.Count<Url>()];
 
-            for (int i = 0; i < (((HttpOverlay)overlay).BaseUrl).Count<Url>(); i++)
+            for (int i = 0; i < overlay.BaseUrl.Count<Url>(); i++)
             {
-                urls[i] = ((HttpOverlay)overlay).BaseUrl[i].GetFullUrl();
+                urls[i] = overlay.BaseUrl[i].GetFullUrl();
             }
 
             EditableControlBase control = new WMSLayerControl
                                 {
-                                    ID = "WMSLayer" + ((Overlay)overlay).LayerId,
+                                    ID = "WMSLayer" + overlay.LayerId,
                                     ScriptContentPlaceHolder = this.ScriptContentPlaceHolder,
-                                    DatabaseIdValue = ((Overlay)overlay).LayerId,
-                                    NameValue = ((Overlay)overlay).Name,
+                                    DatabaseIdValue = overlay.LayerId,
+                                    NameValue = overlay.Name,
                                     UrlValue = urls,
-                                    LayersValue = ((OGCOverlay)overlay).Layers,
-                                    CopyrightValue = ((HttpOverlay)overlay).Copyright,
-                                    BufferValue = ((GridOverlay)overlay).Buffer,
-                                    VersionValue = ((OGCOverlay)overlay).Version,
-                                    IsBaseLayerValue = ((Overlay)overlay).IsBaseLayer,
-                                    IncludeInLayerTreeValue = ((HttpOverlay)overlay).IncludeInLayerTree,
-                                    VisibleValue = ((Overlay)overlay).Visible,
-                                    SingleTileValue = ((GridOverlay)overlay).SingleTile,
-                                    ProjectionValue = ((HttpOverlay)overlay).Projection,
-                                    TransitionEffectValue = ((HttpOverlay)overlay).TransitionEffect,
+                                    LayersValue = overlay.Layers,
+                                    CopyrightValue = overlay.Copyright,
+                                    BufferValue = overlay.Buffer,
+                                    VersionValue = overlay.Version,
+                                    IsBaseLayerValue = overlay.IsBaseLayer,
+                                    IncludeInLayerTreeValue = overlay.IncludeInLayerTree,
+                                    VisibleValue = overlay.Visible,
+                                    SingleTileValue = overlay.SingleTile,
+                                    ProjectionValue = overlay.Projection,
+                                    TransitionEffectValue = overlay.TransitionEffect,
                                     ImageFormatValue = overlay.ImageFormat,
-                                    ShowLegendButtonValue = ((HttpOverlay)overlay).ShowLegendButton,
-                                    ImageCheckboxValue = ((HttpOverlay)overlay).ImageCheckBox,
+                                    ShowLegendButtonValue = overlay.ShowLegendButton,
+                                    ImageCheckboxValue = overlay.ImageCheckBox,
                                     LegendUrlValue = overlay.LegendUrl,
                                     LegendImageWidthValue = overlay.LegendImageWidth,
                                     LegendImageHeightValue = overlay.LegendImageHeight,
                                     ExceptionsValue = overlay.Exceptions,
-                                    AbstractValue = ((OGCOverlay)overlay).Abstract,
-                                    TileWidthValue = ((GridOverlay)overlay).TileSize.Width,
-                                    TileHeightValue = ((GridOverlay)overlay).TileSize.Height,
-                                    DisplayOutsideMaxExtentValue = ((HttpOverlay)overlay).DisplayOutsideMaxExtent,
-                                    NumZoomLevelsValue = ((HttpOverlay)overlay).NumZoomLevels,
+                                    AbstractValue = overlay.Abstract,
+                                    TileWidthValue = overlay.TileSize.Width,
+                                    TileHeightValue = overlay.TileSize.Height,
+                                    DisplayOutsideMaxExtentValue = overlay.DisplayOutsideMaxExtent,
+                                    NumZoomLevelsValue = overlay.NumZoomLevels,
                                     TextBoxCssClass = this.m_textBoxCssClass,
                                     ComboBoxCssClass = this.m_comboBoxCssClass,
                                     IsAdditionalLayer = true
