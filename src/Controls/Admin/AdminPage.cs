@@ -1948,8 +1948,7 @@ namespace Talbenor.Web.UI.Controls.Admin
         [WebMethod, ScriptMethod]
         public static object CheckAddPrincipal(string principalName, bool group)
         {
-            var returnValue = new object();
-            return returnValue;
+            return new object();
         }
 
         [WebMethod, ScriptMethod]
@@ -2404,9 +2403,7 @@ namespace Talbenor.Web.UI.Controls.Admin
             {
                 throw new ArgumentException($"{className} is not a search connector", nameof(connector));
             }
-            ISingleSearch cnnector = (ISingleSearch)Activator.CreateInstance(type);
-
-            return cnnector;
+            return (ISingleSearch)Activator.CreateInstance(type);
         }
 
         [WebMethod, ScriptMethod]
