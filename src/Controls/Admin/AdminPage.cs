@@ -428,9 +428,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                 ErrorReporter.WriteError("RemoveGroup", ex, Talbenor.Web.UI.Common.Util.Utilities.GetErrorLogFolder());
             }
 
-            var returnObj = new { Result = result, Groups = groups };
-
-            return returnObj;
+            return new { Result = result, Groups = groups };
         }
 
         [WebMethod, ScriptMethod]
@@ -486,15 +484,13 @@ namespace Talbenor.Web.UI.Controls.Admin
                 ErrorReporter.WriteError("UpdateUserData", ex, Talbenor.Web.UI.Common.Util.Utilities.GetErrorLogFolder());
             }
 
-            var resultObj = new
+            return new
             {
                 Result = result,
                 Error = "",
                 UserName = userName,
                 UserId = userId
             };
-
-            return resultObj;
 
         }
 
@@ -2621,14 +2617,12 @@ namespace Talbenor.Web.UI.Controls.Admin
                 ErrorReporter.WriteError("HarvestADUsers", message, Talbenor.Web.UI.Common.Util.Utilities.GetErrorLogFolder());
             }
             
-            var returnObj = new
+            return new
             {
                 NumberFound = countFound,
                 NumberAdded = added,
                 NumberRemoved = removed
             };
-
-            return returnObj;
         }
 
         [WebMethod, ScriptMethod]
@@ -2911,14 +2905,12 @@ namespace Talbenor.Web.UI.Controls.Admin
                 ErrorReporter.WriteError("HarvestADRoles", message, Talbenor.Web.UI.Common.Util.Utilities.GetErrorLogFolder());
             }
 
-            var returnObj = new
+            return new
             {
                 NumberFound = countFound,
                 NumberAdded = added,
                 NumberRemoved = removed
             };
-
-            return returnObj;
         }
 
         [WebMethod, ScriptMethod]
