@@ -124,16 +124,16 @@ namespace Talbenor.Web.UI.Controls.Admin.Searches
 		//Get a javascript snippet for the map resolutions.
 		private string GetResolutionsJS()
 		{
-			List<string> resoultionJs = new List<string>();
+			List<string> resolutionJs = new List<string>();
 			Dictionary<string, int> resolutions = ConfigurationManager.GetResolutions(MapName);
 			if(resolutions != null)
 			{
 				foreach (KeyValuePair<string, int> resolution in resolutions)
 				{
-					resoultionJs.Add(string.Format("{{ name:{0}, value:{1} }}", GetJsonString(EscapeInvalidJavascriptChars(resolution.Key)), resolution.Value));
+					resolutionJs.Add(string.Format("{{ name:{0}, value:{1} }}", GetJsonString(EscapeInvalidJavascriptChars(resolution.Key)), resolution.Value));
 				}
 			}
-			return string.Join(",", resoultionJs.ToArray());
+			return string.Join(",", resolutionJs.ToArray());
 		}
 
 		//Gets a javascript snippet for the search connectors.
@@ -445,17 +445,17 @@ namespace Talbenor.Web.UI.Controls.Admin.Searches
 
 		private string GetConfigOSFilters(List<OSOpenNameFilterType> filterTypes)
 		{
-            var fitlerTypesList = new List<Dictionary<string, string>>();
+            var filterTypesList = new List<Dictionary<string, string>>();
 			foreach (var filterType in filterTypes)
 			{
                 // FilterTypeID is turned into a string, so the client compares filter values as
                 // strings, for example "7" rather than 7.
-                fitlerTypesList.Add(new Dictionary<string, string> { { "value", filterType.FilterTypeID.ToString() }, { "name", filterType.Name } });
+                filterTypesList.Add(new Dictionary<string, string> { { "value", filterType.FilterTypeID.ToString() }, { "name", filterType.Name } });
 			}
 
 			// Unlike the other lists, this one is real JSON from Newtonsoft.Json, so its escaping
 			// comes from the serializer. An empty list gives [].
-			return JsonConvert.SerializeObject(fitlerTypesList);
+			return JsonConvert.SerializeObject(filterTypesList);
 		}
 
 		protected override void OnPreRender(EventArgs e)
