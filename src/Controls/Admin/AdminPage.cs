@@ -3023,13 +3023,13 @@ namespace Talbenor.Web.UI.Controls.Admin
         [WebMethod(true), ScriptMethod]
         public static SearchData[] GetSearchData()
         {
-            SearchData[] searchtData = null;
+            SearchData[] searchData = null;
             try
             {
                 var searches = ConfigurationManager.GetSearches();
                 if(searches != null && searches.Length > 0)
                 {
-                    searchtData = new SearchData[searches.Length];
+                    searchData = new SearchData[searches.Length];
                     for(int i = 0; i < searches.Length; i++)
                     {
                         var srch = searches[i];
@@ -3041,7 +3041,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                             searchName = srch.Name
                         };
 
-                        searchtData[i] = srchData;
+                        searchData[i] = srchData;
                     }
                 }
             }
@@ -3051,7 +3051,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                 throw new Exception("Failed to GetSearchData");
             }
 
-            return searchtData;
+            return searchData;
         }
 
         [WebMethod(true), ScriptMethod]
