@@ -758,7 +758,7 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
         protected override void CreateChildControls()
         {
             base.CreateChildControls();
-            IDBConfigReader dBConfigReader = Utilities.GetConfigConnector();
+            IDBConfigReader configConnector = Utilities.GetConfigConnector();
 
             this.m_nameTextBox = new TextBox
             {
@@ -772,16 +772,16 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
             });
 
             //Add textboxes
-            HtmlGenericControl htmlGenericControl = new HtmlGenericControl("div")
+            HtmlGenericControl addUrlsContainer = new HtmlGenericControl("div")
             {
                 ID = "AddUrlsContainer"
             };
-            htmlGenericControl.Attributes.Add("class", "adminFormField");
-            Label label = new Label
+            addUrlsContainer.Attributes.Add("class", "adminFormField");
+            Label urlLabel = new Label
             {
                 Text = GetTextFromResources(this.m_urlLabel, "LayersAdmin_WMSFromCapabilties_URL", "URL")
             };
-            base.AddControlToEditView(htmlGenericControl, null);
+            base.AddControlToEditView(addUrlsContainer, null);
             this.m_individualDataLayersCheckBox = new CheckBox
             {
                 ID = "IndividualDataLayersCheckBox",
@@ -815,7 +815,7 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
                 CssClass = ComboBoxCssClass,
                 ToolTip = GetTextFromResources("", "LayersAdmin_WMSFromCapabilties_BaseLayerImageFormat_ToolTip", "Base Layer Image Format")
             };
-            this.m_baseLayerImageFormatDropDownList.DataSource = dBConfigReader.GetAllImageFormats();
+            this.m_baseLayerImageFormatDropDownList.DataSource = configConnector.GetAllImageFormats();
             this.m_baseLayerImageFormatDropDownList.DataTextField = "Key";
             this.m_baseLayerImageFormatDropDownList.DataValueField = "Value";
             this.m_baseLayerImageFormatDropDownList.DataBind();
@@ -830,7 +830,7 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
                 CssClass = ComboBoxCssClass,
                 ToolTip = GetTextFromResources("", "LayersAdmin_WMSFromCapabilties_DataLayerImageFormat_ToolTip", "Data Layer Image Format")
             };
-            this.m_dataLayerImageFormatDropDownList.DataSource = dBConfigReader.GetAllImageFormats();
+            this.m_dataLayerImageFormatDropDownList.DataSource = configConnector.GetAllImageFormats();
             this.m_dataLayerImageFormatDropDownList.DataTextField = "Key";
             this.m_dataLayerImageFormatDropDownList.DataValueField = "Value";
             this.m_dataLayerImageFormatDropDownList.DataBind();
@@ -863,7 +863,7 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
                 CssClass = ComboBoxCssClass,
                 ToolTip = GetTextFromResources("", "LayersAdmin_WMSFromCapabilties_TransitionEffect_ToolTip", "Transition Effect")
             };
-            this.m_transitionEffectDropDownList.DataSource = dBConfigReader.GetAllTransitionEffects();
+            this.m_transitionEffectDropDownList.DataSource = configConnector.GetAllTransitionEffects();
             this.m_transitionEffectDropDownList.DataTextField = "Key";
             this.m_transitionEffectDropDownList.DataValueField = "Value";
             this.m_transitionEffectDropDownList.DataBind();
@@ -976,7 +976,7 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
                 ID = "ProjectionDropDownList",
                 ToolTip = GetTextFromResources("", "LayersAdmin_WMSFromCapabilties_Projection_ToolTip", "Projection")
             };
-            this.m_projectionDropDownList.DataSource = dBConfigReader.GetAllProjections();
+            this.m_projectionDropDownList.DataSource = configConnector.GetAllProjections();
             this.m_projectionDropDownList.DataTextField = "Key";
             this.m_projectionDropDownList.DataValueField = "Value";
             this.m_projectionDropDownList.DataBind();
