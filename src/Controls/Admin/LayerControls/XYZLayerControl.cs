@@ -32,9 +32,9 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
         private CheckBox m_visibleCheckBox;
         private DropDownList m_projectionDropDownList;
         private TextBox m_copyrightTextBox;
-        private TextBox m_tileHeight;
+        private TextBox m_tileHeightTextBox;
         private int m_tileHeightValue = 256;
-        private TextBox m_tileWidth;
+        private TextBox m_tileWidthTextBox;
         private int m_tileWidthValue = 256;
         private DropDownList m_transitionEffectDropDownList;
 
@@ -361,23 +361,23 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
             });
 
             //get tilewidth
-            m_tileWidth = new TextBox
+            m_tileWidthTextBox = new TextBox
             {
                 ID = "TileWidthTextBox",
                 CssClass = TextBoxCssClass
             };
-            AddControlToEditView(m_tileWidth, new Label
+            AddControlToEditView(m_tileWidthTextBox, new Label
             {
                 Text = GetTextFromResources(m_tileWidthLabel, "LayersAdmin_XYZLayer_TileWidth", "Tile Width")
             });
 
             //get tilehieght
-            m_tileHeight = new TextBox
+            m_tileHeightTextBox = new TextBox
             {
                 ID = "TileHeightTextBox",
                 CssClass = TextBoxCssClass
             };
-            AddControlToEditView(m_tileHeight, new Label
+            AddControlToEditView(m_tileHeightTextBox, new Label
             {
                 Text = GetTextFromResources(m_tileHeightLabel, "LayersAdmin_XYZLayer_TileHeight",
                     "Tile Height")
