@@ -82,7 +82,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
                 case global::Talbenor.Web.Security.ClaimsAware.AuthenticationType.Federated:
                     // The user-specific methods, events and resource prefix are the only
                     // differences from the federated roles setup.
-                    var federatedRoleControl = new AddFederatedPrincipalControl
+                    var federatedUserControl = new AddFederatedPrincipalControl
                     {
                         ID = ID + "_AddFederatedUsersControl",
                         ScriptContentPlaceHolder = ScriptContentPlaceHolder,
@@ -116,8 +116,8 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
 
                     TitleText = GetTextFromResources("", "LayersAdmin_FederatedUser_Dialog_Title_Text", "manage users");
 
-                    Controls.Add(federatedRoleControl);
-                    AdminControl = federatedRoleControl;
+                    Controls.Add(federatedUserControl);
+                    AdminControl = federatedUserControl;
                     break;
                 // Other authentication types, local accounts included, get the plain create-user
                 // form.
