@@ -41,7 +41,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
                 // creating them by hand.
                 case global::Talbenor.Web.Security.ClaimsAware.AuthenticationType.ActiveDirectory:
 
-                    var harvestControl1 =
+                    var harvestControl =
                         new HarvestADPrincipalsControl
                         {
                             ID = ID + "_HarvestAdUsersControl",
@@ -74,8 +74,8 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
                     TitleText = GetTextFromResources("", "LayersAdmin_HarvestADUser_DialogTitleText",
                                                      "harvest Users");
 
-                    Controls.Add(harvestControl1);
-                    AdminControl = harvestControl1;
+                    Controls.Add(harvestControl);
+                    AdminControl = harvestControl;
                     break;
 
                 // Federated mode: users are added one at a time or imported from a CSV file.

@@ -48,7 +48,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
 
                     // Directory mode: roles are harvested from the directory into the
                     // configuration database rather than entered by hand.
-                    var harvestControl1 =
+                    var harvestControl =
                         new HarvestADPrincipalsControl
                         {
                             ID = ID + "_HarvestAdRolesControl",
@@ -82,8 +82,8 @@ namespace Talbenor.Web.UI.Controls.Admin.Dialogs
                     TitleText = GetTextFromResources("", "LayersAdmin_HarvestADRole_DialogTitleText",
                                                      "harvest roles");
 
-                    Controls.Add(harvestControl1);
-                    AdminControl = harvestControl1;
+                    Controls.Add(harvestControl);
+                    AdminControl = harvestControl;
                     break;
 
                 // Federated mode: roles are added one at a time or imported from a CSV file.
