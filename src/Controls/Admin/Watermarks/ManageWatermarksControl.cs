@@ -245,15 +245,15 @@ namespace Talbenor.Web.UI.Controls.Admin.Watermarks
             // The table is built on the server with only its header row. Data rows are expected to
             // be added on the client, which finds the table through the naming-container-prefixed
             // "watermarksTable" ID.
-            Table m_watermarksTable = new Table();
-            m_watermarksTable.ID = "watermarksTable";
-            this.Controls.Add(m_watermarksTable);
+            Table watermarksTable = new Table();
+            watermarksTable.ID = "watermarksTable";
+            this.Controls.Add(watermarksTable);
             //create the header row for the table
 
             TableHeaderRow head = new TableHeaderRow();
             head.ID = "head";
             head.TableSection = TableRowSection.TableHeader;
-            m_watermarksTable.Rows.Add(head);
+            watermarksTable.Rows.Add(head);
 
             // The cells are numbered out of order. Columns appear in the order they are added:
             // preview, name, width, height, then cell3, which has no text and heads a final
