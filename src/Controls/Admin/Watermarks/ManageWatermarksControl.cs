@@ -239,8 +239,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Watermarks
         protected override void CreateChildControls()
         {
             // An empty default means no instruction text appears when the resource key is missing.
-            string instructionText = GetTextFromResources("", "LayersAdmin_ManageWatermarks_InstructionText", "");
-            this.InstructionText = instructionText;
+            this.InstructionText = GetTextFromResources("", "LayersAdmin_ManageWatermarks_InstructionText", "");
 
             // The table is built on the server with only its header row. Data rows are expected to
             // be added on the client, which finds the table through the naming-container-prefixed
