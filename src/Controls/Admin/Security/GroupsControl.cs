@@ -177,7 +177,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Security
 
             // The order of the placeholders must match the arguments. groups is joined with
             // commas, so an empty role list renders as "groups: []".
-            string result = string.Format(
+            return string.Format(
                 "{0}, groups: [{1}], allUsers:{2} , removeButtonText:{3}, selectGroupErrorMessage:{4}, groupRemovedMessage:{5}",
                 base.GetConfig(),
                 string.Join(",", roles.ToArray()),
@@ -185,8 +185,6 @@ namespace Talbenor.Web.UI.Controls.Admin.Security
                 this.GetJsonString(this.GetTextFromResources(this.m_removeButtonText, "LayersAdmin_Groups_RemoveUserButton_Text", "remove")),
                 this.GetJsonString(this.GetTextFromResources(this.m_selectGroupErrorMessage, "LayersAdmin_Groups_SelectAGroupMessage_Text", "please select a group")),
                 this.GetJsonString(this.GetTextFromResources(this.m_groupRemovedMessage, "LayersAdmin_Groups_GroupRemoved_Text", "group removed")));
-
-            return result;
         }
 
         public string GroupRemovedMessage
