@@ -114,11 +114,10 @@ namespace Talbenor.Web.UI.Controls.Admin.Styles
 			// Appends this control's settings to the base config as a script object literal. The
 			// invariant culture keeps the opacities written with a dot, so 0.5 stays 0.5 in script
 			// rather than 0,5 under a comma-decimal culture.
-			string theConfig = base.GetConfig();
 			// Reads the child control IDs, so it must run after CreateChildControls. lineWidth is
 			// written twice ({6} and {15}) with the same value. {22} supplies its own leading
 			// comma or nothing, which keeps the literal valid when no extra controls are shown.
-			return theConfig + ", " + String.Format(CultureInfo.InvariantCulture.NumberFormat,
+			return base.GetConfig() + ", " + String.Format(CultureInfo.InvariantCulture.NumberFormat,
 			"canvasControl: Talbenor.{0}, lineColourControl: Talbenor.{1},fillColourControl:Talbenor.{2}, lineStyleControl: Talbenor.{3}, strokeTransparencySlider:Talbenor.{4}, lineWidthSlider:Talbenor.{5}, lineWidth:{6}, fillTransparencySlider: Talbenor.{7}, intent: {8}, lineStyle: {9},strokeOpacity: {10},fillOpacity: {11},lineColour: {12}, fillColour: {13}, pointStyle: {14}, lineWidth: {15}, styleMapId: {16}, styleType:{17},lineDashStyles:{18}, icons:{19},pointRadiusSlider:Talbenor.{20},mapName:{21} {22}",
 			m_canvasControl.ID, m_lineColourPicker.ID, m_fillColourPicker.ID, m_lineStylePatternPicker.ID, m_strokeTransparencySlider.ID, m_lineWidthSlider.ID, LineWidth, m_fillTransparencySlider.ID, GetJsonString(IntentName.ToString().ToLower()), LineStyle != null ? LineStyle.ToJSON() : "null",
 			StrokeOpacity, FillOpacity, GetJsonString(LineColour), GetJsonString(FillColour), PointStyle == null ? "null" : GetJsonString(PointStyle.FileName), LineWidth, StyleMapId, GetJsonString(StyleType.ToString()), GetLineDashStyles(), GetAllIcons(), m_pointRadiusSlider.ID, "'" + EscapeInvalidJavascriptChars(MapName) + "'", AddAdditionalControls());
