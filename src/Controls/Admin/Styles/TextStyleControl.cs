@@ -56,7 +56,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Styles
                     EmitJavascriptFrom("TextStyleControl.js", "Talbenor.Web.UI.Controls.Admin.Styles.Resources.TextStyleControl.js");
 
                 // (Including the Admin credit in the function name allows us to see which JS function we are dealing with when using the javascript debugger).
-                string csPosCtrl =
+                string scriptBlock =
                     String.Format(
                         "<script type=\"text/javascript\">\r\n//<![CDATA[\r\n" + 
                         " Talbenor.UI.Admin.{1} = new Talbenor.UI.Admin.Styles.TextStyleControl({{ " +
@@ -69,10 +69,10 @@ namespace Talbenor.Web.UI.Controls.Admin.Styles
                 // false, and only once per control ID: under the licence the base pre-render has
                 // already placed this control's object under the same ID, so no second constructor
                 // call is emitted.
-                if (!RenderJavascript(ID, csPosCtrl))
+                if (!RenderJavascript(ID, scriptBlock))
                 {
                     if (!this.Page.ClientScript.IsClientScriptBlockRegistered(typeof(ControlBase), this.ID))
-                        this.Page.ClientScript.RegisterClientScriptBlock(typeof(ControlBase), this.ID, csPosCtrl);
+                        this.Page.ClientScript.RegisterClientScriptBlock(typeof(ControlBase), this.ID, scriptBlock);
                 }
             }
         }
