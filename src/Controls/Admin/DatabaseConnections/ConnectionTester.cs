@@ -56,15 +56,15 @@ namespace Talbenor.Web.UI.Controls.Admin.DatabaseConnections
             {
                 // The as-cast gives null if conn is not a WebServiceConnection. Dereferencing it
                 // below throws inside the try, which is then logged and returns false.
-                WebServiceConnection s = conn as WebServiceConnection;
+                WebServiceConnection wsConn = conn as WebServiceConnection;
                 try
                 {
-                    var wsRequest = WebRequest.Create(s.DataSource) as HttpWebRequest;
+                    var wsRequest = WebRequest.Create(wsConn.DataSource) as HttpWebRequest;
                     // Credentials are sent only when both the user ID and the password are
                     // non-empty.
-                    if (!String.IsNullOrEmpty(s.UserID) && !String.IsNullOrEmpty(s.Password))
+                    if (!String.IsNullOrEmpty(wsConn.UserID) && !String.IsNullOrEmpty(wsConn.Password))
                     {
-                        wsRequest.Credentials = new NetworkCredential(s.UserID, s.Password);
+                        wsRequest.Credentials = new NetworkCredential(wsConn.UserID, wsConn.Password);
                     }
                     using (var wsResp = (HttpWebResponse)(wsRequest.GetResponse()))
                     {
