@@ -94,7 +94,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Security
 
             // Created before the label so its ID can be used as the label's AssociatedControlID;
             // the client script finds the box by this ID.
-            var roleNameTextBox = new TextBox() { ID = "federatedPrincipalNameTextBox" };
+            var principalNameTextBox = new TextBox() { ID = "federatedPrincipalNameTextBox" };
 
             var addPrincipalContainer = new HtmlGenericControl("div") { ID = "addPrincipalContainer" };
             addPrincipalContainer.Attributes.Add("class", "addPrincipalContainer ui-helper-clearfix");
@@ -106,13 +106,13 @@ namespace Talbenor.Web.UI.Controls.Admin.Security
             addPrincipalContainer.Controls.Add(adminInformation);
             var objectCreation = new HtmlGenericControl("div");
             objectCreation.Attributes.Add("class", "adminFormField addPrincipalInputContainer ui-helper-clearfix");
-            var createUserButton = new HtmlGenericControl("button") { ID = "addFederatedPrincipalButton", InnerText = CreatePrincipalButtonLabel };
-            createUserButton.Attributes.Add("class", "adminFloatRight");
+            var addPrincipalButton = new HtmlGenericControl("button") { ID = "addFederatedPrincipalButton", InnerText = CreatePrincipalButtonLabel };
+            addPrincipalButton.Attributes.Add("class", "adminFloatRight");
             // AssociatedControlID makes the label render as a <label for=...> pointing at the text
             // box's client ID.
-            objectCreation.Controls.Add(new Label() { Text = PrincipalNameLabel, AssociatedControlID = roleNameTextBox.ID, CssClass = "addPrincipalNameLabel" });
-            objectCreation.Controls.Add(roleNameTextBox);
-            objectCreation.Controls.Add(createUserButton);
+            objectCreation.Controls.Add(new Label() { Text = PrincipalNameLabel, AssociatedControlID = principalNameTextBox.ID, CssClass = "addPrincipalNameLabel" });
+            objectCreation.Controls.Add(principalNameTextBox);
+            objectCreation.Controls.Add(addPrincipalButton);
             addPrincipalContainer.Controls.Add(objectCreation);
 
             /*********** Import FederatedPrincipals*************/
@@ -154,11 +154,11 @@ namespace Talbenor.Web.UI.Controls.Admin.Security
             federatedPrincipalSelectionGrid.Attributes.Add("class", "federatedPrincipalContainer ui-helper-clearfix");
             Controls.Add(federatedPrincipalSelectionGrid);
             // Inner text is HTML-encoded on render, unlike the InnerHtml texts above.
-            var deleteRolesButton = new HtmlGenericControl("button") { ID = "deletePrincipalsButton", InnerText = DeleteAllButtonText };
-            deleteRolesButton.Attributes.Add("class", "adminFloatRight");
+            var deletePrincipalsButton = new HtmlGenericControl("button") { ID = "deletePrincipalsButton", InnerText = DeleteAllButtonText };
+            deletePrincipalsButton.Attributes.Add("class", "adminFloatRight");
             // AddFormButtons returns the container it builds; the fixed ID lets the client script
             // locate it.
-            var federatedPrincipalButtonControl = AddFormButtons(deleteRolesButton);
+            var federatedPrincipalButtonControl = AddFormButtons(deletePrincipalsButton);
             federatedPrincipalButtonControl.ID = "deletePrincipalsButtonContainer";
         }
     }
