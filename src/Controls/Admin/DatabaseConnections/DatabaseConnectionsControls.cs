@@ -25,7 +25,7 @@ namespace Talbenor.Web.UI.Controls.Admin.DatabaseConnections
         /// Holds the repeater that binds one row per stored connection; it is rebuilt on every call
         /// to CreateChildControls.
         /// </summary>
-        private Repeater m_layerRepeater;
+        private Repeater m_connectionRepeater;
         
         public ManageDatabaseConnectionsControl():base()
         {
@@ -57,16 +57,16 @@ namespace Talbenor.Web.UI.Controls.Admin.DatabaseConnections
             // stands at the time of their own call.
             DBConnectionBase[] connections =  ConfigurationManager.GetConnectionStrings();
 
-            this.m_layerRepeater = new Repeater();
+            this.m_connectionRepeater = new Repeater();
             // Handler is attached before DataBind because binding raises ItemDataBound right away;
             // attaching it later would add no connection controls.
-            this.m_layerRepeater.ItemDataBound += new RepeaterItemEventHandler(layerRepeater_ItemDataBound);
+            this.m_connectionRepeater.ItemDataBound += new RepeaterItemEventHandler(connectionRepeater_ItemDataBound);
 
             // The repeater is added before binding, so connection controls added by the handler
             // come after it in the Controls collection.
-            this.Controls.Add(m_layerRepeater);
-            this.m_layerRepeater.DataSource = connections;
-            this.m_layerRepeater.DataBind();
+            this.Controls.Add(m_connectionRepeater);
+            this.m_connectionRepeater.DataSource = connections;
+            this.m_connectionRepeater.DataBind();
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace Talbenor.Web.UI.Controls.Admin.DatabaseConnections
         /// <summary>
         /// Manage the item data bound event
         /// </summary>
-        private void layerRepeater_ItemDataBound(object sender, RepeaterItemEventArgs e)
+        private void connectionRepeater_ItemDataBound(object sender, RepeaterItemEventArgs e)
         {
             // Header, footer and separator rows have no DataItem, so only data rows are handled.
             if (e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem)
