@@ -128,13 +128,6 @@ namespace Talbenor.Web.UI.Util
                 CheckAddIns();
                 PopulateControlLists();
             }
-            catch (ReflectionTypeLoadException rEx)
-            {
-                foreach (Exception ex in rEx.LoaderExceptions)
-                {
-                    ErrorReporter.WriteError("AddInLoader - Initialise", ex, Utilities.GetErrorLogFolder());
-                }
-            }
             catch (Exception ex)
             {
                 ErrorReporter.WriteError("AddInLoader - Initialise", ex, Utilities.GetErrorLogFolder());
