@@ -89,6 +89,8 @@ namespace Talbenor.Web.UI.Tests.Admin.Layers
             try
             {
                 Assert.ThrowsAny<Exception>(() => new HandlerRequest("POST", Page, "", File(m_name + ".png", new byte[] { 1, 2, 3 })).Run(new WatermarkUploadHandler()));
+                Assert.ThrowsAny<Exception>(() => new HandlerRequest("POST", Page, "", File(m_name + ".aspx", Png(4, 4))).Run(new WatermarkUploadHandler()));
+                Assert.False(System.IO.File.Exists(Path.Combine(m_folder, m_name + ".aspx")));
                 Assert.Single(ConfigurationManager.GetWatermarks());
 
                 Assert.Equal(404, new HandlerRequest("GET", Page, "f=" + m_name + "-missing.png").Run(new WatermarkUploadHandler()).Response.StatusCode);

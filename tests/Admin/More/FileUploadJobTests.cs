@@ -7,12 +7,14 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Web;
+using System.Web.Script.Serialization;
 using Talbenor.Configuration;
 using Talbenor.Web.UI.Controls.Admin.Dialogs;
 using Talbenor.Web.UI.Controls.Admin.FileUpload;
 using Talbenor.Web.UI.Controls.Admin.Watermarks;
 using Talbenor.Web.UI.Tests.Configuration;
 using Xunit;
+using ChunkRequest = Talbenor.Web.UI.Tests.Admin.Layers.HandlerRequest;
 
 namespace Talbenor.Web.UI.Tests.Admin.More
 {
@@ -162,7 +164,31 @@ namespace Talbenor.Web.UI.Tests.Admin.More
         public void FileThatIsNotAnImageIsRefused()
         {
             Assert.ThrowsAny<Exception>(() => Send(new FileUploadHandler(), new HandlerRequest("POST", "/imageuploadhandler.axd", "").Field("iconIsIcon", "true").File("notes.png", Encoding.UTF8.GetBytes("not an image"))));
+            Assert.ThrowsAny<Exception>(() => Send(new FileUploadHandler(), new HandlerRequest("POST", "/imageuploadhandler.axd", "").Field("iconIsIcon", "true").File("page.aspx", Png(4, 4))));
             Assert.Empty(ConfigurationManager.GetIcons());
+            Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, m_folder, "page.aspx")));
+        }
+
+        [Theory]
+        [InlineData("imageuploadhandler.axd")]
+        [InlineData("watermarkuploadhandler.axd")]
+        public void AnImageSentInTwoChunksIsStoredWholeWithOneRecord(string path)
+        {
+            byte[] png = Png(40, 20);
+            int half = png.Length / 2;
+            IHttpHandler handler = path == "imageuploadhandler.axd" ? (IHttpHandler)new FileUploadHandler() : new WatermarkUploadHandler();
+            var first = new ChunkRequest("POST", path, "iconIsIcon=true", new KeyValuePair<string, byte[]>("logo.png", png.Take(half).ToArray()))
+                .With("X-File-Name", "logo.png").With("Content-Range", "bytes 0-" + (half - 1) + "/" + png.Length);
+            first.Run(handler);
+            Assert.Equal("[]", first.ResponseText);
+
+            var last = new ChunkRequest("POST", path, "iconIsIcon=true", new KeyValuePair<string, byte[]>("logo.png", png.Skip(half).ToArray()))
+                .With("X-File-Name", "logo.png").With("Content-Range", "bytes " + half + "-" + (png.Length - 1) + "/" + png.Length);
+            last.Run(handler);
+            var status = (Dictionary<string, object>)new JavaScriptSerializer().Deserialize<ArrayList>(last.ResponseText).Cast<object>().Single();
+            Assert.Equal(new object[] { 40, 20 }, new[] { status["width"], status["height"] });
+            Assert.Equal(png, File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, m_folder, "logo.png")));
+            Assert.Single(path == "imageuploadhandler.axd" ? ConfigurationManager.GetIcons() : ConfigurationManager.GetWatermarks());
         }
     }
 }

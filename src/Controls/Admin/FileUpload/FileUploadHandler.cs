@@ -7,6 +7,7 @@ namespace Talbenor.Web.UI.Controls.Admin.FileUpload
     using System.Collections.Generic;
     using System.Collections.Specialized;
     using System.IO;
+    using System.Text.RegularExpressions;
     using System.Web;
     using System.Web.Script.Serialization;
 
@@ -227,6 +228,12 @@ namespace Talbenor.Web.UI.Controls.Admin.FileUpload
             //https://github.com/blueimp/jQuery-File-Upload/wiki/Setup
             CreateFolder(context.Server.MapPath(StorageRoot));
 
+            // Only the image types of the upload form's acceptFileTypes are stored in the web-served folder.
+            for (int i = 0; i < context.Request.Files.Count; i++)
+            {
+                if (!ImageFileName.IsMatch(context.Request.Files[i].FileName)) throw new HttpRequestValidationException(
+                    "Attempt to upload a file that is not a gif, jpeg or png image");
+            }
 
             if (string.IsNullOrEmpty(headers["X-File-Name"]))
             {
@@ -258,6 +265,10 @@ namespace Talbenor.Web.UI.Controls.Admin.FileUpload
             var inputStream = context.Request.Files[0].InputStream;
             var origfileName = Path.GetFileName(context.Request.Files[0].FileName);
             var saveFileName = Path.Combine(context.Server.MapPath(StorageRoot), Path.GetFileName(origfileName));
+            // The chunks of one file (Content-Range: bytes <first>-<last>/<size>) gather in <name>.part; the last
+            // chunk makes it the file, under its own name or a random one where that is taken.
+            var range = Regex.Match(context.Request.Headers["Content-Range"] ?? "", @"^bytes (\d+)-(\d+)/(\d+)$");
+            var partFileName = saveFileName + ".part";
 
             if (File.Exists(saveFileName))
             {
@@ -271,7 +282,7 @@ namespace Talbenor.Web.UI.Controls.Admin.FileUpload
 
 
             using (
-                var fileStream = new FileStream(saveFileName, FileMode.Append, FileAccess.Write)
+                var fileStream = new FileStream(partFileName, range.Success && range.Groups[1].Value != "0" ? FileMode.Append : FileMode.Create, FileAccess.Write)
                 )
             {
                 var buffer = new Byte[1024];
@@ -285,6 +296,8 @@ namespace Talbenor.Web.UI.Controls.Admin.FileUpload
                 fileStream.Flush();
                 fileStream.Close();
             }
+            if (range.Success && long.Parse(range.Groups[2].Value) + 1 < long.Parse(range.Groups[3].Value)) return;
+            File.Move(partFileName, saveFileName);
             ImageInfo info = GetimageInfo(saveFileName, origfileName, context);
            
 
@@ -414,6 +427,9 @@ namespace Talbenor.Web.UI.Controls.Admin.FileUpload
         }
 
         private readonly JavaScriptSerializer js = new JavaScriptSerializer();
+
+        // The file types of the upload forms' acceptFileTypes (gif, jpeg, png).
+        internal static readonly Regex ImageFileName = new Regex(@"\.(gif|jpe?g|png)$", RegexOptions.IgnoreCase);
 
         // Deliver back list as JSON of FileUploadStatus instances
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.Script.Serialization;
 using System.IO;
+using System.Text.RegularExpressions;
 using Talbenor.Configuration;
 using System.Collections.Specialized;
 using System.Drawing;
@@ -224,6 +225,12 @@ namespace Talbenor.Web.UI.Controls.Admin.Watermarks
             // Create storage folder if not yet created
             CreateFolder(context.Server.MapPath(StorageRoot));
 
+            // Only the image types of the upload form's acceptFileTypes are stored in the web-served folder.
+            for (int i = 0; i < context.Request.Files.Count; i++)
+            {
+                if (!FileUpload.FileUploadHandler.ImageFileName.IsMatch(context.Request.Files[i].FileName)) throw new HttpRequestValidationException("Attempt to upload a file that is not a gif, jpeg or png image");
+            }
+
             if (string.IsNullOrEmpty(headers["X-File-Name"]))
             {
                 UploadWholeFile(context, ids);
@@ -249,6 +256,10 @@ namespace Talbenor.Web.UI.Controls.Admin.Watermarks
 
             string origFilename = Path.GetFileName(context.Request.Files[0].FileName);
             string filePath = Path.Combine(context.Server.MapPath(StorageRoot), Path.GetFileName(origFilename));
+            // The chunks of one file (Content-Range: bytes <first>-<last>/<size>) gather in <name>.part; the last
+            // chunk makes it the file, under its own name or a random one where that is taken.
+            Match range = Regex.Match(context.Request.Headers["Content-Range"] ?? "", @"^bytes (\d+)-(\d+)/(\d+)$");
+            string partFilePath = filePath + ".part";
             if (File.Exists(filePath))
             {
                 string fileExtension = Path.GetExtension(origFilename);
@@ -258,7 +269,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Watermarks
             }
 
 
-            using (var stream = new FileStream(filePath, FileMode.Append, FileAccess.Write))
+            using (var stream = new FileStream(partFilePath, range.Success && range.Groups[1].Value != "0" ? FileMode.Append : FileMode.Create, FileAccess.Write))
             {
                 var buffer = new Byte[1024];
 
@@ -272,6 +283,8 @@ namespace Talbenor.Web.UI.Controls.Admin.Watermarks
                 stream.Flush();
                 stream.Close();
             }
+            if (range.Success && long.Parse(range.Groups[2].Value) + 1 < long.Parse(range.Groups[3].Value)) return;
+            File.Move(partFilePath, filePath);
 
             ImageInfo imageInfo = GetimageInfo(filePath, origFilename, context);
             string imageName = context.Request["watermarkName"];
