@@ -1,5 +1,5 @@
 -- The start's own rows, run after the schema: a default map over the map-server stand-in's tiles, and the settings
--- that point the code at the servers site/services.sh runs on 127.0.0.1.
+-- that point the code at the servers site/services.sh runs on 127.0.0.1 (the proxy's allowed host among them).
 UPDATE AppSettings SET Value = '127.0.0.1:3890' WHERE Key = 'Talbenor.Security.ADDomain';
 UPDATE AppSettings SET Value = 'ou=Users,dc=talbenor,dc=test' WHERE Key = 'Talbenor.Security.ADUserContainer';
 UPDATE AppSettings SET Value = 'ou=Groups,dc=talbenor,dc=test' WHERE Key = 'Talbenor.Security.ADGroupContainer';
@@ -8,6 +8,7 @@ UPDATE AppSettings SET Value = '/Uploads' WHERE Key = 'UploadHandler.StorageRoot
 UPDATE AppSettings SET Value = 'EmbeddedMap.axd' WHERE Key = 'Talbenor.Web.UI.Admin.InitialMapLocation.MapUrl';
 UPDATE AppSettings SET Value = 'Default' WHERE Key = 'Talbenor.Web.UI.Admin.InitialMapLocation.MapName';
 INSERT INTO AppSettings (Key, Value) VALUES ('FindMyNearestConnection', 'spatial');
+INSERT INTO ProxyAllowedHosts (Host) VALUES ('127.0.0.1');
 
 INSERT INTO ConnectionStrings (ConnectionStringID, Name, ConnectionType, ProviderName, ConnectionString) VALUES
     (1, 'spatial', 4, 'Npgsql', 'Server=127.0.0.1;Port=5433;Database=webmap_spatial;User Id=webmap;Password=webmap');

@@ -164,6 +164,7 @@ namespace Talbenor.Web.UI.Tests.Public
         [Fact]
         public void LegendImagesArePostedIntoThePrintTemplatesMapFrame()
         {
+            m_db.Insert("INSERT INTO ProxyAllowedHosts (Host) VALUES ('127.0.0.1')");
             string template = MapServer + "geognosis/print/A4Landscape";
             string legend = MapServer + "wms?service=WMS&request=GetLegendGraphic&version=1.1.1&layer=schools&format=image/png";
             HttpContext context = Request("PrintLegend.axd", "imgurl=" + HttpUtility.UrlEncode(legend) + "&itemurl=" + HttpUtility.UrlEncode(template + ".wkt") + "&tlx=10&tly=20");
@@ -178,14 +179,23 @@ namespace Talbenor.Web.UI.Tests.Public
             Assert.True(ItemCount(template) >= before + 2);
         }
 
-        [Fact]
-        public void LegendThatCannotBeFetchedIsNoSuccess()
+        [Theory]
+        [InlineData("no-such-image.png", "print/A4Landscape", true)]
+        [InlineData("wms?service=WMS&request=GetLegendGraphic&version=1.1.1&layer=schools&format=image/png", "print/A4Landscape", false)]
+        [InlineData("wms?service=WMS&request=GetLegendGraphic&version=1.1.1&layer=schools&format=image/png", "data/parks", true)]
+        public void LegendThatCannotBePlacedInAMapFrameOfAnAllowedHostIsNoSuccess(string legend, string template, bool hostAllowed)
         {
-            HttpContext context = Request("PrintLegend.axd", "imgurl=" + HttpUtility.UrlEncode(MapServer + "no-such-image.png") + "&itemurl=" + HttpUtility.UrlEncode(MapServer + "geognosis/print/A4Landscape.wkt"));
+            if (hostAllowed)
+            {
+                m_db.Insert("INSERT INTO ProxyAllowedHosts (Host) VALUES ('127.0.0.1')");
+            }
+            HttpContext context = Request("PrintLegend.axd", "imgurl=" + HttpUtility.UrlEncode(MapServer + legend) + "&itemurl=" + HttpUtility.UrlEncode(MapServer + "geognosis/" + template + ".wkt"));
+            int before = ItemCount(MapServer + "geognosis/" + template);
 
             Run(new PrintLegendHandler(), context);
 
             Assert.Equal("{\"success\":false}", m_output.ToString());
+            Assert.Equal(before, ItemCount(MapServer + "geognosis/" + template));
         }
 
         private static int ItemCount(string template)

@@ -11,6 +11,8 @@ using Newtonsoft.Json.Linq;
 using Talbenor.Web.UI.Controls.Dialog;
 using Talbenor.Web.UI.Common.Util;
 using Talbenor.Util;
+using Talbenor.Configuration;
+using Talbenor.Web.Proxy;
 namespace Talbenor.Web.UI.Controls.Print
 {
     public class PrintLegendHandler: IHttpHandler, IReadOnlySessionState, IRequiresSessionState
@@ -30,6 +32,10 @@ namespace Talbenor.Web.UI.Controls.Print
             bool isSuccess = false;
             try
             {
+                // Only the hosts of the proxy's allowed list are read from or posted to.
+                var proxyConfiguration = ConfigurationManager.GetProxyConfiguration();
+                if (!proxyConfiguration.IsAllowed(new Uri(imgurl).Host) || !proxyConfiguration.IsAllowed(new Uri(itemurl).Host))
+                    throw new ProxyException("the legend image or print item is not on an allowed host", 403);
                 var bitmap = GetBitmap(imgurl);
                 var item = GetMapFrameItem(itemurl);
                 var mapFrameSize = GetMapFrameProperties(itemurl, item);
@@ -197,10 +203,12 @@ namespace Talbenor.Web.UI.Controls.Print
             catch (WebException ex)
             {
                 ErrorReporter.WriteError("GetMapFrameItem", string.Format("url : {0}\r\n{1}", url, ex.ToString()), Utilities.GetErrorLogFolder());
+                throw;
             }
             catch (Exception ex) // anything else
             {
                 ErrorReporter.WriteError("GetMapFrameItem", string.Format("url : {0}\r\n{1}", url, ex.ToString()), Utilities.GetErrorLogFolder());
+                throw;
             }
 
             return mapFrameId;
@@ -240,11 +248,12 @@ namespace Talbenor.Web.UI.Controls.Print
             catch (WebException ex)
             {
                 ErrorReporter.WriteError("GetMapFrameProperties", string.Format("url : {0}\r\n{1}", url, ex.ToString()), Utilities.GetErrorLogFolder());
-
+                throw;
             }
             catch (Exception ex) // anything else
             {
                 ErrorReporter.WriteError("GetMapFrameProperties", string.Format("url : {0}\r\n{1}", url, ex.ToString()), Utilities.GetErrorLogFolder());
+                throw;
             }
 
             return mapFrameSize;
