@@ -25,8 +25,8 @@ namespace Talbenor.Web.UI.OpenLayers
         /// <param name="context">The context.</param>
         public void ProcessRequest(HttpContext context)
         {
-            // With no param, the session value under urls is returned. Otherwise the session entry
-            // keyed by param is returned. A missing key writes an empty body.
+            // With no param, the session value under urls is returned; param=addtionalurls returns the
+            // additional layers' urls. Any other key, or a missing value, writes an empty body.
             string id = context.Request.Params["param"];
             if (string.IsNullOrEmpty(id))
             {
@@ -34,7 +34,7 @@ namespace Talbenor.Web.UI.OpenLayers
                 // Read-only session access is enough here, because values are only read.
                 context.Response.Write(context.Session["urls"]);
             }
-            else
+            else if (id == "addtionalurls")
             {
                 context.Response.AddHeader("Content-Type", "text/javascript");
                 context.Response.Write(context.Session[id]);

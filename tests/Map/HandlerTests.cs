@@ -26,11 +26,13 @@ namespace Talbenor.Web.UI.Tests.Map
         [Theory]
         [InlineData("seed=1", "window.map_Locations=['http://127.0.0.1:8095/wms'];")]
         [InlineData("seed=1&param=addtionalurls", "window.extra=[];")]
+        [InlineData("seed=1&param=currentProblems", "")]
         public void JavascriptHandlerWritesTheSessionUrlArray(string query, string expected)
         {
             var request = new Requests("JavascriptHandler.axd", query);
             request.Context.Session["urls"] = "window.map_Locations=['http://127.0.0.1:8095/wms'];";
             request.Context.Session["addtionalurls"] = "window.extra=[];";
+            request.Context.Session["currentProblems"] = "a report's details";
 
             Assert.Equal(expected, request.Run(new JavascriptHandler()));
         }
