@@ -102,15 +102,22 @@ namespace Talbenor.Configuration.Connectors
                     }
                 }
 
+                // The layer editors never hold the stored password, so an empty one keeps what is stored for the same user.
+                object storedPassword = null;
                 if (overlay.LayerType != null)
                 {
+                    if (string.IsNullOrEmpty(proxyPassword))
+                    {
+                        storedPassword = db.Scalar("SELECT Password FROM LayerCredentials WHERE LayerType = @LayerType AND LayerID = @LayerID AND UserName = @UserName",
+                                                   "@LayerType", overlay.LayerType, "@LayerID", layerId, "@UserName", proxyUserName);
+                    }
                     db.Execute("DELETE FROM LayerCredentials WHERE LayerType = @LayerType AND LayerID = @LayerID", "@LayerType", overlay.LayerType, "@LayerID", layerId);
                 }
                 if (useProxy && !string.IsNullOrEmpty(proxyUserName))
                 {
                     db.Execute("INSERT INTO LayerCredentials (LayerType, LayerID, UserName, Password) VALUES (@LayerType, @LayerID, @UserName, @Password)",
                                "@LayerType", overlay.LayerType, "@LayerID", layerId, "@UserName", proxyUserName,
-                               "@Password", CredentialEncryption.Encrypt(proxyPassword ?? string.Empty));
+                               "@Password", storedPassword ?? CredentialEncryption.Encrypt(proxyPassword ?? string.Empty));
                 }
 
                 if (resolutions != null)

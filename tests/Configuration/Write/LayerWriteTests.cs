@@ -85,6 +85,10 @@ namespace Talbenor.Web.UI.Tests.Configuration.Write
             Assert.Equal("s3cret", Utilities.GetConfigConnector().GetCredentialByLayerId(id, "xyz").GetDecryptedPassword());
             Assert.Equal(3, WriteDb.Count("SELECT COUNT(*) FROM LayerResolutions WHERE LayerType = 'xyz' AND LayerID = @p0", id));
 
+            // The layer editor holds no password and sends an empty one back: the stored one stays.
+            writer.AddUpdateXYZLayer("main", id, "tiles", Urls, true, false, 1, "c", 256, 256, 1, true, "http://127.0.0.1/proxy", "mapuser", "", null);
+            Assert.Equal("s3cret", Utilities.GetConfigConnector().GetCredentialByLayerId(id, "xyz").GetDecryptedPassword());
+
             writer.AddUpdateXYZLayer("main", id, "tiles", Urls, true, false, 1, "c", 256, 256, 1, false, null, null, null, null);
             Assert.Equal(0, WriteDb.Count("SELECT COUNT(*) FROM LayerCredentials"));
         }

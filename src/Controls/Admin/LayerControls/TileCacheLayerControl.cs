@@ -15,7 +15,7 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
     /// <summary>
     /// Admin edit control for a tile cache background layer. Besides the usual layer fields, it
     /// carries an optional authenticated proxy URL, user name and password, and writes all of them
-    /// into the settings fragment for the browser class.
+    /// but the password into the settings fragment for the browser class.
     /// </summary>
     public sealed class TileCacheLayerControl : EditableControlBase, INamingContainer
     {
@@ -172,7 +172,8 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
             fieldValues.Add(string.Format("useProxy:{0}", m_useProxy.ToString().ToLower()));
             fieldValues.Add(string.Format("proxyUrl:{0}", GetJsonString(EscapeInvalidJavascriptChars(m_proxyUrl))));
             fieldValues.Add(string.Format("proxyUserName:{0}", GetJsonString(EscapeInvalidJavascriptChars(m_proxyUserName))));
-            fieldValues.Add(string.Format("proxyPassword:{0}", GetJsonString(EscapeInvalidJavascriptChars(m_proxyPassword))));
+            // The stored password never goes to the browser; an empty one sent back keeps it.
+            fieldValues.Add(string.Format("proxyPassword:{0}", GetJsonString(string.Empty)));
 
             return fieldValues;
         }
@@ -573,8 +574,8 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
         }
 
         /// <summary>
-        /// This value is written to the settings as proxyPassword after going through the same
-        /// escaping and quoting as the other text fields.
+        /// The stored proxy password; it is not written to the settings, whose proxyPassword is
+        /// always empty.
         /// </summary>
         public string ProxyPassword
         {

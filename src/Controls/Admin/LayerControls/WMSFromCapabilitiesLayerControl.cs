@@ -1139,7 +1139,8 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
             fieldValues.Add(string.Format("useProxy:{0}", this.m_useProxy.ToString().ToLower()));
             fieldValues.Add(string.Format("proxyUrl:{0}", GetJsonString(EscapeInvalidJavascriptChars(this.m_proxyUrl))));
             fieldValues.Add(string.Format("proxyUserName:{0}", GetJsonString(EscapeInvalidJavascriptChars(this.m_proxyUserName))));
-            fieldValues.Add(string.Format("proxyPassword:{0}", GetJsonString(EscapeInvalidJavascriptChars(this.m_proxyPassword))));
+            // The stored password never goes to the browser; an empty one sent back keeps it.
+            fieldValues.Add(string.Format("proxyPassword:{0}", GetJsonString(string.Empty)));
 
             return fieldValues;
    

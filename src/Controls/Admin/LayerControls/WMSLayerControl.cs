@@ -519,7 +519,8 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
 
 			configItems.Add(string.Format("proxyUserName:{0}", GetJsonString(EscapeInvalidJavascriptChars(m_proxyUserName))));
 
-			configItems.Add(string.Format("proxyPassword:{0}", GetJsonString(EscapeInvalidJavascriptChars(m_proxyPassword))));
+			// The stored password never goes to the browser; an empty one sent back keeps it.
+			configItems.Add(string.Format("proxyPassword:{0}", GetJsonString(string.Empty)));
 
 			return configItems;
 		}

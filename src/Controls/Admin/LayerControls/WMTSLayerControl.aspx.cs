@@ -247,14 +247,13 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
                                         GetJsonString(EscapeInvalidJavascriptChars(m_apiKeyParamValue))));
 
             // The proxy entries are always emitted, whatever the value of useProxy, so the browser
-            // side receives the URL, user name and password even when the proxy is off.
+            // side receives the URL and user name even when the proxy is off.
             fieldList.Add(string.Format("useProxy:{0}", m_useProxy.ToString().ToLower()));
             fieldList.Add(string.Format("proxyUrl:{0}", GetJsonString(EscapeInvalidJavascriptChars(m_proxyUrl))));
             fieldList.Add(string.Format("proxyUserName:{0}", GetJsonString(EscapeInvalidJavascriptChars(m_proxyUserName))));
-            // The proxy password is written into the configuration text that goes to the browser.
-            // The password-mode text box only masks what is typed; it does not keep this value out
-            // of the output.
-            fieldList.Add(string.Format("proxyPassword:{0}", GetJsonString(EscapeInvalidJavascriptChars(m_proxyPassword))));
+            // The stored proxy password never goes to the browser: the editor sends an empty one
+            // back, which keeps the stored password.
+            fieldList.Add(string.Format("proxyPassword:{0}", GetJsonString(string.Empty)));
             return fieldList;
         }
 

@@ -289,7 +289,8 @@ namespace Talbenor.Web.UI.Controls.Admin.LayerControls
             fieldValues.Add($"useProxy:{m_useProxy.ToString().ToLower()}");
             fieldValues.Add($"proxyUrl:{GetJsonString(EscapeInvalidJavascriptChars(m_proxyUrl))}");
             fieldValues.Add($"proxyUserName:{GetJsonString(EscapeInvalidJavascriptChars(m_proxyUserName))}");
-            fieldValues.Add($"proxyPassword:{GetJsonString(EscapeInvalidJavascriptChars(m_proxyPassword))}");
+            // The stored password never goes to the browser; an empty one sent back keeps it.
+            fieldValues.Add($"proxyPassword:{GetJsonString(string.Empty)}");
 
             return fieldValues;
         }
