@@ -83,6 +83,7 @@ namespace Talbenor.Web.UI.Controls.Admin
             catch(Exception e)
             {
                 ErrorReporter.WriteError("AddUpdateNoticeBoard", e, Talbenor.Web.UI.Common.Util.Utilities.GetErrorLogFolder());
+                throw;
             }
             return updateObject;
         }
@@ -94,8 +95,8 @@ namespace Talbenor.Web.UI.Controls.Admin
             try
             {
                 var cCon = TalbenorUtilities.GetWriterConfigConnector();
-                ConfigurationManager.ResetAdminNoticeBoardData();
                 returnValue = cCon.RemoveNoticeBoard(itemId);
+                ConfigurationManager.ResetAdminNoticeBoardData();
             }
             catch(Exception e)
             {
@@ -116,6 +117,7 @@ namespace Talbenor.Web.UI.Controls.Admin
             catch(Exception e)
             {
                 ErrorReporter.WriteError("AddUpdateNoticeBoardColumn", e, Talbenor.Web.UI.Common.Util.Utilities.GetErrorLogFolder());
+                throw;
             }
             return updateObject;
         }
@@ -149,6 +151,7 @@ namespace Talbenor.Web.UI.Controls.Admin
             catch(Exception e)
             {
                 ErrorReporter.WriteError("AddUpdateNoticeBoardNotice", e, Talbenor.Web.UI.Common.Util.Utilities.GetErrorLogFolder());
+                throw;
             }
             return updateObject;
         }
@@ -182,6 +185,7 @@ namespace Talbenor.Web.UI.Controls.Admin
             catch(Exception e)
             {
                 ErrorReporter.WriteError("AddUpdateNoticeBoardLayer", e, Talbenor.Web.UI.Common.Util.Utilities.GetErrorLogFolder());
+                throw;
             }
             return updateObject;
         }
@@ -321,6 +325,7 @@ namespace Talbenor.Web.UI.Controls.Admin
             catch(Exception e)
             {
                 ErrorReporter.WriteError("AddUpdateTemplate", e, Talbenor.Web.UI.Common.Util.Utilities.GetErrorLogFolder());
+                throw;
             }
             return template;
         }
@@ -2632,7 +2637,7 @@ namespace Talbenor.Web.UI.Controls.Admin
             {
                 var manager = HttpContext.Current.GetOwinContext().Get<ApplicationUserManager>();
                 var store = manager.MyStore;
-                store.DeleteAllAsync();
+                store.DeleteAllAsync().Wait();
             }
             catch(Exception ex)
             {
@@ -2649,7 +2654,7 @@ namespace Talbenor.Web.UI.Controls.Admin
                 var manager = HttpContext.Current.GetOwinContext().Get<ApplicationRoleManager>();
 
                 var store = manager.MyStore;
-                store.DeleteAllAsync();
+                store.DeleteAllAsync().Wait();
             }
             catch(Exception ex)
             {

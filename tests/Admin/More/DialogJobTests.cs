@@ -157,6 +157,7 @@ namespace Talbenor.Web.UI.Tests.Admin.More
 
             TemplateData saved = AdminPage.AddUpdateTemplate(new TemplateData { TemplateId = -1, TemplateName = "Bins", TemplateHtml = "<b><%= day %></b>" });
             Assert.True(saved.TemplateId > 0);
+            Assert.ThrowsAny<Exception>(() => AdminPage.AddUpdateTemplate(new TemplateData { TemplateId = -1, TemplateHtml = "no name" }));
             string config = AdminHost.Child<ManageTemplatesControl>(AdminHost.Load(new ManageTemplatesDialog())).GetConfig();
             Assert.Equal("Bins|<b>&lt;%= day %&gt;</b>", AdminHost.Config(config, "cfg.templates[0].TemplateName + '|' + cfg.templates[0].TemplateHtml"));
             Assert.Equal(new[] { "Bins" }, AdminPage.GetTemplates().Select(t => t.TemplateName));

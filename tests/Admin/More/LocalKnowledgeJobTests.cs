@@ -1,3 +1,4 @@
+using System;
 using Talbenor.Configuration;
 using Talbenor.Web.UI.Controls.Admin;
 using Talbenor.Web.UI.Controls.Admin.Dialogs;
@@ -79,6 +80,8 @@ namespace Talbenor.Web.UI.Tests.Admin.More
             AdminHost.NewRequest();
             int lk = (int)AdminHost.Wire(AdminPage.AddUpdateLocalKnowledge(-1, "Town", "town.swd", -1, -1, -1, new LayerTemplateData[0]))["localKid"];
             NoticeBoardData board = AdminPage.AddUpdateNoticeBoard(new NoticeBoardData { NoticeBoardID = -1, Name = "Town board", LocalKnowledgeID = lk, EpsgCode = 27700 });
+            // A second board under a name already taken is not stored, and the page method says so.
+            Assert.ThrowsAny<Exception>(() => AdminPage.AddUpdateNoticeBoard(new NoticeBoardData { NoticeBoardID = -1, Name = "Town board", EpsgCode = 27700 }));
             NoticeBoardColumnData column = AdminPage.AddUpdateNoticeBoardColumn(new NoticeBoardColumnData { NoticeBoardColumnID = -1, NoticeBoardID = board.NoticeBoardID });
             NoticeBoardNoticeData notice = AdminPage.AddUpdateNoticeBoardNotice(new NoticeBoardNoticeData { NoticeBoardNoticeID = -1, NoticeBoardColumnID = column.NoticeBoardColumnID, Title = "Bins", TemplateId = -1 });
             NoticeBoardLayerData layer = AdminPage.AddUpdateNoticeBoardLayer(new NoticeBoardLayerData { NoticeBoardLayerID = -1, NoticeBoardNoticeID = notice.NoticeBoardNoticeID, OverlayName = "Bins", Radius = 500, MaxResults = 3 });
