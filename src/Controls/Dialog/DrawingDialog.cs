@@ -895,7 +895,7 @@ namespace Talbenor.Web.UI.Controls.Dialog
 		Pattern[] GetIcons()
 		{
 			List<Pattern> list = new List<Pattern>();
-			ImageInfo[] icons = ConfigurationManager.GetIcons();
+			ImageInfo[] icons = ConfigurationManager.GetIcons() ?? new ImageInfo[0];
 
 			foreach (ImageInfo icon in icons)
 			{

@@ -158,8 +158,8 @@ namespace Talbenor.Web.UI.Controls.Admin.Searches
 					// connectors found so far, leaving only the two built-in entries.
 					foreach(Type type in ((Assembly)ass).GetTypes())
 					{
-						//If the type implements our search interface...
-						if (TypeImplementsInterface(type, typeof(ISingleSearch)))
+						//If the type is a class that can be created and implements our search interface...
+						if (type.IsClass && !type.IsAbstract && TypeImplementsInterface(type, typeof(ISingleSearch)))
 						{
 							//Get a 0 arg constructor for the type...
 							Type[] emptyTypes = new Type[] { };
