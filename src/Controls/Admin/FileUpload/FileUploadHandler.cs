@@ -267,7 +267,7 @@ namespace Talbenor.Web.UI.Controls.Admin.FileUpload
             var saveFileName = Path.Combine(context.Server.MapPath(StorageRoot), Path.GetFileName(origfileName));
             // The chunks of one file (Content-Range: bytes <first>-<last>/<size>) gather in <name>.part; the last
             // chunk makes it the file, under its own name or a random one where that is taken.
-            var range = Regex.Match(context.Request.Headers["Content-Range"] ?? "", @"^bytes (\d+)-(\d+)/(\d+)$");
+            var range = ContentRange.Match(context.Request.Headers["Content-Range"] ?? "");
             var partFileName = saveFileName + ".part";
 
             if (File.Exists(saveFileName))
@@ -430,6 +430,9 @@ namespace Talbenor.Web.UI.Controls.Admin.FileUpload
 
         // The file types of the upload forms' acceptFileTypes (gif, jpeg, png).
         internal static readonly Regex ImageFileName = new Regex(@"\.(gif|jpe?g|png)$", RegexOptions.IgnoreCase);
+
+        // A chunk's Content-Range header: bytes <first>-<last>/<size>.
+        internal static readonly Regex ContentRange = new Regex(@"^bytes (\d+)-(\d+)/(\d+)$");
 
         // Deliver back list as JSON of FileUploadStatus instances
 

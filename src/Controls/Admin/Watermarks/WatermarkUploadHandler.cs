@@ -258,7 +258,7 @@ namespace Talbenor.Web.UI.Controls.Admin.Watermarks
             string filePath = Path.Combine(context.Server.MapPath(StorageRoot), Path.GetFileName(origFilename));
             // The chunks of one file (Content-Range: bytes <first>-<last>/<size>) gather in <name>.part; the last
             // chunk makes it the file, under its own name or a random one where that is taken.
-            Match range = Regex.Match(context.Request.Headers["Content-Range"] ?? "", @"^bytes (\d+)-(\d+)/(\d+)$");
+            Match range = FileUpload.FileUploadHandler.ContentRange.Match(context.Request.Headers["Content-Range"] ?? "");
             string partFilePath = filePath + ".part";
             if (File.Exists(filePath))
             {
